@@ -11,14 +11,6 @@ public enum CharacterState {
 	BUSY,
 }
 
-/// <summary>
-/// Internal, so only this assembly can use it.
-/// </summary>
-internal enum CharacterGapeingState {
-	NORMAL,
-	IGNORE,
-	DRINK,
-}
 
 public enum Character {
 	GIRL,

@@ -137,8 +137,7 @@ public class FoodAttachmentPoint {
 		if (connectedPoint == null) {
 			return;
 		}
-		// Passes this point rather than connectedPoint, unlike the other forwarders.
-		connectedPoint.ownerInstance.RemoveBoxCollider(this);
+		connectedPoint.ownerInstance.RemoveBoxCollider(connectedPoint);
 	}
 	
 	public FoodSlicerOutput SendCut(Vector2 start, Vector2 end) {

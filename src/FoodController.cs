@@ -150,7 +150,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 	{
 		if(activeFood.Count == 0 || !SingleBehaviour<ToolRootController>.Instance.AllowFoodDrag) return;
 		foreach(STTouch touch in touches) {
-			if(touch.State != STTouch.TouchState.BEGAN || touch.Used) continue;
+			if(touch.State != STTouchState.Press || touch.Used) continue;
 			RaycastHit[] hits = Physics.SphereCastAll(touch.ToRay(SingleBehaviour<GameCamera>.Instance.camera), fingerSize, 1000f, 1 << FoodLayer);
 			int index = -1;
 			Collider col = null; 

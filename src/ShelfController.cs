@@ -295,7 +295,7 @@ public class ShelfController : SingleBehaviour<ShelfController>
                 }
                 // Unused touches are accepted only on their first frame, so an ongoing touch
                 // sliding onto the shelf is ignored.
-                if (t.State == STTouchState.Touch)
+                if (t.State == STTouchState.Press)
                 {
                     return t;
                 }

@@ -1,0 +1,8 @@
+// Declared only: filled by the issue on the character view tool.
+using UnityEngine;
+
+/// <summary>
+/// Its presence marks the character view tool.
+/// </summary>
+public class CharacterViewController : SingleBehaviour<CharacterViewController> {
+}

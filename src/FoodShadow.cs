@@ -1,0 +1,59 @@
+using UnityEngine;
+
+/// <summary>
+/// Draws a food's shadow as DrinkingShadow does the glass's: FoodController.ShadowMesh stretched
+/// from above the food down past the surface below it (layer 13), fading with distance.
+/// </summary>
+public class FoodShadow : MonoBehaviour {
+	private Material mat;
+	private Color orgColor;
+
+	public void Render(ref Bounds AABB) {
+		FoodController fc = SingleBehaviour<FoodController>.Instance;
+		if (fc.ShadowMesh == null) {
+			fc.ShadowMesh = CreateShadowMesh();
+		}
+		if (mat == null) {
+			mat = new Material(fc.ShadowMaterial);
+			orgColor = mat.color;
+		}
+		Transform trans = transform;
+		Vector3 pos = trans.TransformPoint(AABB.center);
+
+		RaycastHit hit;
+		if (!Physics.Raycast(pos, Vector3.down, out hit, 1000, 1 << 13)) {
+			return;
+		}
+		Color color = orgColor;
+		color.a = orgColor.a * Mathf.Clamp01(1f - ((hit.distance + 4f) / SingleBehaviour<ToolRootController>.Instance.ShadowDistance));
+		if (color.a == 0f) {
+			return;
+		}
+
+		// Width on screen: the x span of the bounds' four corners as the food is turned.
+		Vector3 min = AABB.min, max = AABB.max;
+		float left = float.MaxValue, right = float.MinValue;
+		for (int i = 0; i < 4; i++) {
+			float x = trans.TransformPoint(new Vector3(i < 2 ? min.x : max.x, i % 2 == 0 ? min.y : max.y, 0)).x;
+			left = Mathf.Min(left, x);
+			right = Mathf.Max(right, x);
+		}
+
+		pos.y += 2f;
+		Vector3 size = new Vector3((right - left) * 1.5f, hit.distance + 4f, AABB.size.z * 0.75f);
+		mat.color = color;
+		Graphics.DrawMesh(fc.ShadowMesh, Matrix4x4.TRS(pos, Quaternion.identity, size), mat, fc.FoodLayer, GameCamera.Instance.camera);
+	}
+
+	/// <summary>
+	/// A unit quad hanging below its origin (x -0.5..0.5, y -1..0), so that a y scale stretches it
+	/// downward.
+	/// </summary>
+	static Mesh CreateShadowMesh() {
+		Mesh mesh = new Mesh();
+		mesh.vertices = new Vector3[] { new Vector3(-0.5f, -1f, 0), new Vector3(0.5f, -1f, 0), new Vector3(0.5f, 0, 0), new Vector3(-0.5f, 0, 0) };
+		mesh.uv = new Vector2[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 1) };
+		mesh.triangles = new int[] { 0, 2, 1, 0, 3, 2 };
+		return mesh;
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// A sound: one of its clips is picked at random each time it plays.
+/// </summary>
+[System.Serializable]
+public class SAEffect
+{
+	public AudioClip[] Clips;
+	public float Volume = 1f;
+	public float Pitch = 1f;
+}

@@ -1,0 +1,8 @@
+// Declared only: filled by the issue on the tray.
+using UnityEngine;
+
+/// <summary>
+/// A thing on the tray; touches on it carry it as UserData.
+/// </summary>
+public class TrayItem : MonoBehaviour {
+}

@@ -1,0 +1,69 @@
+// Part of the engine stand-in (UnityEngine replacement written from the game's calls): nothing is
+// heard. A clip that starts prints "sound NAME"; a source plays for its clip's length.
+using System;
+
+namespace UnityEngine
+{
+	public sealed class AudioClip : Object
+	{
+		public float length { get; private set; }
+
+		// For the scene built in code: a silent clip of that name and length.
+		public AudioClip(string name, float length)
+		{
+			this.name = name;
+			this.length = length;
+		}
+	}
+
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1f;
+		public float pitch = 1f;
+		public bool loop;
+		public bool mute;
+		public bool playOnAwake = true;
+		public float time;
+		[NonSerialized] bool m_Playing;
+		[NonSerialized] float m_OneShotLeft;
+
+		public bool isPlaying { get { return m_Playing || m_OneShotLeft > 0f; } }
+
+		public void Play()
+		{
+			if (clip == null) return;
+			Console.WriteLine("sound " + clip.name);
+			time = 0f;
+			m_Playing = true;
+		}
+
+		public void Stop()
+		{
+			m_Playing = false;
+			m_OneShotLeft = 0f;
+			time = 0f;
+		}
+
+		public void Pause() { m_Playing = false; }
+
+		public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
+		{
+			if (clip == null) return;
+			Console.WriteLine("sound " + clip.name);
+			m_OneShotLeft = Mathf.Max(m_OneShotLeft, clip.length / Mathf.Abs(pitch));
+		}
+
+		// The clip ends once its length has passed at this pitch, unless it loops.
+		internal override void EngineUpdate()
+		{
+			float step = Time.deltaTime * Mathf.Abs(pitch);
+			m_OneShotLeft -= Time.deltaTime;
+			if (!m_Playing || clip == null) return;
+			time += step;
+			if (time < clip.length) return;
+			if (loop && clip.length > 0f) time %= clip.length;
+			else Stop();
+		}
+	}
+}

@@ -1,0 +1,72 @@
+// Part of the engine stand-in (UnityEngine replacement written from the game's calls): colliders.
+// A BoxCollider is a box of center/size in its transform's space (position, rotation and scale).
+using System;
+
+namespace UnityEngine
+{
+	public class Collider : Component
+	{
+		public bool enabled = true;
+
+		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+		{
+			hitInfo = new RaycastHit();
+			return enabled && Cast(ray, 0f, maxDistance, ref hitInfo);
+		}
+
+		// A ray (radius 0) or a sphere of that radius moved along the ray; fills the hit when it meets.
+		internal virtual bool Cast(Ray ray, float radius, float maxDistance, ref RaycastHit hit) { return false; }
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center;
+		public Vector3 size = Vector3.one;
+
+		public override Bounds bounds { get { return Renderer.TransformBounds(transform.localToWorldMatrix, new Bounds(center, size)); } }
+
+		// Slab test in the box's space; a sphere cast grows the box by the radius measured in that
+		// space (so a sphere becomes an ellipsoid-sized box under non-uniform scale: plain but enough
+		// for a fingertip cast). Distances along the world ray are kept, since the map is affine.
+		internal override bool Cast(Ray ray, float radius, float maxDistance, ref RaycastHit hit)
+		{
+			Matrix4x4 toWorld = transform.localToWorldMatrix;
+			Matrix4x4 toLocal = toWorld.inverse;
+			Vector3 lo = toLocal.MultiplyPoint3x4(ray.origin) - center;
+			Vector3 ld = toLocal.MultiplyVector(ray.direction);
+			float[] o = { lo.x, lo.y, lo.z }, d = { ld.x, ld.y, ld.z }, sz = { size.x, size.y, size.z };
+			float tNear = float.NegativeInfinity, tFar = float.PositiveInfinity;
+			int axis = 0;
+			float sign = 1f;
+			for (int i = 0; i < 3; i++) {
+				float scale = new Vector3(toWorld[0, i], toWorld[1, i], toWorld[2, i]).magnitude;
+				float half = sz[i] * 0.5f + (radius > 0f && scale > 0f ? radius / scale : 0f);
+				if (Mathf.Abs(d[i]) < 1e-12f) {
+					if (o[i] < -half || o[i] > half) return false;
+					continue;
+				}
+				float t1 = (-half - o[i]) / d[i];
+				float t2 = (half - o[i]) / d[i];
+				float s = -1f;
+				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; s = 1f; }
+				if (t1 > tNear) { tNear = t1; axis = i; sign = s; }
+				if (t2 < tFar) tFar = t2;
+			}
+			if (tNear > tFar || tFar < 0f) return false;
+			if (tNear < 0f) {
+				// The start lies inside: a ray reports nothing (as the engine), a sphere cast hits at 0.
+				if (radius <= 0f) return false;
+				tNear = 0f;
+			}
+			if (tNear > maxDistance) return false;
+			Vector3 n = new Vector3(toLocal[axis, 0], toLocal[axis, 1], toLocal[axis, 2]) * sign;
+			hit.collider = this;
+			hit.distance = tNear;
+			hit.normal = n.normalized;
+			hit.point = ray.GetPoint(tNear) - hit.normal * radius;
+			return true;
+		}
+	}
+}

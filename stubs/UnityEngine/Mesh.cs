@@ -1,0 +1,69 @@
+// Part of the engine stand-in (UnityEngine replacement written from the game's calls): mesh data.
+// As in the engine, the array properties hand out a fresh copy on every read and copy on write.
+using System;
+
+namespace UnityEngine
+{
+	public sealed class Mesh : Object
+	{
+		Vector3[] m_Vertices = new Vector3[0];
+		int[] m_Triangles = new int[0];
+		Vector2[] m_Uv = new Vector2[0];
+		Vector3[] m_Normals = new Vector3[0];
+		Color32[] m_Colors = new Color32[0];
+
+		public Bounds bounds;
+
+		static T[] Copy<T>(T[] a) { return a == null ? new T[0] : (T[])a.Clone(); }
+
+		public Vector3[] vertices { get { return Copy(m_Vertices); } set { m_Vertices = Copy(value); } }
+
+		// Setting the triangles recomputes the bounds, as in the engine.
+		public int[] triangles { get { return Copy(m_Triangles); } set { m_Triangles = Copy(value); RecalculateBounds(); } }
+
+		public Vector2[] uv { get { return Copy(m_Uv); } set { m_Uv = Copy(value); } }
+		public Vector3[] normals { get { return Copy(m_Normals); } set { m_Normals = Copy(value); } }
+		public Color32[] colors32 { get { return Copy(m_Colors); } set { m_Colors = Copy(value); } }
+
+		public Color[] colors
+		{
+			get { return Array.ConvertAll(m_Colors, c => (Color)c); }
+			set { m_Colors = value == null ? new Color32[0] : Array.ConvertAll(value, c => (Color32)c); }
+		}
+
+		public int vertexCount { get { return m_Vertices.Length; } }
+
+		public void RecalculateBounds()
+		{
+			if (m_Vertices.Length == 0) { bounds = new Bounds(); return; }
+			Bounds b = new Bounds(m_Vertices[0], Vector3.zero);
+			foreach (Vector3 v in m_Vertices) b.Encapsulate(v);
+			bounds = b;
+		}
+
+		// Area-weighted face normals summed per vertex.
+		public void RecalculateNormals()
+		{
+			Vector3[] n = new Vector3[m_Vertices.Length];
+			for (int i = 0; i + 2 < m_Triangles.Length; i += 3) {
+				int a = m_Triangles[i], b = m_Triangles[i + 1], c = m_Triangles[i + 2];
+				Vector3 f = Vector3.Cross(m_Vertices[b] - m_Vertices[a], m_Vertices[c] - m_Vertices[a]);
+				n[a] += f; n[b] += f; n[c] += f;
+			}
+			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
+			m_Normals = n;
+		}
+
+		public void MarkDynamic() { }
+
+		public void Clear()
+		{
+			m_Vertices = new Vector3[0];
+			m_Triangles = new int[0];
+			m_Uv = new Vector2[0];
+			m_Normals = new Vector3[0];
+			m_Colors = new Color32[0];
+			bounds = new Bounds();
+		}
+	}
+}

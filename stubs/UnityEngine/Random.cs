@@ -1,0 +1,35 @@
+// Part of the engine stand-in (UnityEngine replacement written from the game's calls): Random.
+namespace UnityEngine {
+	// Backed by System.Random; set seed (or InitState) to repeat a run.
+	public static class Random {
+		static int s_Seed = System.Environment.TickCount;
+		static System.Random s_Rng = new System.Random(s_Seed);
+
+		public static int seed {
+			get { return s_Seed; }
+			set { InitState(value); }
+		}
+
+		public static void InitState(int seed) {
+			s_Seed = seed;
+			s_Rng = new System.Random(seed);
+		}
+
+		// In [0, 1], both ends included.
+		public static float value { get { return (float)(s_Rng.Next(0x1000001) / (double)0x1000000); } }
+
+		// min inclusive, max inclusive.
+		public static float Range(float min, float max) { return min + (max - min) * value; }
+
+		// min inclusive, max exclusive; min when the range is empty.
+		public static int Range(int min, int max) { return max > min ? s_Rng.Next(min, max) : min; }
+
+		public static Vector2 insideUnitCircle {
+			get {
+				float a = (float)(s_Rng.NextDouble() * 2.0 * System.Math.PI);
+				float r = Mathf.Sqrt(value);
+				return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r);
+			}
+		}
+	}
+}
