@@ -496,13 +496,20 @@ public class FoodInstance {
 
 	/// <summary>
 	/// Cuts, along the world line from start toward end, the first piece it crosses: this one, else
-	/// those joined to it. After a cut the cut object's FoodGameObject hears of it (OnCutResolved).
-	/// Returns the cut's output (or the whole trash piece's), or an empty one when it crosses none.
+	/// those joined to it. After a cut the cut object's FoodGameObject hears of it (OnCutResolved),
+	/// with localSlicePlane moved into the cut piece's space as the cut left it. Returns the cut's
+	/// output (or the whole trash piece's), or an empty one when it crosses none.
 	/// </summary>
 	public FoodSlicerOutput Cut(Vector2 start, Vector2 end, FoodAttachmentPoint from) {
 		FoodGameObject obj = rootFoodInstance.Object;
+		Matrix4x4 toWorldBefore = obj.trans.localToWorldMatrix * objectTransform;
 		FoodSlicerOutput output = SingleBehaviour<FoodController>.Instance.SliceFood(this, start, end);
 		if (output.CutCount == 2) {
+			// The plane is in this piece's space as it was; the cut recentred the piece, and FoodDrag
+			// reads the plane in the piece's space as it is now.
+			Matrix4x4 m = (obj.trans.localToWorldMatrix * objectTransform).inverse * toWorldBefore;
+			Plane plane = output.localSlicePlane;
+			output.localSlicePlane = new Plane(m.MultiplyVector(plane.normal), m.MultiplyPoint(-plane.normal * plane.distance));
 			obj.OnCutResolved(output.localSlicePlane, output);
 			return output;
 		}
