@@ -10,10 +10,11 @@ namespace UnityEngine
 
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
+		// A collider of an inactive object is out of the physics scene and is never hit.
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
 			hitInfo = new RaycastHit();
-			return enabled && Cast(ray, 0f, maxDistance, ref hitInfo);
+			return enabled && gameObject.activeInHierarchy && Cast(ray, 0f, maxDistance, ref hitInfo);
 		}
 
 		// A ray (radius 0) or a sphere of that radius moved along the ray; fills the hit when it meets.

@@ -93,7 +93,9 @@ API void GetPosition(b2Body* b, b2Vec2* p) { *p = b->GetPosition(); }
 API float GetAngle(b2Body* b) { return b->GetAngle(); }
 API void SetTransform(b2Body* b, b2Vec2 p, float angle) { b->SetTransform(p, angle); }
 API void GetLinearVelocity(b2Body* b, b2Vec2* v) { *v = b->GetLinearVelocity(); }
-API void SetLinearVelocity(b2Body* b, b2Vec2 v) { b->SetLinearVelocity(v); }
+// The juicer sets its floor's velocity from its first frame, before it has read the body: a
+// zero body is let be, as DestroyBody does.
+API void SetLinearVelocity(b2Body* b, b2Vec2 v) { if (b) b->SetLinearVelocity(v); }
 API float GetAngularVelocity(b2Body* b) { return b->GetAngularVelocity(); }
 API void SetAngularVelocity(b2Body* b, float w) { b->SetAngularVelocity(w); }
 API float GetMass(b2Body* b) { return b->GetMass(); }

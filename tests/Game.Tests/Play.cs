@@ -1,0 +1,57 @@
+// Builds the example's scene and plays scripts on it, as the start does. The engine is static, so
+// the tests run one at a time.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Play
+{
+	/// <summary>
+	/// A new scene; setup runs before its first frame, as inspector values would.
+	/// </summary>
+	public static void Start(Action setup = null)
+	{
+		// The engine's reset leaves static handlers: FoodController adds its contact filter in
+		// Start and never takes it away.
+		if (FoodController.Instance != null) {
+			NativeBox2D.B2D.OnContactFilter -= FoodController.Instance.OnContactFilter;
+		}
+		Host.Reset();
+		Script.Reset();
+		Scene.Build();
+		if (setup != null) setup();
+	}
+
+	/// <summary>
+	/// Plays the lines on the running scene and returns what it printed; fails when a script threw.
+	/// </summary>
+	public static string More(params string[] lines)
+	{
+		TextWriter console = Console.Out;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		try {
+			Script.Run(lines, output);
+		} finally {
+			Console.SetOut(console);
+		}
+		Assert.True(Host.Exceptions.Count == 0, "a script threw: " + (Host.Exceptions.Count > 0 ? Host.Exceptions[0].ToString() : ""));
+		return output.ToString();
+	}
+
+	/// <summary>Plays the lines on a new scene.</summary>
+	public static string Run(params string[] lines)
+	{
+		Start();
+		return More(lines);
+	}
+
+	/// <summary>The active scene object of that name.</summary>
+	public static GameObject Find(string name)
+	{
+		return Script.Find(name);
+	}
+}
