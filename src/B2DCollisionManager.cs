@@ -5,19 +5,12 @@ using NativeBox2D;
 
 /// <summary>
 /// Reports contacts to the listeners of either body's layer (a body's user data), each from its
-/// own body's side. Begin and end are collected during a step and dispatched after it, so that
-/// listeners may destroy bodies; post-solve is reported inside the step, while its impulse is valid.
+/// own body's side, as the step finds them: a begin sees the bodies' speeds before the contact is
+/// solved, and a post-solve's impulse is valid only then.
 /// </summary>
 public static class B2DCollisionManager {
 
-	struct Contact {
-		public bool begin;
-		public IntPtr bodyA, bodyB;
-		public int layerA, layerB;
-	}
-
 	static Dictionary<long, List<B2DCollisionListener>> listeners = new Dictionary<long, List<B2DCollisionListener>>();
-	static List<Contact> contacts = new List<Contact>();
 	// Kept in static fields so the native side's pointers stay valid.
 	static B2D.ContactCallback onBegin = OnBegin, onEnd = OnEnd;
 	static B2D.PostSolveCallback onPostSolve = OnPostSolve;
@@ -44,11 +37,21 @@ public static class B2DCollisionManager {
 	}
 
 	static void OnBegin(IntPtr bodyA, IntPtr bodyB, int layerA, int layerB) {
-		contacts.Add(new Contact { begin = true, bodyA = bodyA, bodyB = bodyB, layerA = layerA, layerB = layerB });
+		foreach (B2DCollisionListener listener in Listeners(layerA)) {
+			Call(() => listener.OnCollisionBegin(layerA, layerB, bodyA, bodyB));
+		}
+		foreach (B2DCollisionListener listener in Listeners(layerB)) {
+			Call(() => listener.OnCollisionBegin(layerB, layerA, bodyB, bodyA));
+		}
 	}
 
 	static void OnEnd(IntPtr bodyA, IntPtr bodyB, int layerA, int layerB) {
-		contacts.Add(new Contact { begin = false, bodyA = bodyA, bodyB = bodyB, layerA = layerA, layerB = layerB });
+		foreach (B2DCollisionListener listener in Listeners(layerA)) {
+			Call(() => listener.OnCollisionEnd(layerA, layerB));
+		}
+		foreach (B2DCollisionListener listener in Listeners(layerB)) {
+			Call(() => listener.OnCollisionEnd(layerB, layerA));
+		}
 	}
 
 	static void OnPostSolve(IntPtr bodyA, IntPtr bodyB, int layerA, int layerB, IntPtr impulse) {
@@ -58,30 +61,6 @@ public static class B2DCollisionManager {
 		foreach (B2DCollisionListener listener in Listeners(layerB)) {
 			Call(() => listener.OnPostSolveCollision(layerB, layerA, impulse));
 		}
-	}
-
-	/// <summary>
-	/// Reports the contacts collected since the last call, including those that listeners cause.
-	/// </summary>
-	internal static void Dispatch() {
-		for (int i = 0; i < contacts.Count; i++) {
-			Contact c = contacts[i];
-			foreach (B2DCollisionListener listener in Listeners(c.layerA)) {
-				if (c.begin) {
-					Call(() => listener.OnCollisionBegin(c.layerA, c.layerB, c.bodyA, c.bodyB));
-				} else {
-					Call(() => listener.OnCollisionEnd(c.layerA, c.layerB));
-				}
-			}
-			foreach (B2DCollisionListener listener in Listeners(c.layerB)) {
-				if (c.begin) {
-					Call(() => listener.OnCollisionBegin(c.layerB, c.layerA, c.bodyB, c.bodyA));
-				} else {
-					Call(() => listener.OnCollisionEnd(c.layerB, c.layerA));
-				}
-			}
-		}
-		contacts.Clear();
 	}
 
 	static B2DCollisionListener[] Listeners(long layer) {

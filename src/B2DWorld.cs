@@ -25,7 +25,6 @@ public class B2DWorld : SingleBehaviour<B2DWorld> {
 	void FixedUpdate() {
 		B2D.SetGravity(World, (Vector2)Physics.gravity);
 		B2D.Step(World, Time.fixedDeltaTime, VelocityIterations, PositionIterations);
-		B2DCollisionManager.Dispatch();
 	}
 
 	/// <summary>

@@ -22,6 +22,8 @@ static ContactFn beginFn, endFn;
 static PostSolveFn postSolveFn;
 // Joints Box2D freed along with one of their bodies; DestroyJoint on them does nothing.
 static std::set<b2Joint*> freedJoints;
+// Fixtures alive now: a query on a fixture freed since (with its body or its list) finds nothing.
+static std::set<b2Fixture*> liveFixtures;
 
 static int Layer(b2Body* b) { return (int)b->GetUserData().pointer; }
 
@@ -48,7 +50,7 @@ struct Listener : b2ContactListener {
 
 struct Destruction : b2DestructionListener {
 	void SayGoodbye(b2Joint* j) override { freedJoints.insert(j); }
-	void SayGoodbye(b2Fixture*) override {}
+	void SayGoodbye(b2Fixture* f) override { liveFixtures.erase(f); }
 };
 
 static Filter filter;
@@ -63,7 +65,7 @@ API b2World* CreateWorld(b2Vec2 gravity) {
 	w->SetDestructionListener(&destruction);
 	return w;
 }
-API void DestroyWorld(b2World* w) { delete w; freedJoints.clear(); }
+API void DestroyWorld(b2World* w) { delete w; freedJoints.clear(); liveFixtures.clear(); }
 API void SetGravity(b2World* w, b2Vec2 g) { w->SetGravity(g); }
 API void Step(b2World* w, float dt, int velocityIterations, int positionIterations) { w->Step(dt, velocityIterations, positionIterations); }
 API void SetContactFilter(FilterFn fn) { filterFn = fn; }
@@ -103,7 +105,7 @@ API void ApplyForce(b2Body* b, b2Vec2 force, b2Vec2 point) { b->ApplyForce(force
 API void ApplyForceToCenter(b2Body* b, b2Vec2 force) { b->ApplyForceToCenter(force, true); }
 API void SetGravityScale(b2Body* b, float scale) { b->SetGravityScale(scale); }
 API void SetAwake(b2Body* b, int awake) { b->SetAwake(awake != 0); }
-API b2Body* GetBody(b2Fixture* f) { return f->GetBody(); }
+API b2Body* GetBody(b2Fixture* f) { return liveFixtures.count(f) ? f->GetBody() : nullptr; }
 API int GetUserData(b2Body* b) { return Layer(b); }
 
 // Fixtures. Box2D puts a new fixture at the head of its body's list, so the fixtures made by one
@@ -118,7 +120,9 @@ static b2Fixture* MakeFixture(b2Body* b, const ShapeDef& d, const b2Shape* shape
 	fd.filter.categoryBits = (uint16)d.categoryBits;
 	fd.filter.maskBits = (uint16)d.maskBits;
 	fd.filter.groupIndex = (int16)d.groupIndex;
-	return b->CreateFixture(&fd);
+	b2Fixture* f = b->CreateFixture(&fd);
+	liveFixtures.insert(f);
+	return f;
 }
 // One polygon fixture per triangle (3 vertices each); triangles too small for Box2D are skipped.
 // Returns the number of fixtures made.
@@ -145,6 +149,7 @@ API b2Fixture* GetFixtureList(b2Body* b) { return b->GetFixtureList(); }
 API void RemoveFixtureListFromBody(b2Body* b, b2Fixture* first, int count) {
 	for (int i = 0; i < count && first; i++) {
 		b2Fixture* next = first->GetNext();
+		liveFixtures.erase(first);
 		b->DestroyFixture(first);
 		first = next;
 	}
@@ -201,6 +206,7 @@ static float Distance(b2Fixture* a, b2Fixture* b, b2Vec2* pa, b2Vec2* pb) {
 	return out.distance;
 }
 API int TestOverLapFixtures(b2Fixture* a, b2Fixture* b, b2Vec2* pa, b2Vec2* pb) {
+	if (!liveFixtures.count(a) || !liveFixtures.count(b)) return 0;
 	return Distance(a, b, pa, pb) < 10.0f * b2_epsilon;
 }
 // Over every pair of the two bodies' fixtures: the closest points, true when some pair overlaps.
