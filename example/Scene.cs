@@ -123,6 +123,8 @@ public static partial class Scene
 	{
 		GameObject food = Host.Prefab("Food");
 		FoodGameObject fgo = food.AddComponent<FoodGameObject>();
+		// A hot piece moved faster than this cools at the fast rate.
+		fgo.CoolDownVelocity = 5;
 		food.AddComponent<FoodBody>().UserData = (int)Box2DCollisionLayers.food;
 		FoodShape shape = food.AddComponent<FoodShape>();
 		shape.friction = 0.5f;

@@ -421,8 +421,8 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 			} else {
 				HashSet<int> originIDsCounted = new HashSet<int>();
 				// Walks newest to oldest and keeps the first max distinct origins. Once that many
-				// are counted, pieces from any other origin overflow. Index 0 is never visited.
-				for(int i=activeFood.Count-1; i>0; i--) {
+				// are counted, pieces from any other origin overflow.
+				for(int i=activeFood.Count-1; i>=0; i--) {
 					var instance = activeFood[i];
 					if(originIDsCounted.Count == max && !originIDsCounted.Contains(instance.OriginInstanceID)) {
 						overloadedFood.Add(instance);
@@ -491,13 +491,13 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 
 	/// <summary>
 	/// Counts pieces of the same origin from newest to oldest, including this one, and drops every
-	/// piece past MaxSlicesPerFood. Index 0 is not checked.
+	/// piece past MaxSlicesPerFood.
 	/// </summary>
 	void CheckMaxSlices(FoodInstance instance) 
 	{
 		List<FoodInstance> overloadedFood = new List<FoodInstance>();
 		int slices = 1;
-		for(int i=activeFood.Count-1; i>0; i--) {
+		for(int i=activeFood.Count-1; i>=0; i--) {
 			var auxInstance = activeFood[i];
 			if(auxInstance.OriginInstanceID == instance.OriginInstanceID && auxInstance.Object != null && auxInstance != instance) {
 				slices++;
@@ -977,6 +977,12 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 			rootFood = foodInstance;
 
 		}
+		else if(foodInstance.Object == null) {
+			// A joined piece has no object: the recentring goes into its place in the root's
+			// object, and it gets back the collider the slice took.
+			foodInstance.objectTransform *= Matrix4x4.TRS(new Vector3(prevMeshCenterX,prevMeshCenterY), Quaternion.identity, Vector3.one);
+			foodInstance.attachmentCollider = rootFood.Object.AddBoxCollider(foodInstance);
+		}
 		else {
 			//update body
 			Vector3 changeOrigin=foodInstance.Object.trans.TransformDirection(new Vector3(prevMeshCenterX,prevMeshCenterY));
@@ -993,7 +999,8 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 		foreach(FoodAttachmentPoint attachment in attachments) {			
 			attachment.localPosition.x-=prevMeshCenterX;
 			attachment.localPosition.y-=prevMeshCenterY;
-			attachment.SendMove(-prevMeshCenterX,-prevMeshCenterY);	
+			// The joined pieces move from the old root object's space into this side's root object.
+			attachment.SendSwitchLocalTransform(prevFoodLocalToWorld, rootFood.Object.trans.worldToLocalMatrix);
 			attachment.ownerInstance = foodInstance;
 		}
 
@@ -1075,6 +1082,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 		receiverFood.AttachFood(attachedFood, position, angle);
 		LastInteractedFoodInstance = receiverFood;
 		SelectFood(receiverFood.rootFoodInstance);
+		if(CharacterController.Instance != null) CharacterController.Instance.ReactToCombineFood(receiverFood.rootFoodInstance.Object);
 	}
 	
 	/// <summary>

@@ -265,7 +265,8 @@ public class FoodDrag : MonoBehaviour {
     }
 
     void Update() {
-        if (touch != null) {
+        // A piece eaten this frame has left Box2D and lets go of its touch when destroyed.
+        if (touch != null && !foodGo.destroying) {
             float previusTime = timeSinceTouch;
             timeSinceTouch += Time.deltaTime;
 
@@ -362,7 +363,9 @@ public class FoodDrag : MonoBehaviour {
                                     foodGo.StartAttach();
                                 }
                             } else {
-                                foodGo.CancelAttach(true);
+                                // Not swollen yet: nothing to cancel aloud (this runs every
+                                // frame the pieces no longer overlap).
+                                foodGo.CancelAttach(false);
                                 StopAttaching();
                             }
                         }

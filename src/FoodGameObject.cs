@@ -244,9 +244,8 @@ public class FoodGameObject : MonoBehaviour {
 			}
 			Vector2 vel = drag.GetLineraVelocity ();
 
-			// Only positive velocity components are compared. Moving fast left or down still cools
-			// at the slow rate.
-			if(vel.x > CoolDownVelocity || vel.y > CoolDownVelocity){
+			// Moving fast in any direction cools at the fast rate.
+			if(Mathf.Abs(vel.x) > CoolDownVelocity || Mathf.Abs(vel.y) > CoolDownVelocity){
 				Instance.RootCoolDown (.7f);
 			} else {
 				Instance.RootCoolDown (.2f);

@@ -633,14 +633,10 @@ public class FoodInstance {
 	}
 
 	/// <summary>
-	/// A piece scores its type's score; unless raw, cooking makes it up to one point tastier.
+	/// A piece scores its type's score.
 	/// </summary>
 	public void EvaluateFood(CharacterFoodEvaluation foodEvaluation, ref float scoreSum, ref int instanceCount, bool useRawValues, FoodAttachmentPoint from) {
-		float score = foodEvaluation.GetFoodScore(OriginBlueprint.Type);
-		if (!useRawValues) {
-			score += Mathf.Clamp01(Cooked(MostCooked(true)));
-		}
-		scoreSum += score;
+		scoreSum += foodEvaluation.GetFoodScore(OriginBlueprint.Type);
 		instanceCount++;
 		foreach (FoodAttachmentPoint point in AttachmentPoints) {
 			if (point != from) {

@@ -10,7 +10,8 @@ using Xunit;
 public static class Play
 {
 	/// <summary>
-	/// A new scene; setup runs before its first frame, as inspector values would.
+	/// A new scene, its random numbers repeatable; setup runs before its first frame, as inspector
+	/// values would.
 	/// </summary>
 	public static void Start(Action setup = null)
 	{
@@ -20,6 +21,7 @@ public static class Play
 			NativeBox2D.B2D.OnContactFilter -= FoodController.Instance.OnContactFilter;
 		}
 		Host.Reset();
+		UnityEngine.Random.InitState(1);
 		Script.Reset();
 		Scene.Build();
 		if (setup != null) setup();
