@@ -1,4 +1,3 @@
-// Declared only: filled by the issue on the tray.
 using UnityEngine;
 
 /// <summary>

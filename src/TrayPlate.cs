@@ -1,12 +1,18 @@
-// Declared only: filled by the issue on the tray.
 using UnityEngine;
 
+/// <summary>
+/// One of the tray's plates. Food put on a plate stays on the tray: it is no longer waiting to
+/// come back to the table.
+/// </summary>
 public class TrayPlate : TraySpot {
 
 	public bool GotFood () {
 		return GetTrayFoods().Count > 0;
 	}
 
-	public void Render (ref int renderQueue) {
+	public override void AddFood (TrayFood food) {
+		base.AddFood(food);
+		SingleBehaviour<FoodController>.Instance.UnCacheFoodInstance(food.Instance);
+		SingleBehaviour<FoodController>.Instance.RemoveFromTableFood(food.Instance);
 	}
 }

@@ -1,19 +1,19 @@
-// Declared only: filled by the issue on the tray.
 using UnityEngine;
 
+/// <summary>
+/// A spot in front of the plates for the pieces of one food origin; it goes once its last food has left.
+/// </summary>
 public class TrayTemporarySpot : TraySpot {
 
-	public TrayFood AddFood (FoodGameObject fgo, float rot) {
-		return null;
-	}
-
-	public TrayFood AddFood (FoodInstance food, float rot = 0f) {
-		return null;
+	public override void RemoveFood (TrayFood food) {
+		base.RemoveFood(food);
+		if(GetTrayFoods().Count == 0) {
+			SingleBehaviour<TrayController>.Instance.RemoveTempTraySpot(this);
+		}
 	}
 
 	public void Kill () {
-	}
-
-	public void Render (ref int renderQueue) {
+		SingleBehaviour<TrayController>.Instance.RemoveTempSpot(this);
+		Destroy(gameObject);
 	}
 }
