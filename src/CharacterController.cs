@@ -470,8 +470,31 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		state = CharacterState.IDLE;
 	}
 	
+	/// <summary>
+	/// A combination reaches ReactToCombineCountLimit pieces: a happy reaction, once per object;
+	/// at ReactToVeryCombineCountLimit the other one, once more. Only an idle character reacts.
+	/// </summary>
 	public void ReactToCombineFood(FoodGameObject fgo)
 	{
+		if(state != CharacterState.IDLE) {
+			return;
+		}
+		
+		int count = fgo.Instance.RootCountInstances();
+		
+		if(count >= ReactToVeryCombineCountLimit && lastVeryCombineReactObject != fgo)
+		{
+			lastVeryCombineReactObject = fgo;
+			lastCombineReactObject = fgo;
+			cec.LookAtFood(fgo, 2);
+			StartCoroutine(ReactCombineCo(fgo, HappyReactionClip2, HappyReactionEffect2));
+		}
+		else if(count >= ReactToCombineCountLimit && lastCombineReactObject != fgo)
+		{
+			lastCombineReactObject = fgo;
+			cec.LookAtFood(fgo, 2);
+			StartCoroutine(ReactCombineCo(fgo, HappyReactionClip1, HappyReactionEffect1));
+		}
 	}
 	
 	IEnumerator ReactCombineCo(FoodGameObject fgo, AnimationClip reactClip, SAEffect reactEffect)
@@ -779,6 +802,11 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				return true;
 			}
 		}
+		// While he chews or reacts, food held at the mouth is taken too: Eat lets it interrupt.
+		else if((state == CharacterState.EATING || state == CharacterState.REACTING) && cm.AtMouth(fgo) && !WillIngoreFood(fgo))
+		{
+			return true;
+		}
 		return false;
 	}
 	
@@ -914,6 +942,20 @@ public class CharacterController : SingleBehaviour<CharacterController>
 	{	
 		switch(value)
 		{
+			case FoodValue.SUPER_LOVE:
+				cec.Disable();
+				anim.CrossFadeQueued(SuperLoveFoodClip.name, 0.12f, force ? QueueMode.CompleteOthers : QueueMode.PlayNow);
+				
+				yield return new WaitForSeconds(delay);
+				
+				state = CharacterState.REACTING;
+				
+				lastEatArea = 0;
+				lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SuperLoveFoodEffect, 1, -1).PlayID;
+				
+				delay = SuperLoveFoodClip.length - 0.12f;
+				break;
+				
 			case FoodValue.LOVE:
 				cec.Disable();
 				anim.CrossFadeQueued(LoveFoodClip.name, 0.12f, force ? QueueMode.CompleteOthers : QueueMode.PlayNow);

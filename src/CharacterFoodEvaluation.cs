@@ -1,6 +1,9 @@
-// Declared only: filled by the issue on the character.
 using UnityEngine;
 
+/// <summary>
+/// The character's taste: a score per food type, the thresholds that turn a score into love, like,
+/// neutral, dislike or hate, and the spice amounts that count as passed.
+/// </summary>
 public class CharacterFoodEvaluation : MonoBehaviour {
 
 	// Score thresholds, from highest to lowest.

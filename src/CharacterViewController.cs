@@ -1,4 +1,3 @@
-// Declared only: filled by the issue on the character view tool.
 using UnityEngine;
 
 /// <summary>

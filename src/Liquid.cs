@@ -497,7 +497,7 @@ public class Liquid : MonoBehaviour
                 }
                 else
                 {
-                    return FoodValue.NONE;
+                    return FoodValue.IGNORE;
                 }
             }
         }

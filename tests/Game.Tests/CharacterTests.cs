@@ -1,0 +1,257 @@
+// Issue 11: the character eats and reacts (CharacterController with its mouth, eyes and taste).
+// The character loves tomato (0), hates carrot (1) too much to take it, finds bread (2) so-so.
+using System.Globalization;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class CharacterTests
+{
+	static CharacterController Character { get { return CharacterController.Instance; } }
+	static CharacterEyesController Eyes { get { return CharacterEyesController.Instance; } }
+
+	static string At(Vector3 world)
+	{
+		Vector3 p = Camera.main.WorldToScreenPoint(world);
+		return p.x.ToString(CultureInfo.InvariantCulture) + " " + p.y.ToString(CultureInfo.InvariantCulture);
+	}
+
+	static int nextId = 2000;
+
+	/// <summary>A food on the table at x; more blueprints are joined to the first.</summary>
+	static FoodGameObject Food(float x, params int[] blueprints)
+	{
+		FoodGameObject first = null;
+		foreach (int b in blueprints) {
+			FoodInstance instance = new FoodInstance(Scene.Blueprints[b], ++nextId, true);
+			FoodGameObject fgo = FoodController.Instance.CreateTableFood(instance, null, new Vector3(x, 2, 0), 0, Scene.FoodLayer);
+			if (first == null) first = fgo;
+			else FoodController.Instance.AttachFoodToFood(first.Instance, instance, new Vector2(x, 2), 0);
+			x += 2.5f;
+		}
+		return first;
+	}
+
+	/// <summary>Finger F takes the food (a frame old at least) and holds it at the mouth, dx aside.</summary>
+	static string ToMouth(FoodGameObject food, int finger = 1, float dx = 0)
+	{
+		Vector3 p = food.transform.position, m = CharacterMouth.Instance.transform.position;
+		return Play.More("press " + finger + " " + At(p), "move " + finger + " " + At(p + Vector3.up), "move " + finger + " " + At(new Vector3(m.x + dx, m.y, 0)), "wait 0.3");
+	}
+
+	/// <summary>The character's state and clip, as the status gives them.</summary>
+	static string Shows()
+	{
+		string status = Play.More("status");
+		int i = status.IndexOf("character ") + 10;
+		return status.Substring(i, status.IndexOf('\n', i) - i);
+	}
+
+	/// <summary>Plays frames till the character shows that (or at most max seconds); what was printed.</summary>
+	static string Until(string shows, float max = 3)
+	{
+		string printed = "";
+		for (float t = 0; t < max && !Shows().StartsWith(shows); t += 0.05f) {
+			printed += Play.More("wait 0.05");
+		}
+		Assert.StartsWith(shows, Shows());
+		return printed;
+	}
+
+	/// <summary>A new scene with a food of those blueprints held at the mouth till the bite.</summary>
+	static string Feed(int[] blueprints, System.Action<FoodInstance> prepare = null)
+	{
+		Play.Run("wait 0.5");
+		FoodGameObject food = Food(-8, blueprints);
+		if (prepare != null) prepare(food.Instance);
+		return Play.More("wait 0.1") + ToMouth(food) + Until("EATING Chewing", 5);
+	}
+
+	[Fact]
+	public void FoodHeldAtTheMouthOpensItAndIsEatenChewedAndRated()
+	{
+		Play.Run("wait 0.5");
+		FoodGameObject tomato = Food(-8, 0);
+		string sounds = Play.More("wait 0.1") + ToMouth(tomato) + Play.More("wait 0.5");
+		Assert.Contains("sound GapingEffect", sounds);
+		Assert.StartsWith("GAPEING", Shows());
+		Assert.True(tomato != null);
+		sounds = Play.More("wait 3");
+		Assert.Contains("sound BiteEffect\nsound ChewSmallEffect", sounds);
+		Assert.Equal("EATING ChewingSmall", Shows());
+		Assert.True(tomato == null);
+		sounds = Play.More("wait 1.5");
+		Assert.Contains("sound LoveFoodEffect", sounds);
+		Assert.Equal("REACTING LoveFoodClip", Shows());
+		Play.More("wait 1");
+		Assert.Equal("IDLE IdleClip", Shows());
+	}
+
+	[Theory]
+	[InlineData(new[] { 0, 2 }, "Medium", "LikeFood")]
+	[InlineData(new[] { 2 }, "Small", "NeutralFood")]
+	[InlineData(new[] { 0, 1 }, "Medium", "DislikeFood")]
+	[InlineData(new[] { 2, 1 }, "Medium", "HateFood")]
+	[InlineData(new[] { 0, 0, 2 }, "Big", "LikeFood")]
+	public void TheBiteGoesByTheFoodsAreaAndTheReactionByItsScore(int[] blueprints, string chew, string reaction)
+	{
+		string sounds = Feed(blueprints);
+		Assert.Contains("sound Chew" + chew + "Effect", sounds);
+		Assert.Equal("EATING Chewing" + chew, Shows());
+		sounds = Until("REACTING " + reaction + "Clip");
+		Assert.Contains("sound " + reaction + "Effect", sounds);
+	}
+
+	[Fact]
+	public void FoodItHatesIsIgnoredWithTheEyesTurnedAway()
+	{
+		Play.Run("wait 0.5");
+		FoodGameObject carrot = Food(-8, 1);
+		string sounds = Play.More("wait 0.1") + ToMouth(carrot) + Until("GAPEING IgnoreFoodIdleClip");
+		Assert.Contains("sound IgnoreFoodEffect", sounds);
+		Assert.True(Eyes.reversed);
+		Assert.Equal(-Eyes.MaxAngle, Eyes.angles.x, 1);
+		Play.More("wait 2");
+		Assert.Equal(1, FoodController.Instance.activeFood.Count);
+
+		Play.More("move 1 512 150", "wait 1.5");
+		Assert.Equal("IDLE IgnoreFoodOutClip", Shows());
+		Assert.False(Eyes.reversed);
+	}
+
+	[Fact]
+	public void ThreeQuickBitesBurp()
+	{
+		Play.Run("wait 0.5");
+		FoodGameObject a = Food(0, 0), b = Food(-6, 0), c = Food(6, 0);
+		Play.More("wait 0.1");
+		// Held there together, they are eaten one after the other at once.
+		ToMouth(b, 2, -4);
+		ToMouth(c, 3, 4);
+		ToMouth(a, 1);
+		Play.More("wait 3.5");
+		Assert.Empty(FoodController.Instance.activeFood);
+		string sounds = Play.More("wait 1.5");
+		Assert.Contains("sound BurpReactionEffect", sounds);
+		Assert.Equal("BUSY BurpFoodClip", Shows());
+	}
+
+	[Fact]
+	public void AnOverSpicedFoodGetsItsSpiceReaction()
+	{
+		Play.Run("wait 0.5");
+		FoodGameObject tomato = Food(-8, 0);
+		Play.More("wait 0.1");
+		tomato.Instance.RootAddSpiceTaste(SpiceTaste.SALT, 100);
+		Until("REACTING ReatToOverSpiceClip");
+
+		Until("IDLE IdleClip");
+		string sounds = ToMouth(tomato) + Until("REACTING SaltyFoodClip", 6);
+		Assert.Contains("sound SaltyFoodEffect", sounds);
+	}
+
+	[Fact]
+	public void ALovedFoodWithSomeSpiceIsSuperLoved()
+	{
+		Feed(new[] { 0 }, i => i.RootAddSpiceTaste(SpiceTaste.PEPPER, 10));
+		Assert.Contains("sound SuperLoveFoodEffect", Until("REACTING SuperLoveFoodClip"));
+	}
+
+	[Fact]
+	public void TheCharacterGlancesAtFoodNowAndThen()
+	{
+		Play.Run("wait 0.5");
+		FoodGameObject bread = Food(-8, 2);
+		string sounds = Play.More("wait 7");
+		Assert.DoesNotContain("sound IdleLookingEffect", sounds);
+		sounds = Play.More("wait 1");
+		Assert.Contains("sound IdleLookingEffect", sounds);
+		Assert.Equal(bread, Eyes.lookAtFood);
+		// Bread lies to the left (the eyes' right), below them.
+		Assert.True(Eyes.angles.y > 10 && Eyes.angles.x > 10);
+
+		// The next glance finds the same food: only the idle sound, the eyes at rest.
+		sounds = Play.More("wait 8");
+		Assert.Contains("sound IdleEffect", sounds);
+		Assert.Equal(0, Eyes.angles.x, 1);
+	}
+
+	/// <summary>In the oven, the food is taken from the tray onto the table; then back to the view.</summary>
+	static string FromTheOven(int blueprint, System.Action<FoodInstance> cook)
+	{
+		Play.Run("wait 0.5", "tool Oven", "wait 1", "press 1 @TrayButton", "release 1", "wait 1");
+		TrayFood food = Object.FindObjectsOfType<TrayPlate>()[0].AddFood(new FoodInstance(Scene.Blueprints[blueprint], ++nextId, true));
+		Play.More("wait 0.1");
+		Vector3 p = food.transform.position;
+		Play.More("press 1 " + At(p), "move 1 " + At(p + Vector3.up * 1.5f), "move 1 " + At(new Vector3(0, 10, 0)), "wait 0.3", "release 1", "wait 1");
+		cook(FoodController.Instance.activeFood[0]);
+		return Play.More("tool CharacterView");
+	}
+
+	[Fact]
+	public void FoodBackFromAToolGetsAReaction()
+	{
+		FromTheOven(0, i => { });
+		Assert.Contains("sound HappyReactionEffect", Until("REACTING HappyReactionClip"));
+	}
+
+	[Fact]
+	public void HotFoodBackFromAToolGetsAHeatReaction()
+	{
+		// Bread is neutral to him; baked, it is hot.
+		FromTheOven(2, i => i.ApplyToolEffect(0.5f, ToolEffect.BAKEING, null));
+		Assert.Contains("sound HotFoodEffect", Until("REACTING HotFoodClip"));
+	}
+
+	[Fact]
+	public void ACombinationOfFivePiecesGetsAReactionAndOfEightAnother()
+	{
+		Play.Run("wait 0.5");
+		FoodGameObject food = Food(-8, 2, 2, 2, 2);
+		Assert.Equal(CharacterState.IDLE, Character.state);
+		for (int pieces = 5; pieces <= 8; pieces++) {
+			FoodInstance piece = Food(8, 2).Instance;
+			FoodController.Instance.AttachFoodToFood(food.Instance, piece, new Vector2(-8, 2), 0);
+			if (pieces == 5 || pieces == 8) {
+				Until("REACTING HappyReactionClip" + (pieces == 5 ? 1 : 2));
+			} else {
+				Assert.Equal(CharacterState.IDLE, Character.state);
+			}
+			Until("IDLE IdleClip");
+		}
+	}
+
+	static FoodValue Call(string method, params object[] args)
+	{
+		return (FoodValue)typeof(CharacterController).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Character, args);
+	}
+
+	[Fact]
+	public void EvaluateScoreGoesDownTheThresholds()
+	{
+		Play.Run("wait 0.5");
+		FoodInstance tomato = Food(-8, 0).Instance;
+		float[] scores = { 0.8f, 0.79f, 0.5f, 0.49f, 0.2f, 0.19f, -0.1f, -0.11f, -0.6f, -0.61f };
+		FoodValue[] values = { FoodValue.LOVE, FoodValue.LIKE, FoodValue.LIKE, FoodValue.NEUTRAL, FoodValue.NEUTRAL,
+			FoodValue.DISLIKE, FoodValue.DISLIKE, FoodValue.HATE, FoodValue.HATE, FoodValue.IGNORE };
+		for (int i = 0; i < scores.Length; i++) {
+			Assert.Equal(values[i], Call("EvaluateScore", tomato, scores[i]));
+		}
+		// Loved with one to three spices at their thresholds: super loved; with four, loved.
+		SpiceTaste[] spices = { SpiceTaste.SALT, SpiceTaste.PEPPER, SpiceTaste.HOT_SAUCE, SpiceTaste.LEMON };
+		for (int i = 0; i < spices.Length; i++) {
+			tomato.AddSpiceTaste(spices[i], spices[i] == SpiceTaste.SALT ? 50 : 10, null);
+			Assert.Equal(i < 3 ? FoodValue.SUPER_LOVE : FoodValue.LOVE, Call("EvaluateScore", tomato, 1f));
+		}
+	}
+
+	[Fact]
+	public void ADrinkIsRatedByItsJuiceAndWater()
+	{
+		Play.Run("wait 0.5");
+		FoodController.Instance.liquidFood.Add(new FoodInstance(Scene.Blueprints[0], ++nextId, true));
+		Assert.Equal(FoodValue.LOVE, Call("EveluateDrink"));
+		FoodController.Instance.LiquidState.waterPercent = 0.6f;
+		Assert.Equal(FoodValue.NEUTRAL, Call("EveluateDrink"));
+	}
+}
