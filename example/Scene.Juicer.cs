@@ -5,8 +5,9 @@ public static partial class Scene
 {
 	/// <summary>
 	/// The juicer stands at the middle of the table: a chamber 10 wide (x -5 to 5) from its floor
-	/// at y = 2 up to the lid at 14, its button at the right foot, the stream pouring into the
-	/// glass at x = 9.
+	/// at y = 5 up to the lid at 17, its button at the right foot, the stream pouring into the
+	/// glass at x = 9. The floor sinks while mixing, so it stands 5 above the table for the food
+	/// to go down below the mix limit (y = 6).
 	/// </summary>
 	static GameObject Juicer()
 	{
@@ -18,9 +19,10 @@ public static partial class Scene
 		root.FoodSpawnPosition = new Vector3(0, 10, 0);
 		root.FoodSpawnLine = new Vector3(6, 0, 0);
 
-		GameObject machine = Child(tool, "JuiceMachine");
+		GameObject machine = Child(tool, "JuiceMachine", 0, 3, 0);
 		JuicerController controller = machine.AddComponent<JuicerController>();
-		controller.FailSafeTime = 2;
+		// Counted in one frame's time per swing of the walls (about 0.3 s): 6 swings.
+		controller.FailSafeTime = 0.1f;
 		controller.StartMixingDelay = 0.2f;
 		controller.Min = Child(machine, "JuicerMin", -4.5f, 2, 0).transform;
 		controller.Max = Child(machine, "JuicerMax", 4.5f, 11, 0).transform;
@@ -40,7 +42,7 @@ public static partial class Scene
 		controller.LidAnimator = lid.AddComponent<Animation>();
 		AddClips(controller.LidAnimator, new AnimationClip("LidOpenAnimation", 0.5f, WrapMode.ClampForever), new AnimationClip("LidCloseAnimation", 0.5f, WrapMode.ClampForever));
 
-		GameObject button = Child(machine, "JuicerButton", 6.5f, 1, -1.5f);
+		GameObject button = Child(machine, "JuicerButton", 6.5f, -2, -1.5f);
 		controller.ButtonTransform = button.transform;
 		controller.ButtonCollider = Box(button, 2, 1.5f, 1);
 
@@ -59,10 +61,12 @@ public static partial class Scene
 			wall.offset = new Vector2(5.5f * side, 7);
 		}
 
+		// The character view's glass, at half size too.
 		GameObject glass = Child(tool, "JuicerGlass", 9, 0, -1);
+		glass.transform.localScale = Vector3.one * 0.5f;
 		Liquid liquid = Liquid(glass);
 
-		GameObject stream = Child(machine, "LiquidStream", 9, 9, -1);
+		GameObject stream = Child(machine, "LiquidStream", 9, 6, -1);
 		LiquidStream liquidStream = stream.AddComponent<LiquidStream>();
 		liquidStream.render = stream.AddComponent<SkinnedMeshRenderer>();
 		liquidStream.render.sharedMaterial = Mat("Stream");

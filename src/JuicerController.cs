@@ -668,6 +668,20 @@ public class JuicerController : SingleBehaviour<JuicerController>
             case State.Mixing:
                 playBlendFoodLoop = true;
 
+                // The mixed food pours out as juice of its pieces' mean liquid colour and becomes
+                // the glass's liquid food.
+                Color juiceColor = Color.clear;
+                int juicePieces = 0;
+                float juiceArea = 0f;
+                foreach (var foodInstance in toolFood)
+                {
+                    foodInstance.GetLiquidColor(ref juiceColor, ref juicePieces, null);
+                    juiceArea += foodInstance.HullArea;
+                    SingleBehaviour<FoodController>.Instance.MoveToLiquidFood(foodInstance);
+                }
+                if (juicePieces > 0)
+                    SingleBehaviour<LiquidStream>.Instance.StreamFood(juiceColor / juicePieces, juiceArea);
+
                 // About 30 % of frames the floor sinks slowly at 0.1 to 0.5, otherwise fast at 1
                 // to 3, so the level falls unevenly while mixing.
                 fallSpeed = (UnityEngine.Random.Range(0f, 10f) < 3) ? new Vector2(0, -UnityEngine.Random.Range(0.1f, 0.5f)) : new Vector2(0, -UnityEngine.Random.Range(1f, 3f));
