@@ -39,8 +39,7 @@ public class FadeQuad : MonoBehaviour {
         clearWhite = Color.white;
         clearWhite.a = 0;
 
-        // The colour named black is opaque white, so StartBlack and FadeToBlack show white.
-        black = Color.white;
+        black = Color.black;
 
         if(StartBlack) {
             SetColor(black);
