@@ -19,7 +19,7 @@ public class CharacterTests
 	static int nextId = 2000;
 
 	/// <summary>A food on the table at x; more blueprints are joined to the first.</summary>
-	static FoodGameObject Food(float x, params int[] blueprints)
+	internal static FoodGameObject Food(float x, params int[] blueprints)
 	{
 		FoodGameObject first = null;
 		foreach (int b in blueprints) {
@@ -33,7 +33,7 @@ public class CharacterTests
 	}
 
 	/// <summary>Finger F takes the food (a frame old at least) and holds it at the mouth, dx aside.</summary>
-	static string ToMouth(FoodGameObject food, int finger = 1, float dx = 0)
+	internal static string ToMouth(FoodGameObject food, int finger = 1, float dx = 0)
 	{
 		Vector3 p = food.transform.position, m = CharacterMouth.Instance.transform.position;
 		return Play.More("press " + finger + " " + At(p), "move " + finger + " " + At(p + Vector3.up), "move " + finger + " " + At(new Vector3(m.x + dx, m.y, 0)), "wait 0.3");
@@ -48,7 +48,7 @@ public class CharacterTests
 	}
 
 	/// <summary>Plays frames till the character shows that (or at most max seconds); what was printed.</summary>
-	static string Until(string shows, float max = 3)
+	internal static string Until(string shows, float max = 3)
 	{
 		string printed = "";
 		for (float t = 0; t < max && !Shows().StartsWith(shows); t += 0.05f) {
@@ -112,7 +112,7 @@ public class CharacterTests
 		Assert.True(Eyes.reversed);
 		Assert.Equal(-Eyes.MaxAngle, Eyes.angles.x, 1);
 		Play.More("wait 2");
-		Assert.Equal(1, FoodController.Instance.activeFood.Count);
+		Assert.Single(FoodController.Instance.activeFood);
 
 		Play.More("move 1 512 150", "wait 1.5");
 		Assert.Equal("IDLE IgnoreFoodOutClip", Shows());
