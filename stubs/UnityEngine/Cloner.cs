@@ -73,7 +73,7 @@ namespace UnityEngine
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(type.GetGenericArguments()[0]);
 			return type.IsValueType || type == typeof(string) || typeof(Object).IsAssignableFrom(type)
 				|| type.Assembly == typeof(Object).Assembly && !typeof(Delegate).IsAssignableFrom(type)
-				|| type.IsClass && type.IsSerializable && !typeof(Delegate).IsAssignableFrom(type);
+				|| type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type);
 		}
 
 		static object Copy(object value, Dictionary<Object, Object> map, bool engine)

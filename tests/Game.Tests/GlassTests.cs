@@ -132,15 +132,7 @@ public class GlassTests
 	/// <summary>A shake of a spice into the glass (the shakers are not in this code), then 0.3 s.</summary>
 	static string Spice(SpiceTaste taste, float amount)
 	{
-		TextWriter console = Console.Out;
-		StringWriter output = new StringWriter();
-		Console.SetOut(output);
-		try {
-			Liquid.AddSpiceTaste(taste, amount);
-		} finally {
-			Console.SetOut(console);
-		}
-		return output + Play.More("wait 0.3", "status");
+		return Play.Printed(output => Liquid.AddSpiceTaste(taste, amount)) + Play.More("wait 0.3", "status");
 	}
 
 	[Fact]

@@ -32,15 +32,22 @@ public static class Play
 	/// </summary>
 	public static string More(params string[] lines)
 	{
+		string printed = Printed(output => Script.Run(lines, output));
+		Assert.True(Host.Exceptions.Count == 0, "a script threw: " + (Host.Exceptions.Count > 0 ? Host.Exceptions[0].ToString() : ""));
+		return printed;
+	}
+
+	/// <summary>What the action printed.</summary>
+	public static string Printed(Action<TextWriter> action)
+	{
 		TextWriter console = Console.Out;
 		StringWriter output = new StringWriter();
 		Console.SetOut(output);
 		try {
-			Script.Run(lines, output);
+			action(output);
 		} finally {
 			Console.SetOut(console);
 		}
-		Assert.True(Host.Exceptions.Count == 0, "a script threw: " + (Host.Exceptions.Count > 0 ? Host.Exceptions[0].ToString() : ""));
 		return output.ToString();
 	}
 
