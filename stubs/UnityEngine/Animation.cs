@@ -128,8 +128,6 @@ namespace UnityEngine
 			if (m_States != null) MakeState(clip, newName);
 		}
 
-		public int GetClipCount() { return states.Count; }
-
 		public bool isPlaying
 		{
 			get {

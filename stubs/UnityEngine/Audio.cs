@@ -22,13 +22,10 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
-		public bool playOnAwake = true;
 		public float time;
 		[NonSerialized] bool m_Playing;
-		[NonSerialized] float m_OneShotLeft;
 
-		public bool isPlaying { get { return m_Playing || m_OneShotLeft > 0f; } }
+		public bool isPlaying { get { return m_Playing; } }
 
 		public void Play()
 		{
@@ -41,24 +38,13 @@ namespace UnityEngine
 		public void Stop()
 		{
 			m_Playing = false;
-			m_OneShotLeft = 0f;
 			time = 0f;
-		}
-
-		public void Pause() { m_Playing = false; }
-
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-		{
-			if (clip == null) return;
-			Console.WriteLine("sound " + clip.name);
-			m_OneShotLeft = Mathf.Max(m_OneShotLeft, clip.length / Mathf.Abs(pitch));
 		}
 
 		// The clip ends once its length has passed at this pitch, unless it loops.
 		internal override void EngineUpdate()
 		{
 			float step = Time.deltaTime * Mathf.Abs(pitch);
-			m_OneShotLeft -= Time.deltaTime;
 			if (!m_Playing || clip == null) return;
 			time += step;
 			if (time < clip.length) return;

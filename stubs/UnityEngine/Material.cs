@@ -25,7 +25,6 @@ namespace UnityEngine
 		}
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
 		T Get<T>(int id, T unset) { object v; return m_Props.TryGetValue(id, out v) && v is T ? (T)v : unset; }
 

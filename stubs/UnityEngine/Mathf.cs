@@ -23,7 +23,6 @@ namespace UnityEngine {
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 
 		public static float Floor(float f) { return (float)Math.Floor(f); }
-		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static float Round(float f) { return (float)Math.Round(f); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
@@ -63,7 +62,6 @@ namespace UnityEngine {
 		public static float Clamp01(float v) { return v < 0f ? 0f : v > 1f ? 1f : v; }
 
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-		public static float InverseLerp(float a, float b, float v) { return a != b ? Clamp01((v - a) / (b - a)) : 0f; }
 		public static float LerpAngle(float a, float b, float t) { return a + DeltaAngle(a, b) * Clamp01(t); }
 
 		// Shortest difference from current to target, in degrees (-180, 180].
@@ -76,16 +74,6 @@ namespace UnityEngine {
 		public static float PingPong(float t, float length) {
 			t = Repeat(t, length * 2f);
 			return length - Abs(t - length);
-		}
-
-		public static float MoveTowards(float current, float target, float maxDelta) {
-			return Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
-		}
-
-		public static float SmoothStep(float from, float to, float t) {
-			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
 		}
 
 		public static bool Approximately(float a, float b) {

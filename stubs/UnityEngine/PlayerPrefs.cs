@@ -22,8 +22,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { System.Console.WriteLine(message); }
-		public static void LogWarning(object message) { System.Console.Error.WriteLine(message); }
-		public static void LogError(object message) { System.Console.Error.WriteLine(message); }
 		public static void LogException(System.Exception e) { Host.Report(e); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }

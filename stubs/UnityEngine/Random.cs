@@ -24,12 +24,5 @@ namespace UnityEngine {
 		// min inclusive, max exclusive; min when the range is empty.
 		public static int Range(int min, int max) { return max > min ? s_Rng.Next(min, max) : min; }
 
-		public static Vector2 insideUnitCircle {
-			get {
-				float a = (float)(s_Rng.NextDouble() * 2.0 * System.Math.PI);
-				float r = Mathf.Sqrt(value);
-				return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r);
-			}
-		}
 	}
 }

@@ -13,6 +13,5 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 1024;
 		public static int height { get; set; } = 768;
-		public static float dpi { get; set; } = 132f;
 	}
 }

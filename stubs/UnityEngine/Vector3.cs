@@ -38,10 +38,6 @@ namespace UnityEngine {
 			t = Mathf.Clamp01(t);
 			return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
 		}
-		public static Vector3 Project(Vector3 v, Vector3 onNormal) {
-			float d = Dot(onNormal, onNormal);
-			return d < Mathf.Epsilon ? zero : onNormal * (Dot(v, onNormal) / d);
-		}
 		public static Vector3 Min(Vector3 a, Vector3 b) {
 			return new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z));
 		}
