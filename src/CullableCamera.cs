@@ -79,7 +79,7 @@ public class CullableCamera : MonoBehaviour {
         // camera's height.
         Vector3 pos = new Vector3(Position.x, trans.position.y, Position.y);
         foreach (Plane p in frustumPlanes) {
-            if (p.GetDistanceToPoint(pos) > Radius && !p.GetSide(pos)) {
+            if (p.GetDistanceToPoint(pos) < -Radius && !p.GetSide(pos)) {
                 return false;
             }
         }

@@ -78,7 +78,7 @@ public class GameCamera : SingleBehaviour<GameCamera> {
 
     public Vector2 ScreenToWorldPoint(Vector2 screenPos, Vector3 projectionPlane) {
         // Assumes the camera looks along world z.
-        float distance = projectionPlane.z-(trans.position.z-cam.nearClipPlane);
+        float distance = projectionPlane.z-(trans.position.z+cam.nearClipPlane);
 
         return cam.ScreenPointToRay(screenPos).GetPoint(distance);
     }

@@ -86,6 +86,16 @@ public class StartTests
 	}
 
 	[Fact]
+	public void TheGameCameraMapsAScreenPointOntoAPlane()
+	{
+		Play.Run("wait 0.1");
+		Vector3 onPlane = new Vector3(1, 5.5f, 0);
+		Vector2 mapped = GameCamera.Instance.ScreenToWorldPoint(Camera.main.WorldToScreenPoint(onPlane), Vector3.zero);
+		Assert.Equal(onPlane.x, mapped.x, 2);
+		Assert.Equal(onPlane.y, mapped.y, 2);
+	}
+
+	[Fact]
 	public void CullableCameraAnswersForPointsInAndOutOfView()
 	{
 		Play.Run("wait 0.1");
@@ -96,8 +106,10 @@ public class StartTests
 		Assert.False(cull.CullSphere(new Vector3(0, 5, -30), 1f));
 		Assert.True(cull.CullTestBounds(new Bounds(new Vector3(0, 14, 0), Vector3.one)));
 		Assert.False(cull.CullTestBounds(new Bounds(new Vector3(0, 20, 0), Vector3.one)));
-		// CullCircle culls nothing: its test wants a point both beyond a plane and on its inner side.
+		// A circle on the ground at the camera's height: x is world x, y is world z.
 		Assert.True(cull.CullCircle(new Vector2(0, 10), 1f));
+		Assert.True(cull.CullCircle(new Vector2(16.5f, 0), 1f));
+		Assert.False(cull.CullCircle(new Vector2(30, 0), 1f));
 		Vector3 towardCamera = new Vector3(0, 0, -1), away = new Vector3(0, 0, 1);
 		Assert.True(cull.CullTestPlane(ref towardCamera));
 		Assert.False(cull.CullTestPlane(ref away));
