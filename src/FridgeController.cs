@@ -463,7 +463,7 @@ public class FridgeController : SingleBehaviour<FridgeController>
                 OnFrigdeClosed();
             }
         }
-        else
+        else if (p >= 0.1f)
         {
             wasOpen = true;
 

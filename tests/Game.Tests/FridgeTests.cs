@@ -45,9 +45,12 @@ public class FridgeTests
 		Assert.Equal(-3f, Fridge.transform.position.x, 1);
 		Assert.Equal(-3f, GameCamera.Instance.transform.position.x, 1);
 
+		int closedEvents = 0;
+		Fridge.OnFrigdeClosed += () => closedEvents++;
 		string closing = Play.More("press 1 @FridgeArea", "release 1", "wait 0.8");
 		Assert.True(Fridge.IsClosed);
 		Assert.Contains("sound FridgeClose", closing);
+		Assert.Equal(1, closedEvents);
 		Assert.Equal(-20f, Fridge.transform.position.x, 1);
 		Assert.Equal(0f, GameCamera.Instance.transform.position.x, 1);
 	}
