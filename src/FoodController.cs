@@ -351,6 +351,12 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 
 	void OnDestroy() {
 		B2DCollisionManager.RemoveOnCollisionListener((long)Box2DCollisionLayers.food, this);
+		NativeBox2D.B2D.OnContactFilter -= OnContactFilter;
+		if(SingleBehaviour<ToolLoader>.Instance != null) {
+			SingleBehaviour<ToolLoader>.Instance.OnToolDestroyed -= OnToolDestroyed;
+			SingleBehaviour<ToolLoader>.Instance.OnToolWillBeDestroyed -= OnToolWillBeDestroyed;
+			SingleBehaviour<ToolLoader>.Instance.OnToolLoaded -= OnToolLoaded;
+		}
 	}
 
 	/// <summary>
@@ -561,7 +567,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 			FoodGameObject go=InstanceFoodObject(
 				instance, 
 				instancePosition, 
-				Quaternion.AngleAxis(UnityEngine.Random.Range(-30f,30f), Vector3.up),
+				Quaternion.AngleAxis(UnityEngine.Random.Range(-30f,30f), Vector3.forward),
 				true, false, FoodLayer);
 			activeFood.Add(instance);
 			toolFood.Add(instance);
@@ -821,7 +827,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 		int meshUVCount = mesh.uv.Length;
 		
 		Bounds originalBounds = oldFood.OriginBlueprint.DisplayMesh.bounds;
-		bool xProjection = ComputeMostSignificantProjection(localStart, localSliceDirection, originalBounds);
+		bool xProjection = ComputeMostSignificantProjection(localStart, localEnd, originalBounds);
 		
 		Vector2 insideOffset = xProjection ? oldFood.OriginBlueprint.HorizontalInsideOffset : oldFood.OriginBlueprint.VerticalInsideOffset;
 		Vector2 insideSize = xProjection ? oldFood.OriginBlueprint.HorizontalInsideOffsetSize : oldFood.OriginBlueprint.VerticalInsideOffsetSize;

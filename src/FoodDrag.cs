@@ -300,7 +300,7 @@ public class FoodDrag : MonoBehaviour {
                             Vector2 colliderCenter = (Vector2)(firstTouchFoodInstance.Object != null ?
                                 firstTouchFoodInstance.Object.colBox : firstTouchFoodInstance.attachmentCollider).bounds.center;
 
-                            Vector2 firstTouchPoint = (Vector2)firstTouchFoodInstance.rootFoodInstance.Object.trans.InverseTransformPoint(colliderCenter); 
+                            Vector2 firstTouchPoint = colliderCenter;
 
                             Vector2 touchPinchDir = currentPinchTouchPos - firstTouchPoint;
                             Ray localHitRay = new Ray((Vector3)firstTouchPoint, (Vector3)touchPinchDir);

@@ -151,6 +151,34 @@ public class FoodTests
 		Assert.True(split.Object.trans.position.x > tomato.trans.position.x + 2f);
 	}
 
+	// The tomato, at x = -8, has the carrot joined on its right and bread on its upper left; the
+	// second finger pulls the bread away and the bread, not the carrot, comes off.
+	[Fact]
+	public void ASecondFingerPullsOffTheNeighbourItHolds()
+	{
+		string output;
+		FoodGameObject tomato = Table.Combine(out output);
+		FoodGameObject bread = Table.Take("Bread", -2);
+		Play.More("press 1 " + Table.At(bread.colBox.bounds.center), "wait 0.1", "move 1 " + Table.At(tomato.trans.position + new Vector3(-1, 1, 0)), "wait 2");
+		Assert.True(bread.attaching);
+		Play.More("release 1", "wait 1");
+		Assert.Equal(3, tomato.Instance.RootCountInstances());
+		Vector3 middle = tomato.colBox.bounds.center, held = bread.Instance.GetColliderPos();
+		Play.More("press 1 " + Table.At(middle), "wait 0.1", "press 2 " + Table.At(held), "wait 0.1");
+		Play.More("move 2 " + Table.At(held + (held - middle).normalized * 3), "wait 1");
+		Assert.Equal(new[] { "Tomato", "Bread" }, Food.activeFood.ConvertAll(f => f.OriginBlueprint.name));
+		Assert.Equal("Carrot", Table.Joined(tomato.Instance).OriginBlueprint.name);
+	}
+
+	[Fact]
+	public void ANewSceneLeavesOnlyItsOwnContactFilter()
+	{
+		Play.Run("wait 0.1");
+		Play.Run("wait 0.1");
+		System.Delegate filter = (System.Delegate)typeof(B2D).GetField("onContactFilter", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		Assert.Same(Food, Assert.Single(filter.GetInvocationList()).Target);
+	}
+
 	[Fact]
 	public void AHeatedPieceSmokesAndCoolsFasterWhileMovedFastAnyWay()
 	{

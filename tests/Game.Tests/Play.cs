@@ -15,11 +15,6 @@ public static class Play
 	/// </summary>
 	public static void Start(Action setup = null)
 	{
-		// The engine's reset leaves static handlers: FoodController adds its contact filter in
-		// Start and never takes it away.
-		if (FoodController.Instance != null) {
-			NativeBox2D.B2D.OnContactFilter -= FoodController.Instance.OnContactFilter;
-		}
 		Host.Reset();
 		UnityEngine.Random.InitState(1);
 		Script.Reset();

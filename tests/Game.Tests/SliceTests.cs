@@ -89,6 +89,30 @@ public class SliceTests
 	}
 
 	[Fact]
+	public void AShortCutNearTheSideCapsItsFaceFromTheInsideRegionForItsOwnDirection()
+	{
+		Table.Begin();
+		FoodInstance tomato = Table.Take("Tomato", -6).Instance;
+		FoodBlueprint blueprint = tomato.OriginBlueprint;
+		// Give the mesh depth, so the cut face gets a cap, and the two inside regions apart.
+		Vector3[] vertices = blueprint.DisplayMesh.vertices;
+		vertices[0].z = 0.5f;
+		blueprint.DisplayMesh.vertices = vertices;
+		blueprint.DisplayMesh.RecalculateBounds();
+		blueprint.HorizontalInsideOffset = new Vector2(10, 0);
+		blueprint.VerticalInsideOffset = new Vector2(20, 0);
+		blueprint.HorizontalInsideOffsetSize = blueprint.VerticalInsideOffsetSize = Vector2.one;
+		// A short swipe up the tomato's own y axis, 1 right of its centre.
+		Matrix4x4 m = tomato.Object.trans.localToWorldMatrix * tomato.objectTransform;
+		FoodSlicerOutput cut = Food.SliceFood(tomato, m.MultiplyPoint(new Vector3(1, 0, 0)), m.MultiplyPoint(new Vector3(1, 0.005f, 0)));
+		Assert.Equal(2, cut.CutCount);
+		foreach (FoodInstance piece in new[] { cut.oldFoodInstance, cut.newFoodInstance }) {
+			Assert.Contains(piece.DisplayMesh.uv, uv => uv.x >= 20);
+			Assert.DoesNotContain(piece.DisplayMesh.uv, uv => uv.x >= 10 && uv.x <= 11);
+		}
+	}
+
+	[Fact]
 	public void AMissAndATrashPieceStayWhole()
 	{
 		Table.Begin();
