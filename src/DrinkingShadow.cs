@@ -24,6 +24,11 @@ public class DrinkingShadow : MonoBehaviour
         AABB = renderer.bounds;
     }
 
+    void OnDestroy()
+    {
+        Destroy(mat);
+    }
+
     public void Update()
     {
         RaycastHit hit;

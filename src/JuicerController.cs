@@ -722,6 +722,11 @@ public class JuicerController : SingleBehaviour<JuicerController>
                         break;
                     }
                 }
+                else
+                {
+                    // No food is left above the limit, so the mix is done.
+                    OnMixFinished();
+                }
                 break;
 
             case State.EmptyMixing:
@@ -802,6 +807,10 @@ public class JuicerController : SingleBehaviour<JuicerController>
 
         //RESET XZ BOX2D BOTTOM COLLIDER VALUE
         B2D.SetTransform(groundIntPtr, originalGroundPosition, originalGroundAngle);
+        for (int i = 0; i < originalJuiceColliderAngle.Length; i++)
+        {
+            B2D.SetTransform(juicerCollidersB2DBodies[i].body, originalJuiceColliderPosition[i], originalJuiceColliderAngle[i]);
+        }
 
         //RESET BOX2D DROP SPEED VALUE
         fallSpeed = Vector2.zero;

@@ -59,7 +59,7 @@ public class Liquid : MonoBehaviour
         rend = renderer;
         // The material is copied so that setting wave, colour and level values changes only this
         // glass and not every renderer sharing the asset.
-        rend.material = mat = new Material(rend.material);
+        rend.material = mat = new Material(rend.sharedMaterial);
 
         _WaveHeight = Shader.PropertyToID("_WaveHeight");
         _Color = Shader.PropertyToID("_Color");
@@ -103,6 +103,7 @@ public class Liquid : MonoBehaviour
             }
             FoodController.Instance.LiquidState = state;
         }
+        Destroy(mat);
     }
 
     void Update()
@@ -192,6 +193,7 @@ public class Liquid : MonoBehaviour
         }
         DrinkingGlass.WasUpdated = true;
         lastFill = Time.time;
+        emptyingFlag = false;
         state.filledPercent = Mathf.Clamp01(state.filledPercent + 0.005f);
         state.waterPercent = Mathf.Clamp01(state.waterPercent - 0.04f);
 
@@ -224,6 +226,7 @@ public class Liquid : MonoBehaviour
         }
         DrinkingGlass.WasUpdated = true;
         lastFill = Time.time;
+        emptyingFlag = false;
         state.filledPercent = Mathf.Clamp01(state.filledPercent + 0.005f);
         state.waterPercent = Mathf.Clamp01(state.waterPercent + waterFillAmount);
 

@@ -18,7 +18,7 @@ public class LiquidStream : SingleBehaviour<LiquidStream>
     Animation anim;
 
     Color colorTarget;
-    float lastStreamTime;
+    float lastStreamTime = -1f;
     bool running;
     bool firstRun;
 
@@ -32,8 +32,13 @@ public class LiquidStream : SingleBehaviour<LiquidStream>
         firstRun = true;
 
         juicerController = JuicerController.Instance;
-        render.material = mat = new Material(render.material);
+        render.material = mat = new Material(render.sharedMaterial);
         _Color = Shader.PropertyToID("_Color");
+    }
+
+    void OnDestroy()
+    {
+        Destroy(mat);
     }
 
     Color currentColor;

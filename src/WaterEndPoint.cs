@@ -46,6 +46,7 @@ public class WaterEndPoint : MonoBehaviour
         Hose hose = Nozzle.GetComponent<Hose>();
         hose.OnHoseReleaseed -= OnHoseReleased;
         hose.OnHoseTouched -= OnHoseTouched;
+        Destroy(WaterMaterial);
     }
 
 	void OnHoseTouched()
@@ -78,14 +79,15 @@ public class WaterEndPoint : MonoBehaviour
 		}
 		WaterMaterial.SetVector(_TilingAndOffset, new Vector4(1f, 1f, textureScrollValue, 0f));
 
-		// The object is first snapped to the tip, then its local z is eased toward 0, which keeps
-		// the end of the jet in the glass plane.
+		// The object is first snapped to the tip, keeping its last local z, which is then eased
+		// toward 0, which keeps the end of the jet in the glass plane.
+		float lastLocalZ = tran.localPosition.z;
 		tran.position = WaterTip.position;
 
 		Vector3 goalLocalPos = tran.localPosition;
 		goalLocalPos.z = 0;
 
-		tran.localPosition = Vector3.Lerp(tran.localPosition, goalLocalPos, Time.deltaTime * 15f);
+		tran.localPosition = Vector3.Lerp(new Vector3(goalLocalPos.x, goalLocalPos.y, lastLocalZ), goalLocalPos, Time.deltaTime * 15f);
 
 		Vector3 rootToTip = tran.position - WaterRoot.position;
 		Vector3 normalizedRootToTip = rootToTip.normalized;

@@ -54,6 +54,18 @@ public class GlassTests
 	}
 
 	[Fact]
+	public void TheHeldJetEndsInTheGlassPlaneThoughItsTipIsNot()
+	{
+		Play.Run("wait 0.5");
+		// The tip 2 in front of the jet's plane, as an inspector value would set it.
+		Play.Find("WaterTip").transform.localPosition = new Vector3(0, -8, 2);
+		Transform end = UnityEngine.Object.FindObjectOfType<WaterEndPoint>().transform;
+		Play.More("press 1 @Nozzle", "wait 1");
+		Assert.Equal(0f, end.localPosition.z, 2);
+		Assert.Equal(-8f, end.localPosition.y, 2);
+	}
+
+	[Fact]
 	public void TheDraggedGlassFollowsWithinItsLimitsTiltsSpillsAndFallsBackWithAClink()
 	{
 		Play.Run("wait 0.5", "press 2 @Nozzle", "wait 3", "release 2", "wait 0.5");

@@ -65,6 +65,17 @@ public class JuicerTests
 		Assert.Equal(0f, Fill);
 	}
 
+	[Fact]
+	public void AMixLeftWithNoFoodEnds()
+	{
+		Play.Run(ToJuicer("Tomato"));
+		Play.More(Press);
+		Table.Call(FoodController.Instance, "DestroyFoodGameObject", FoodController.Instance.activeFood[0].Object);
+		Play.More("wait 1.5");
+		Assert.Equal(JuicerController.State.Default, Juicer.state);
+		Assert.True(ToolRootController.Instance.AllowFoodDrag);
+	}
+
 	/// <summary>A carrot put on the open tray and dragged up from it into the juicer (held there).</summary>
 	static FoodInstance CarrotFromTray()
 	{
