@@ -538,7 +538,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		StartCoroutine(ReactToOverSpiceCO(taste));
 		
 		if(instance != null && instance.Object != null) {
-			ReactToSpawnFood(instance.Object);
+			cec.LookAtFood(instance.Object, 2);
 		}
 		else {
 			cec.LookAtTransform(lookAtTransform, 2);

@@ -203,7 +203,7 @@ public class FoodGameObject : MonoBehaviour {
       new Vector3(max.x, min.y, min.z),
       max,
       new Vector3(min.x, max.y, max.z),
-      new Vector3(max.x, max.y, max.z),
+      new Vector3(min.x, min.y, max.z),
       new Vector3(max.x, min.y, max.z)
     };
 

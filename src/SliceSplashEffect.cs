@@ -20,7 +20,7 @@ public class SliceSplashEffect : ParticleEffect {
 	public override IEnumerator Fire(Vector3 pos, Color startColor, Quaternion rot) {
 		this.trans.position = pos;
 		// A yaw of exactly 270 degrees is turned a further 180 so the splash faces the other way.
-		if (rot.eulerAngles.y == 270f) {
+		if (Mathf.Approximately(rot.eulerAngles.y, 270f)) {
 			rot *= Quaternion.Euler(0f, 180f, 0f);
 		}
 		this.trans.rotation = rot;
