@@ -110,6 +110,7 @@ public static partial class Scene
 		food.FoodFrontTex2Material = Mat("FoodFrontTex2");
 		food.FoodBackMaterial = Mat("FoodBack");
 		food.ShadowMaterial = Mat("Shadow");
+		food.ShadowMesh = ShadowQuad();
 		food.FoodEatCurve = Curve(0, 1);
 		food.FoodEatScaleCurve = Curve(0, 1);
 		food.FoodSelectPopScaleCurve = Curve(1, 0);
@@ -170,6 +171,20 @@ public static partial class Scene
 		blueprint.DisplayMesh = Polygon(name, sides, 1.5f);
 		blueprint.HullMesh = Polygon(name + "Hull", sides, 1.5f);
 		return blueprint;
+	}
+
+	/// <summary>
+	/// The shadows' mesh: a unit quad hanging below its origin (x -0.5..0.5, y -1..0), so that a y
+	/// scale stretches it downward.
+	/// </summary>
+	static Mesh ShadowQuad()
+	{
+		Mesh mesh = new Mesh();
+		mesh.name = "Shadow";
+		mesh.vertices = new Vector3[] { new Vector3(-0.5f, -1f, 0), new Vector3(0.5f, -1f, 0), new Vector3(0.5f, 0, 0), new Vector3(-0.5f, 0, 0) };
+		mesh.uv = new Vector2[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 1) };
+		mesh.triangles = new int[] { 0, 2, 1, 0, 3, 2 };
+		return mesh;
 	}
 
 	static Mesh Polygon(string name, int sides, float radius)

@@ -37,42 +37,32 @@ public static class B2DCollisionManager {
 	}
 
 	static void OnBegin(IntPtr bodyA, IntPtr bodyB, int layerA, int layerB) {
-		foreach (B2DCollisionListener listener in Listeners(layerA)) {
-			Call(() => listener.OnCollisionBegin(layerA, layerB, bodyA, bodyB));
-		}
-		foreach (B2DCollisionListener listener in Listeners(layerB)) {
-			Call(() => listener.OnCollisionBegin(layerB, layerA, bodyB, bodyA));
-		}
+		Report(layerA, listener => listener.OnCollisionBegin(layerA, layerB, bodyA, bodyB));
+		Report(layerB, listener => listener.OnCollisionBegin(layerB, layerA, bodyB, bodyA));
 	}
 
 	static void OnEnd(IntPtr bodyA, IntPtr bodyB, int layerA, int layerB) {
-		foreach (B2DCollisionListener listener in Listeners(layerA)) {
-			Call(() => listener.OnCollisionEnd(layerA, layerB));
-		}
-		foreach (B2DCollisionListener listener in Listeners(layerB)) {
-			Call(() => listener.OnCollisionEnd(layerB, layerA));
-		}
+		Report(layerA, listener => listener.OnCollisionEnd(layerA, layerB));
+		Report(layerB, listener => listener.OnCollisionEnd(layerB, layerA));
 	}
 
 	static void OnPostSolve(IntPtr bodyA, IntPtr bodyB, int layerA, int layerB, IntPtr impulse) {
-		foreach (B2DCollisionListener listener in Listeners(layerA)) {
-			Call(() => listener.OnPostSolveCollision(layerA, layerB, impulse));
-		}
-		foreach (B2DCollisionListener listener in Listeners(layerB)) {
-			Call(() => listener.OnPostSolveCollision(layerB, layerA, impulse));
-		}
+		Report(layerA, listener => listener.OnPostSolveCollision(layerA, layerB, impulse));
+		Report(layerB, listener => listener.OnPostSolveCollision(layerB, layerA, impulse));
 	}
 
-	static B2DCollisionListener[] Listeners(long layer) {
+	// Each listener of the layer, from a copy of the list, so that a listener may leave meanwhile.
+	static void Report(long layer, Action<B2DCollisionListener> call) {
 		List<B2DCollisionListener> list;
-		return listeners.TryGetValue(layer, out list) ? list.ToArray() : new B2DCollisionListener[0];
-	}
-
-	static void Call(Action call) {
-		try {
-			call();
-		} catch (Exception e) {
-			Debug.LogException(e);
+		if (!listeners.TryGetValue(layer, out list)) {
+			return;
+		}
+		foreach (B2DCollisionListener listener in list.ToArray()) {
+			try {
+				call(listener);
+			} catch (Exception e) {
+				Debug.LogException(e);
+			}
 		}
 	}
 }

@@ -20,7 +20,7 @@ public class B2DShape : MonoBehaviour {
 	public Vector2 size;
 	public Vector2 offset;
 
-	private bool made = false;
+	protected bool made = false;
 
 	public virtual void Start() {
 		if (made) {

@@ -4,7 +4,7 @@ using NativeBox2D;
 
 /// <summary>
 /// The physics world. Made on Awake, stepped each FixedUpdate with Physics.gravity (which
-/// GameCamera sets at its start); the contacts of a step reach the listeners after the step.
+/// GameCamera sets at its start); B2DCollisionManager reports a step's contacts as the step finds them.
 /// </summary>
 public class B2DWorld : SingleBehaviour<B2DWorld> {
 

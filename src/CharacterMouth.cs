@@ -17,8 +17,12 @@ public class CharacterMouth : SingleBehaviour<CharacterMouth> {
 		
 		foreach(FoodInstance food in SingleBehaviour<FoodController>.Instance.activeFood) {
 			FoodGameObject fgo = food.Object;
-			if(fgo != null && AtMouth(fgo) && Distance(fgo) <= best) {
-				best = Distance(fgo);
+			if(fgo == null || !AtMouth(fgo)) {
+				continue;
+			}
+			float distance = Distance(fgo);
+			if(distance <= best) {
+				best = distance;
 				got = fgo;
 			}
 		}

@@ -10,9 +10,6 @@ public class FoodShadow : MonoBehaviour {
 
 	public void Render(ref Bounds AABB) {
 		FoodController fc = SingleBehaviour<FoodController>.Instance;
-		if (fc.ShadowMesh == null) {
-			fc.ShadowMesh = CreateShadowMesh();
-		}
 		if (mat == null) {
 			mat = new Material(fc.ShadowMaterial);
 			orgColor = mat.color;
@@ -43,17 +40,5 @@ public class FoodShadow : MonoBehaviour {
 		Vector3 size = new Vector3((right - left) * 1.5f, hit.distance + 4f, AABB.size.z * 0.75f);
 		mat.color = color;
 		Graphics.DrawMesh(fc.ShadowMesh, Matrix4x4.TRS(pos, Quaternion.identity, size), mat, fc.FoodLayer, GameCamera.Instance.camera);
-	}
-
-	/// <summary>
-	/// A unit quad hanging below its origin (x -0.5..0.5, y -1..0), so that a y scale stretches it
-	/// downward.
-	/// </summary>
-	static Mesh CreateShadowMesh() {
-		Mesh mesh = new Mesh();
-		mesh.vertices = new Vector3[] { new Vector3(-0.5f, -1f, 0), new Vector3(0.5f, -1f, 0), new Vector3(0.5f, 0, 0), new Vector3(-0.5f, 0, 0) };
-		mesh.uv = new Vector2[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 1) };
-		mesh.triangles = new int[] { 0, 2, 1, 0, 3, 2 };
-		return mesh;
 	}
 }

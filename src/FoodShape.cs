@@ -13,8 +13,6 @@ public class FoodShape : B2DShape {
 	[HideInInspector]
 	public int FixtureCount;
 
-	private bool made = false;
-
 	public override void Start() {
 		if (made) {
 			return;

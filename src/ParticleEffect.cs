@@ -9,15 +9,15 @@ public class ParticleEffect : MonoBehaviour
 	[HideInInspector]
 	public Transform trans;
 
-	// Set on Awake too, so an effect can fire in the frame it is made, before its Start.
+	// Set on Awake, so an effect can fire in the frame it is made, before its Start.
 	protected void Awake()
 	{
 		trans = transform;
 	}
 
+	// SliceSplashEffect's Start runs this first; nothing is left to set up.
 	public void Start()
 	{
-		trans = transform;
 	}
 
 	public virtual IEnumerator Fire(Vector3 pos, Color color, Quaternion rot)

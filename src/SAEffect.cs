@@ -7,6 +7,4 @@ using UnityEngine;
 public class SAEffect
 {
 	public AudioClip[] Clips;
-	public float Volume = 1f;
-	public float Pitch = 1f;
 }

@@ -13,13 +13,9 @@ public class STTouch
 	/// Screen point in pixels, origin bottom left.
 	/// </summary>
 	public Vector2 position;
-	public Vector2 deltaPosition;
 	public STTouchState State;
 	public bool Used;
 	public object UserData;
-
-	// The frame SimplyTouch last saw this finger in the engine's touches.
-	internal int frame;
 
 	public Ray ToRay() {
 		return ToRay(SingleBehaviour<SimplyTouch>.Instance.MainCamera);

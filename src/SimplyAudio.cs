@@ -33,8 +33,8 @@ public class SimplyAudio : SingleBehaviour<SimplyAudio>
 		}
 
 		source.clip = effect.Clips[Random.Range(0, effect.Clips.Length)];
-		source.volume = effect.Volume * volume;
-		source.pitch = pitch == -1f ? effect.Pitch : pitch;
+		source.volume = volume;
+		source.pitch = pitch == -1f ? 1f : pitch;
 		source.loop = false;
 		source.Play();
 

@@ -59,7 +59,6 @@ public class SimplyTouch : SingleBehaviour<SimplyTouch>
 			}
 		}
 
-		int frame = Time.frameCount;
 		for(int i = 0; i < Input.touchCount; i++) {
 			Touch t = Input.GetTouch(i);
 			STTouch touch = FindFinger(t.fingerId);
@@ -76,16 +75,6 @@ public class SimplyTouch : SingleBehaviour<SimplyTouch>
 				touch.State = STTouchState.Hold;
 			}
 			touch.position = t.position;
-			touch.deltaPosition = t.deltaPosition;
-			touch.frame = frame;
-		}
-
-		// A finger that left the engine's touches without ending lifts now.
-		foreach(STTouch touch in touches) {
-			if(touch.frame != frame) {
-				touch.State = STTouchState.Release;
-				touch.deltaPosition = Vector2.zero;
-			}
 		}
 
 		if(touches.Count == 0) return;
