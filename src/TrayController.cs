@@ -623,7 +623,6 @@ public class TrayController : SingleBehaviour<TrayController> {
 				//pick right plate
 				TraySpot plate = FindClosestAvailablePlateForFood(fgo.Instance,pivot);
 				if(plate == null) {
-					fgo.Spot.AddFood(fgo);
 					ReleaseFoodTouch();
 					continue;
 				}

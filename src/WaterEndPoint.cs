@@ -79,8 +79,8 @@ public class WaterEndPoint : MonoBehaviour
 		}
 		WaterMaterial.SetVector(_TilingAndOffset, new Vector4(1f, 1f, textureScrollValue, 0f));
 
-		// The object is first snapped to the tip, keeping its last local z, which is then eased
-		// toward 0, which keeps the end of the jet in the glass plane.
+		// The object is snapped to the tip but keeps its last local z, which eases toward 0, so
+		// the end of the jet settles in the glass plane.
 		float lastLocalZ = tran.localPosition.z;
 		tran.position = WaterTip.position;
 
