@@ -44,12 +44,12 @@ public class AudioTests
 			character.ChewSmallEffect.Clips = new AudioClip[] { new AudioClip("ChewSmallEffect", 30f) };
 		});
 		Play.More("wait 0.5");
-		CharacterTests.ToMouth(CharacterTests.Food(-8, 0));
+		CharacterTests.ToMouth(Table.Put(-8, 0));
 		CharacterTests.Until("REACTING LoveFoodClip", 5);
 		Play.More("release 1");
 		CharacterTests.Until("IDLE", 5);
 		Assert.True(Playing("LoveFoodEffect"));
-		FoodGameObject next = CharacterTests.Food(-8, 0);
+		FoodGameObject next = Table.Put(-8, 0);
 		Play.More("wait 0.1");
 		Assert.Contains("sound GapingEffect", CharacterTests.ToMouth(next, 2));
 		Play.More("wait 0.2");

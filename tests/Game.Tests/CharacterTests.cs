@@ -1,6 +1,5 @@
 // Issue 11: the character eats and reacts (CharacterController with its mouth, eyes and taste).
 // The character loves tomato (0), hates carrot (1) too much to take it, finds bread (2) so-so.
-using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -10,41 +9,17 @@ public class CharacterTests
 	static CharacterController Character { get { return CharacterController.Instance; } }
 	static CharacterEyesController Eyes { get { return CharacterEyesController.Instance; } }
 
-	static string At(Vector3 world)
-	{
-		Vector3 p = Camera.main.WorldToScreenPoint(world);
-		return p.x.ToString(CultureInfo.InvariantCulture) + " " + p.y.ToString(CultureInfo.InvariantCulture);
-	}
-
-	static int nextId = 2000;
-
-	/// <summary>A food on the table at x; more blueprints are joined to the first.</summary>
-	internal static FoodGameObject Food(float x, params int[] blueprints)
-	{
-		FoodGameObject first = null;
-		foreach (int b in blueprints) {
-			FoodInstance instance = new FoodInstance(Scene.Blueprints[b], ++nextId, true);
-			FoodGameObject fgo = FoodController.Instance.CreateTableFood(instance, null, new Vector3(x, 2, 0), 0, Scene.FoodLayer);
-			if (first == null) first = fgo;
-			else FoodController.Instance.AttachFoodToFood(first.Instance, instance, new Vector2(x, 2), 0);
-			x += 2.5f;
-		}
-		return first;
-	}
-
 	/// <summary>Finger F takes the food (a frame old at least) and holds it at the mouth, dx aside.</summary>
 	internal static string ToMouth(FoodGameObject food, int finger = 1, float dx = 0)
 	{
 		Vector3 p = food.transform.position, m = CharacterMouth.Instance.transform.position;
-		return Play.More("press " + finger + " " + At(p), "move " + finger + " " + At(p + Vector3.up), "move " + finger + " " + At(new Vector3(m.x + dx, m.y, 0)), "wait 0.3");
+		return Play.More("press " + finger + " " + Table.At(p), "move " + finger + " " + Table.At(p + Vector3.up), "move " + finger + " " + Table.At(new Vector3(m.x + dx, m.y, 0)), "wait 0.3");
 	}
 
 	/// <summary>The character's state and clip, as the status gives them.</summary>
 	static string Shows()
 	{
-		string status = Play.More("status");
-		int i = status.IndexOf("character ") + 10;
-		return status.Substring(i, status.IndexOf('\n', i) - i);
+		return Play.Shown("character");
 	}
 
 	/// <summary>Plays frames till the character shows that (or at most max seconds); what was printed.</summary>
@@ -62,7 +37,7 @@ public class CharacterTests
 	static string Feed(int[] blueprints, System.Action<FoodInstance> prepare = null)
 	{
 		Play.Run("wait 0.5");
-		FoodGameObject food = Food(-8, blueprints);
+		FoodGameObject food = Table.Put(-8, blueprints);
 		if (prepare != null) prepare(food.Instance);
 		return Play.More("wait 0.1") + ToMouth(food) + Until("EATING Chewing", 5);
 	}
@@ -71,7 +46,7 @@ public class CharacterTests
 	public void FoodHeldAtTheMouthOpensItAndIsEatenChewedAndRated()
 	{
 		Play.Run("wait 0.5");
-		FoodGameObject tomato = Food(-8, 0);
+		FoodGameObject tomato = Table.Put(-8, 0);
 		string sounds = Play.More("wait 0.1") + ToMouth(tomato) + Play.More("wait 0.5");
 		Assert.Contains("sound GapingEffect", sounds);
 		Assert.StartsWith("GAPEING", Shows());
@@ -106,7 +81,7 @@ public class CharacterTests
 	public void FoodItHatesIsIgnoredWithTheEyesTurnedAway()
 	{
 		Play.Run("wait 0.5");
-		FoodGameObject carrot = Food(-8, 1);
+		FoodGameObject carrot = Table.Put(-8, 1);
 		string sounds = Play.More("wait 0.1") + ToMouth(carrot) + Until("GAPEING IgnoreFoodIdleClip");
 		Assert.Contains("sound IgnoreFoodEffect", sounds);
 		Assert.True(Eyes.reversed);
@@ -123,7 +98,7 @@ public class CharacterTests
 	public void ThreeQuickBitesBurp()
 	{
 		Play.Run("wait 0.5");
-		FoodGameObject a = Food(0, 0), b = Food(-6, 0), c = Food(6, 0);
+		FoodGameObject a = Table.Put(0, 0), b = Table.Put(-6, 0), c = Table.Put(6, 0);
 		Play.More("wait 0.1");
 		// Held there together, they are eaten one after the other at once.
 		ToMouth(b, 2, -4);
@@ -140,7 +115,7 @@ public class CharacterTests
 	public void AnOverSpicedFoodGetsItsSpiceReaction()
 	{
 		Play.Run("wait 0.5");
-		FoodGameObject tomato = Food(-8, 0);
+		FoodGameObject tomato = Table.Put(-8, 0);
 		Play.More("wait 0.1");
 		tomato.Instance.RootAddSpiceTaste(SpiceTaste.SALT, 100);
 		Until("REACTING ReatToOverSpiceClip");
@@ -161,7 +136,7 @@ public class CharacterTests
 	public void TheCharacterGlancesAtFoodNowAndThen()
 	{
 		Play.Run("wait 0.5");
-		FoodGameObject bread = Food(-8, 2);
+		FoodGameObject bread = Table.Put(-8, 2);
 		string sounds = Play.More("wait 7");
 		Assert.DoesNotContain("sound IdleLookingEffect", sounds);
 		sounds = Play.More("wait 1");
@@ -180,37 +155,33 @@ public class CharacterTests
 	static string FromTheOven(int blueprint, System.Action<FoodInstance> cook)
 	{
 		Play.Run("wait 0.5", "tool Oven", "wait 1", "press 1 @TrayButton", "release 1", "wait 1");
-		TrayFood food = Object.FindObjectsOfType<TrayPlate>()[0].AddFood(new FoodInstance(Scene.Blueprints[blueprint], ++nextId, true));
+		TrayFood food = Object.FindObjectsOfType<TrayPlate>()[0].AddFood(Table.Whole(blueprint));
 		Play.More("wait 0.1");
 		Vector3 p = food.transform.position;
-		Play.More("press 1 " + At(p), "move 1 " + At(p + Vector3.up * 1.5f), "move 1 " + At(new Vector3(0, 10, 0)), "wait 0.3", "release 1", "wait 1");
+		Play.More(Table.Lift(p, new Vector3(0, 10, 0)));
+		Play.More("wait 0.3", "release 1", "wait 1");
 		cook(FoodController.Instance.activeFood[0]);
 		return Play.More("tool CharacterView");
 	}
 
-	[Fact]
-	public void FoodBackFromAToolGetsAReaction()
+	// A tomato as it was gets the happy reaction; bread, neutral to him, baked gets the heat one.
+	[Theory]
+	[InlineData(0, 0f, "HappyReaction")]
+	[InlineData(2, 0.5f, "HotFood")]
+	public void FoodBackFromAToolGetsAReactionAndHotFoodAHeatOne(int blueprint, float baked, string reaction)
 	{
-		FromTheOven(0, i => { });
-		Assert.Contains("sound HappyReactionEffect", Until("REACTING HappyReactionClip"));
-	}
-
-	[Fact]
-	public void HotFoodBackFromAToolGetsAHeatReaction()
-	{
-		// Bread is neutral to him; baked, it is hot.
-		FromTheOven(2, i => i.ApplyToolEffect(0.5f, ToolEffect.BAKEING, null));
-		Assert.Contains("sound HotFoodEffect", Until("REACTING HotFoodClip"));
+		FromTheOven(blueprint, i => { if (baked > 0) i.ApplyToolEffect(baked, ToolEffect.BAKEING, null); });
+		Assert.Contains("sound " + reaction + "Effect", Until("REACTING " + reaction + "Clip"));
 	}
 
 	[Fact]
 	public void ACombinationOfFivePiecesGetsAReactionAndOfEightAnother()
 	{
 		Play.Run("wait 0.5");
-		FoodGameObject food = Food(-8, 2, 2, 2, 2);
+		FoodGameObject food = Table.Put(-8, 2, 2, 2, 2);
 		Assert.Equal(CharacterState.IDLE, Character.state);
 		for (int pieces = 5; pieces <= 8; pieces++) {
-			FoodInstance piece = Food(8, 2).Instance;
+			FoodInstance piece = Table.Put(8, 2).Instance;
 			FoodController.Instance.AttachFoodToFood(food.Instance, piece, new Vector2(-8, 2), 0);
 			if (pieces == 5 || pieces == 8) {
 				Until("REACTING HappyReactionClip" + (pieces == 5 ? 1 : 2));
@@ -230,7 +201,7 @@ public class CharacterTests
 	public void EvaluateScoreGoesDownTheThresholds()
 	{
 		Play.Run("wait 0.5");
-		FoodInstance tomato = Food(-8, 0).Instance;
+		FoodInstance tomato = Table.Put(-8, 0).Instance;
 		float[] scores = { 0.8f, 0.79f, 0.5f, 0.49f, 0.2f, 0.19f, -0.1f, -0.11f, -0.6f, -0.61f };
 		FoodValue[] values = { FoodValue.LOVE, FoodValue.LIKE, FoodValue.LIKE, FoodValue.NEUTRAL, FoodValue.NEUTRAL,
 			FoodValue.DISLIKE, FoodValue.DISLIKE, FoodValue.HATE, FoodValue.HATE, FoodValue.IGNORE };
@@ -249,7 +220,7 @@ public class CharacterTests
 	public void ADrinkIsRatedByItsJuiceAndWater()
 	{
 		Play.Run("wait 0.5");
-		FoodController.Instance.liquidFood.Add(new FoodInstance(Scene.Blueprints[0], ++nextId, true));
+		FoodController.Instance.liquidFood.Add(Table.Whole(0));
 		Assert.Equal(FoodValue.LOVE, Call("EveluateDrink"));
 		FoodController.Instance.LiquidState.waterPercent = 0.6f;
 		Assert.Equal(FoodValue.NEUTRAL, Call("EveluateDrink"));

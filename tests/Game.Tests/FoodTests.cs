@@ -10,11 +10,52 @@ public static class Table
 {
 	public static FoodController Food { get { return FoodController.Instance; } }
 
+	/// <summary>"X Y": a screen point as a script line takes it.</summary>
+	public static string Screen(float x, float y)
+	{
+		return x.ToString(CultureInfo.InvariantCulture) + " " + y.ToString(CultureInfo.InvariantCulture);
+	}
+
 	/// <summary>"X Y": the main camera's screen point of a world point.</summary>
 	public static string At(Vector3 world)
 	{
 		Vector3 p = Camera.main.WorldToScreenPoint(world);
-		return p.x.ToString(CultureInfo.InvariantCulture) + " " + p.y.ToString(CultureInfo.InvariantCulture);
+		return Screen(p.x, p.y);
+	}
+
+	/// <summary>
+	/// Finger 1 presses the tray food at from, lifts it 1.5 up (off the tray) and moves it through
+	/// the points of to, as script lines.
+	/// </summary>
+	public static string[] Lift(Vector3 from, params Vector3[] to)
+	{
+		string[] lines = new string[2 + to.Length];
+		lines[0] = "press 1 " + At(from);
+		lines[1] = "move 1 " + At(from + Vector3.up * 1.5f);
+		for (int i = 0; i < to.Length; i++) lines[2 + i] = "move 1 " + At(to[i]);
+		return lines;
+	}
+
+	static int nextId = 1000;
+
+	/// <summary>A whole food of that blueprint (0 tomato, 1 carrot, 2 bread), its origin id unique.</summary>
+	public static FoodInstance Whole(int blueprint)
+	{
+		return new FoodInstance(Scene.Blueprints[blueprint], ++nextId, true);
+	}
+
+	/// <summary>A food on the table at x; more blueprints are joined to the first.</summary>
+	public static FoodGameObject Put(float x, params int[] blueprints)
+	{
+		FoodGameObject first = null;
+		foreach (int b in blueprints) {
+			FoodInstance instance = Whole(b);
+			FoodGameObject fgo = Food.CreateTableFood(instance, null, new Vector3(x, 2, 0), 0, Scene.FoodLayer);
+			if (first == null) first = fgo;
+			else Food.AttachFoodToFood(first.Instance, instance, new Vector2(x, 2), 0);
+			x += 2.5f;
+		}
+		return first;
 	}
 
 	/// <summary>
@@ -33,7 +74,7 @@ public static class Table
 	{
 		if (FridgeController.Instance.IsClosed) Play.More("press 9 @FridgeHandle", "release 9", "wait 1");
 		Vector2 spawner = Script.ScreenPoint("Fridge" + name);
-		Play.More("press 9 @Fridge" + name, "move 9 " + (spawner.x + 60).ToString(CultureInfo.InvariantCulture) + " " + spawner.y.ToString(CultureInfo.InvariantCulture));
+		Play.More("press 9 @Fridge" + name, "move 9 " + Screen(spawner.x + 60, spawner.y));
 		FoodGameObject taken = Food.activeFood[Food.activeFood.Count - 1].Object;
 		Assert.Equal(name, taken.Instance.OriginBlueprint.name);
 		Play.More("move 9 " + At(new Vector3(x, 4, 0)), "wait 1.5", "release 9", "wait 0.2", "press 9 @FridgeHandle", "release 9", "wait 1.5");
@@ -67,8 +108,6 @@ public static class Table
 
 public class FoodTests
 {
-	static FoodController Food { get { return FoodController.Instance; } }
-
 	[Fact]
 	public void ADraggedFoodFollowsTheFingerThenFallsAndRestsOnTheTable()
 	{
@@ -95,8 +134,8 @@ public class FoodTests
 		Assert.InRange(bread.trans.position.y, 0.9f, 1.2f);
 		Assert.InRange(bread.trans.position.x - tomato.trans.position.x, -1.5f, 1.5f);
 		System.IntPtr table = B2D.GetFixtureList(Play.Find("Table").GetComponent<B2DBody>().body);
-		Assert.False(Food.OnContactFilter(tomato.Instance.FixtureList, bread.Instance.FixtureList));
-		Assert.True(Food.OnContactFilter(tomato.Instance.FixtureList, table));
+		Assert.False(Table.Food.OnContactFilter(tomato.Instance.FixtureList, bread.Instance.FixtureList));
+		Assert.True(Table.Food.OnContactFilter(tomato.Instance.FixtureList, table));
 	}
 
 	[Fact]
@@ -106,7 +145,7 @@ public class FoodTests
 		FoodGameObject tomato = Table.Combine(out output);
 		Assert.Contains("sound FoodStartScaleAttachment\nsound FoodAttached\n", output);
 		Assert.DoesNotContain("sound FoodCancelScaleAttachment", output);
-		Assert.Single(Food.activeFood);
+		Assert.Single(Table.Food.activeFood);
 		Assert.Equal(2, tomato.Instance.RootCountInstances());
 		ParticleEffect effect = ParticleHub.Instance.CombineEffect;
 		Assert.True(effect.particleSystem.isPlaying && effect.trans.position.x > tomato.trans.position.x);
@@ -130,7 +169,7 @@ public class FoodTests
 		Assert.Null(carrot.attachmentCollider);
 		Assert.Equal(carrot.GetB2DBody(), B2D.GetBody(carrot.FixtureList));
 		Assert.NotEqual(tomato.GetB2DBody(), carrot.GetB2DBody());
-		Assert.Equal(2, Food.activeFood.Count);
+		Assert.Equal(2, Table.Food.activeFood.Count);
 	}
 
 	[Fact]
@@ -142,12 +181,12 @@ public class FoodTests
 		Play.More("press 1 " + Table.At(tomato.colBox.bounds.center), "wait 0.1", "press 2 " + Table.At(carrot), "wait 0.1");
 		Assert.True(tomato.drag.HasAllTouches());
 		Play.More("move 2 " + Table.At(carrot + Vector3.right), "move 2 " + Table.At(carrot + Vector3.right * 3), "wait 1");
-		Assert.Equal(2, Food.activeFood.Count);
-		foreach (FoodInstance piece in Food.activeFood) {
+		Assert.Equal(2, Table.Food.activeFood.Count);
+		foreach (FoodInstance piece in Table.Food.activeFood) {
 			Assert.Equal(1, piece.RootCountInstances());
 			Assert.True(piece.Object.drag.Dragging());
 		}
-		FoodInstance split = Food.activeFood.Find(f => f != tomato.Instance);
+		FoodInstance split = Table.Food.activeFood.Find(f => f != tomato.Instance);
 		Assert.True(split.Object.trans.position.x > tomato.trans.position.x + 2f);
 	}
 
@@ -166,7 +205,7 @@ public class FoodTests
 		Vector3 middle = tomato.colBox.bounds.center, held = bread.Instance.GetColliderPos();
 		Play.More("press 1 " + Table.At(middle), "wait 0.1", "press 2 " + Table.At(held), "wait 0.1");
 		Play.More("move 2 " + Table.At(held + (held - middle).normalized * 3), "wait 1");
-		Assert.Equal(new[] { "Tomato", "Bread" }, Food.activeFood.ConvertAll(f => f.OriginBlueprint.name));
+		Assert.Equal(new[] { "Tomato", "Bread" }, Table.Food.activeFood.ConvertAll(f => f.OriginBlueprint.name));
 		Assert.Equal("Carrot", Table.Joined(tomato.Instance).OriginBlueprint.name);
 	}
 
@@ -176,7 +215,7 @@ public class FoodTests
 		Play.Run("wait 0.1");
 		Play.Run("wait 0.1");
 		System.Delegate filter = (System.Delegate)typeof(B2D).GetField("onContactFilter", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-		Assert.Same(Food, Assert.Single(filter.GetInvocationList()).Target);
+		Assert.Same(Table.Food, Assert.Single(filter.GetInvocationList()).Target);
 	}
 
 	[Fact]
@@ -214,7 +253,7 @@ public class FoodTests
 		Assert.True(tomato == null || tomato.falling);
 		Play.More("wait 3");
 		Assert.True(tomato == null);
-		Assert.Equal(new[] { "Carrot", "Bread" }, Food.activeFood.ConvertAll(f => f.OriginBlueprint.name));
+		Assert.Equal(new[] { "Carrot", "Bread" }, Table.Food.activeFood.ConvertAll(f => f.OriginBlueprint.name));
 	}
 
 	[Fact]
@@ -226,7 +265,7 @@ public class FoodTests
 		Table.Take("Carrot", -4);
 		Play.More("wait 3");
 		Assert.True(tomato == null);
-		Assert.Equal("Carrot", Food.activeFood[0].OriginBlueprint.name);
+		Assert.Equal("Carrot", Table.Food.activeFood[0].OriginBlueprint.name);
 	}
 
 	// The carrot, flung to the right, lands about x = 3.5: on a plate or metal slab lying there, or
@@ -265,7 +304,7 @@ public class FoodTests
 		tomato.StopFloat();
 		Play.More("wait 1");
 		Assert.False(tomato.floating);
-		Assert.Same(tomato.Instance, Food.activeFood[1]);
+		Assert.Same(tomato.Instance, Table.Food.activeFood[1]);
 
 		tomato.StartFloat();
 		tomato.Freeze();

@@ -1,5 +1,4 @@
 // Issue 9: the fridge, the food in it (FridgeFoodSpawner) and the shelf.
-using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -20,7 +19,7 @@ public class FridgeTests
 	static string Move(string name, float dx, float dy)
 	{
 		Vector2 p = Script.ScreenPoint(name);
-		return "move 1 " + (p.x + dx).ToString(CultureInfo.InvariantCulture) + " " + (p.y + dy).ToString(CultureInfo.InvariantCulture);
+		return "move 1 " + Table.Screen(p.x + dx, p.y + dy);
 	}
 
 	static int FoodCount()

@@ -18,16 +18,19 @@ public class GlassTests
 		return Play.More("press 1 @JuicerButton", "release 1", "wait 4", "tool CharacterView", "wait 0.1");
 	}
 
-	static string P(float x, float y)
-	{
-		return x.ToString(CultureInfo.InvariantCulture) + " " + y.ToString(CultureInfo.InvariantCulture);
-	}
+	static readonly string[] LetGo = { "release 1", "wait 0.5" };
 
-	/// <summary>Holds the glass by its middle at the character's mouth (x = 0) for that long.</summary>
-	static string Drink(float seconds)
+	/// <summary>Takes the glass by its middle to the character's mouth (x = 0) and holds it there that long.</summary>
+	static string Hold(float seconds)
 	{
 		Vector2 at = Script.ScreenPoint("LiquidCollider");
-		return Play.More("press 1 " + P(at.x, at.y), "move 1 " + P(600, at.y), "move 1 " + P(512, at.y), "wait " + seconds, "release 1", "wait 0.5");
+		return Play.More("press 1 " + Table.Screen(at.x, at.y), "move 1 " + Table.Screen(600, at.y), "move 1 " + Table.Screen(512, at.y), "wait " + seconds.ToString(CultureInfo.InvariantCulture));
+	}
+
+	/// <summary>Holds the glass at the character's mouth for that long, then lets it go.</summary>
+	static string Drink(float seconds)
+	{
+		return Hold(seconds) + Play.More(LetGo);
 	}
 
 	[Fact]
@@ -73,13 +76,13 @@ public class GlassTests
 		Transform glass = Glass.transform;
 		Vector2 at = Script.ScreenPoint("LiquidCollider");
 
-		Play.More("press 1 " + P(at.x, at.y), "move 1 " + P(at.x - 100, at.y + 150), "move 1 " + P(at.x - 200, at.y + 200));
+		Play.More("press 1 " + Table.Screen(at.x, at.y), "move 1 " + Table.Screen(at.x - 100, at.y + 150), "move 1 " + Table.Screen(at.x - 200, at.y + 200));
 		// Swung left and up: it tilts with the swing, and the full glass spills over the left.
 		Assert.InRange(Mathf.DeltaAngle(0f, glass.eulerAngles.z), -25f, -1f);
 		Assert.Equal(Liquid.GetColor(), Glass.slipLeft.startColor);
 		Assert.Equal(Color.white, Glass.slipRight.startColor);
 
-		Play.More("move 1 " + P(0, at.y + 200), "wait 1");
+		Play.More("move 1 " + Table.Screen(0, at.y + 200), "wait 1");
 		Assert.True(glass.position.y > 3f);
 		// The left limit (x = -14) seen on the glass's plane, less 2.
 		Assert.Equal(-11.3f, glass.position.x, 1);
@@ -112,13 +115,12 @@ public class GlassTests
 		Assert.Equal(0f, Glass.transform.position.y);
 
 		// Held at the mouth: the straw reaches into it and the character sips.
-		Vector2 at = Script.ScreenPoint("LiquidCollider");
-		string output = Play.More("press 1 " + P(at.x, at.y), "move 1 " + P(600, at.y), "move 1 " + P(512, at.y), "wait 0.8");
+		string output = Hold(0.8f);
 		Vector3 mouth = CharacterEyesController.Instance.MouthCenter;
 		Assert.Equal(0f, Vector3.Distance(DrinkingStraw.Instance.transform.position, mouth), 0);
 		Assert.Contains("sound DrinkingEffect", output);
 		Assert.InRange(Liquid.state.filledPercent, 0.1f, fill - 0.05f);
-		output += Play.More("release 1", "wait 0.5") + Drink(4);
+		output += Play.More(LetGo) + Drink(4);
 		Assert.Equal(0f, Liquid.state.filledPercent);
 		Assert.Empty(FoodController.Instance.liquidFood);
 		Assert.Contains("sound LoveFoodEffect", output);

@@ -80,9 +80,10 @@ public class JuicerTests
 	static FoodInstance CarrotFromTray()
 	{
 		TrayPlate plate = Object.FindObjectsOfType<TrayPlate>()[0];
-		FoodInstance carrot = new FoodInstance(Scene.Blueprints[1], 600, true);
+		FoodInstance carrot = Table.Whole(1);
 		Vector3 p = plate.AddFood(carrot).transform.position;
-		Play.More("wait 0.1", "press 1 " + At(p), "move 1 " + At(p + new Vector3(0, 1.5f, 0)), "move 1 " + At(new Vector3(0, 12, 0)));
+		Play.More("wait 0.1");
+		Play.More(Table.Lift(p, new Vector3(0, 12, 0)));
 		return carrot;
 	}
 
@@ -117,11 +118,5 @@ public class JuicerTests
 		Assert.Null(tomato.Object);
 		Assert.Contains(Object.FindObjectsOfType<TrayFood>(), f => f.Instance == tomato);
 		Assert.Equal(new[] { carrot }, FoodController.Instance.activeFood);
-	}
-
-	static string At(Vector3 world)
-	{
-		Vector3 p = Camera.main.WorldToScreenPoint(world);
-		return p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
 	}
 }

@@ -14,13 +14,10 @@ public class OvenTests
 		return rings;
 	}
 
+	// The egg clock's clip playing ("still" when none), as the status gives it.
 	static string Clip()
 	{
-		EggClock clock = Object.FindObjectOfType<EggClock>();
-		foreach (AnimationClip c in new AnimationClip[] { clock.StartClip, clock.CountDownClip, clock.RingClip }) {
-			if (clock.animation.IsPlaying(c.name)) return c.name;
-		}
-		return "still";
+		return Play.Shown("eggclock");
 	}
 
 	[Fact]

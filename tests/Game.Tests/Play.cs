@@ -46,6 +46,18 @@ public static class Play
 		return output.ToString();
 	}
 
+	/// <summary>
+	/// The rest of the status line that starts with that label ("character" gives "IDLE IdleClip");
+	/// empty while the status has no such line (a tool not loaded yet).
+	/// </summary>
+	public static string Shown(string label)
+	{
+		foreach (string line in More("status").Split('\n')) {
+			if (line.StartsWith(label + " ")) return line.Substring(label.Length + 1);
+		}
+		return "";
+	}
+
 	/// <summary>Plays the lines on a new scene.</summary>
 	public static string Run(params string[] lines)
 	{

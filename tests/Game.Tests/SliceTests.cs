@@ -6,8 +6,6 @@ using Xunit;
 
 public class SliceTests
 {
-	static FoodController Food { get { return FoodController.Instance; } }
-
 	// The least and greatest world x of the piece's mesh.
 	static Vector2 Span(FoodInstance piece)
 	{
@@ -31,7 +29,7 @@ public class SliceTests
 
 	static FoodSlicerOutput Slice(FoodInstance piece, float x)
 	{
-		return Food.SliceFood(piece, new Vector2(x, -3), new Vector2(x, 8));
+		return Table.Food.SliceFood(piece, new Vector2(x, -3), new Vector2(x, 8));
 	}
 
 	[Fact]
@@ -44,7 +42,7 @@ public class SliceTests
 		SplitAt(x, cut);
 		Assert.Same(tomato, cut.oldFoodInstance);
 		Assert.Equal(whole, tomato.HullArea + cut.newFoodInstance.HullArea, 3);
-		Assert.Equal(2, Food.activeFood.Count);
+		Assert.Equal(2, Table.Food.activeFood.Count);
 	}
 
 	[Theory]
@@ -104,7 +102,7 @@ public class SliceTests
 		blueprint.HorizontalInsideOffsetSize = blueprint.VerticalInsideOffsetSize = Vector2.one;
 		// A short swipe up the tomato's own y axis, 1 right of its centre.
 		Matrix4x4 m = tomato.Object.trans.localToWorldMatrix * tomato.objectTransform;
-		FoodSlicerOutput cut = Food.SliceFood(tomato, m.MultiplyPoint(new Vector3(1, 0, 0)), m.MultiplyPoint(new Vector3(1, 0.005f, 0)));
+		FoodSlicerOutput cut = Table.Food.SliceFood(tomato, m.MultiplyPoint(new Vector3(1, 0, 0)), m.MultiplyPoint(new Vector3(1, 0.005f, 0)));
 		Assert.Equal(2, cut.CutCount);
 		foreach (FoodInstance piece in new[] { cut.oldFoodInstance, cut.newFoodInstance }) {
 			Assert.Contains(piece.DisplayMesh.uv, uv => uv.x >= 20);
@@ -126,7 +124,7 @@ public class SliceTests
 		Assert.Equal(0, trash.CutCount);
 		Assert.True(trash.Detach);
 		Assert.Same(tomato, trash.newFoodInstance);
-		Assert.Single(Food.activeFood);
+		Assert.Single(Table.Food.activeFood);
 		Assert.False(tomato.Sliced);
 	}
 
@@ -134,12 +132,12 @@ public class SliceTests
 	public void PiecesOfOneFoodPastMaxSlicesFallAwayOldestFirst()
 	{
 		Table.Begin(() => SimplyLimiter.Instance.DefaultFilter.MaxSlices = 2);
-		Food.MinimumValidBoxArea = 0.1f;
+		Table.Food.MinimumValidBoxArea = 0.1f;
 		FoodInstance tomato = Table.Take("Tomato", -6).Instance;
 		FoodSlicerOutput first = Slice(tomato, tomato.GetColliderPos().x);
 		Slice(tomato, tomato.GetColliderPos().x);
 		Assert.True(tomato.Object.falling);
-		Assert.Equal(2, Food.activeFood.FindAll(f => !f.Object.falling).Count);
+		Assert.Equal(2, Table.Food.activeFood.FindAll(f => !f.Object.falling).Count);
 		Assert.False(first.newFoodInstance.Object.falling);
 	}
 

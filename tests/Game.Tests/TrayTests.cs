@@ -1,6 +1,5 @@
 // Issue 10, the tray: its plates, temp spots and tray foods.
 using System;
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -22,27 +21,11 @@ public class TrayTests
 		return spot.GetTrayFoods().Select(f => f.Instance.OriginBlueprint.name).ToArray();
 	}
 
-	/// <summary>The screen point of a world point, as the camera sees it now.</summary>
-	static string At(Vector3 world)
-	{
-		Vector3 p = Camera.main.WorldToScreenPoint(world);
-		return p.x.ToString(CultureInfo.InvariantCulture) + " " + p.y.ToString(CultureInfo.InvariantCulture);
-	}
-
-	static int nextId = 1000;
-
-	/// <summary>A whole food of that blueprint (0 tomato, 1 carrot, 2 bread) on the table.</summary>
-	static FoodGameObject TableFood(int blueprint, float x)
-	{
-		FoodInstance instance = new FoodInstance(Scene.Blueprints[blueprint], ++nextId, true);
-		return FoodController.Instance.CreateTableFood(instance, null, new Vector3(x, 2, 0), 0, Scene.FoodLayer);
-	}
-
 	/// <summary>Drags the food from the table and lets it go at the world point.</summary>
 	static string Drop(FoodGameObject food, Vector3 to)
 	{
-		string from = At(food.transform.position);
-		return Play.More("press 2 " + from, "move 2 " + At(food.transform.position + Vector3.up), "move 2 " + At(to), "wait 0.3", "release 2", "wait 0.5");
+		string from = Table.At(food.transform.position);
+		return Play.More("press 2 " + from, "move 2 " + Table.At(food.transform.position + Vector3.up), "move 2 " + Table.At(to), "wait 0.3", "release 2", "wait 0.5");
 	}
 
 	[Fact]
@@ -105,15 +88,15 @@ public class TrayTests
 	public void ASidewaysDragOnATrayFoodScrollsTheTrayUntilItGoesUp()
 	{
 		Play.Run(OpenTray);
-		TrayFood food = Plates()[1].AddFood(new FoodInstance(Scene.Blueprints[1], ++nextId, true));
+		TrayFood food = Plates()[1].AddFood(Table.Whole(1));
 		Play.More("wait 0.1");
 		Vector3 p = food.transform.position;
-		Play.More("press 1 " + At(p), "move 1 " + At(p + new Vector3(3, 0, 0)), "move 1 " + At(p + new Vector3(6, 0, 0)), "wait 0.2");
+		Play.More("press 1 " + Table.At(p), "move 1 " + Table.At(p + new Vector3(3, 0, 0)), "move 1 " + Table.At(p + new Vector3(6, 0, 0)), "wait 0.2");
 		Assert.Equal(TrayFood.DraggedStates.Static, food.dragState);
 		float scrolled = Tray.TrayStuffHolder.localPosition.x;
 		Assert.True(scrolled < -11f);
 		// Up: the food is lifted and the tray no longer follows the finger.
-		Play.More("move 1 " + At(p + new Vector3(6, 5, 0)), "move 1 " + At(p + new Vector3(9, 5, 0)));
+		Play.More("move 1 " + Table.At(p + new Vector3(6, 5, 0)), "move 1 " + Table.At(p + new Vector3(9, 5, 0)));
 		Assert.Equal(TrayFood.DraggedStates.Dragged, food.dragState);
 		Assert.Equal(scrolled, Tray.TrayStuffHolder.localPosition.x, 1);
 	}
@@ -122,7 +105,7 @@ public class TrayTests
 	public void FoodDroppedOnAPlateLandsThere()
 	{
 		Play.Run(OpenTray);
-		FoodGameObject tomato = TableFood(0, 0);
+		FoodGameObject tomato = Table.Put(0, 0);
 		Play.More("wait 0.5");
 		FoodInstance instance = tomato.Instance;
 		TrayPlate plate = Plates()[1];
@@ -138,8 +121,8 @@ public class TrayTests
 	public void SlicesOfOneFoodShareAPlateAndOtherFoodTakesTheNextFreeOne()
 	{
 		Play.Run(OpenTray);
-		FoodGameObject tomato = TableFood(0, -4);
-		FoodGameObject carrot = TableFood(1, 4);
+		FoodGameObject tomato = Table.Put(-4, 0);
+		FoodGameObject carrot = Table.Put(4, 1);
 		Play.More("wait 0.5");
 		NativeBox2D.FoodSlicerOutput cut = tomato.Instance.Cut(new Vector2(-4, 6), new Vector2(-4, -2), null);
 		Assert.Equal(2, cut.CutCount);
@@ -163,9 +146,9 @@ public class TrayTests
 			slice.DisplayMesh = new Mesh();
 			plates[0].AddFood(slice);
 		}
-		plates[1].AddFood(new FoodInstance(Scene.Blueprints[0], ++nextId, true));
-		FoodGameObject tomato = TableFood(0, -4);
-		FoodGameObject whole = TableFood(0, 4);
+		plates[1].AddFood(Table.Whole(0));
+		FoodGameObject tomato = Table.Put(-4, 0);
+		FoodGameObject whole = Table.Put(4, 0);
 		Play.More("wait 0.5");
 		NativeBox2D.FoodSlicerOutput cut = tomato.Instance.Cut(new Vector2(-4, 6), new Vector2(-4, -2), null);
 		Play.More("wait 0.5");
@@ -186,9 +169,9 @@ public class TrayTests
 	{
 		Play.Run(OpenTray);
 		foreach (TrayPlate plate in Plates()) {
-			plate.AddFood(new FoodInstance(Scene.Blueprints[2], ++nextId, true));
+			plate.AddFood(Table.Whole(2));
 		}
-		FoodGameObject tomato = TableFood(0, 0);
+		FoodGameObject tomato = Table.Put(0, 0);
 		Play.More("wait 0.5");
 		Drop(tomato, Plates()[1].transform.position);
 		Play.More("wait 1");
@@ -203,16 +186,16 @@ public class TrayTests
 	{
 		Play.Run(OpenTray);
 		TrayPlate plate = Plates()[1];
-		FoodInstance instance = new FoodInstance(Scene.Blueprints[1], ++nextId, true);
+		FoodInstance instance = Table.Whole(1);
 		TrayFood food = plate.AddFood(instance);
 		Play.More("wait 0.1");
 		Vector3 p = food.transform.position;
 		// A small move does not lift it; a drag up does, and off the tray it is food again.
-		Play.More("press 1 " + At(p), "move 1 " + At(p + new Vector3(0, 0.1f, 0)));
+		Play.More("press 1 " + Table.At(p), "move 1 " + Table.At(p + new Vector3(0, 0.1f, 0)));
 		Assert.Equal(TrayFood.DraggedStates.Static, food.dragState);
-		Play.More("move 1 " + At(p + new Vector3(0, 1.5f, 0)));
+		Play.More("move 1 " + Table.At(p + new Vector3(0, 1.5f, 0)));
 		Assert.Equal(TrayFood.DraggedStates.Dragged, food.dragState);
-		Play.More("move 1 " + At(p + new Vector3(0, 5f, -2f)), "move 1 " + At(new Vector3(0, 6, 0)), "wait 0.5");
+		Play.More("move 1 " + Table.At(p + new Vector3(0, 5f, -2f)), "move 1 " + Table.At(new Vector3(0, 6, 0)), "wait 0.5");
 		Assert.Empty(plate.GetTrayFoods());
 		Assert.NotNull(instance.Object);
 		Assert.True(instance.Object.drag.Dragging());
@@ -225,18 +208,19 @@ public class TrayTests
 	{
 		Play.Run(OpenTray);
 		TrayPlate[] plates = Plates();
-		TrayFood food = plates[1].AddFood(new FoodInstance(Scene.Blueprints[1], ++nextId, true));
+		TrayFood food = plates[1].AddFood(Table.Whole(1));
 		Play.More("wait 0.1");
 		Vector3 p = food.transform.position;
 		// Between two plates: back to its own.
-		Play.More("press 1 " + At(p), "move 1 " + At(p + new Vector3(0, 1.5f, 0)));
+		Play.More(Table.Lift(p));
 		Assert.Empty(plates[1].GetTrayFoods());
-		Play.More("move 1 " + At(p + new Vector3(4.1f, 1.5f, 0)), "release 1", "wait 1");
+		Play.More("move 1 " + Table.At(p + new Vector3(4.1f, 1.5f, 0)), "release 1", "wait 1");
 		Assert.Equal(TrayFood.DraggedStates.Static, food.dragState);
 		Assert.Equal(new[] { food }, plates[1].GetTrayFoods());
 		Assert.Equal(0f, food.transform.localPosition.magnitude, 1);
 		// On a plate: it moves there.
-		Play.More("press 1 " + At(p), "move 1 " + At(p + new Vector3(0, 1.5f, 0)), "move 1 " + At(plates[0].transform.position), "release 1", "wait 1");
+		Play.More(Table.Lift(p, plates[0].transform.position));
+		Play.More("release 1", "wait 1");
 		Assert.Empty(plates[1].GetTrayFoods());
 		Assert.Same(plates[0], food.Spot);
 		Assert.Equal(new[] { food }, plates[0].GetTrayFoods());
@@ -252,8 +236,8 @@ public class TrayTests
 			juicer.AbsorbExtraFoodPieces = true;
 		});
 		Play.More("wait 0.5");
-		FoodGameObject tomato = TableFood(0, -3);
-		FoodGameObject carrot = TableFood(1, 3);
+		FoodGameObject tomato = Table.Put(-3, 0);
+		FoodGameObject carrot = Table.Put(3, 1);
 		FoodInstance tomatoInstance = tomato.Instance, carrotInstance = carrot.Instance;
 		Play.More("wait 0.5");
 		FoodController.Instance.SelectFood(tomatoInstance);
@@ -263,7 +247,8 @@ public class TrayTests
 		Assert.Equal(new[] { "Carrot" }, Foods(spot));
 		Play.More(OpenTray);
 		Vector3 p = spot.transform.position;
-		Play.More("press 1 " + At(p), "move 1 " + At(p + Vector3.up * 1.5f), "move 1 " + At(p + Vector3.up * 5), "move 1 " + At(new Vector3(0, 8, 0)), "wait 0.5");
+		Play.More(Table.Lift(p, p + Vector3.up * 5, new Vector3(0, 8, 0)));
+		Play.More("wait 0.5");
 		// Taking the carrot put the tomato past the juicer's one food: it flies to a new temp spot.
 		TrayTemporarySpot[] spots = UnityEngine.Object.FindObjectsOfType<TrayTemporarySpot>();
 		Assert.Equal(new[] { "Tomato" }, spots.SelectMany(Foods).ToArray());
