@@ -51,17 +51,13 @@ public static partial class Scene
 		main.AddComponent<GameCamera>();
 
 		GameObject tray = Root("TrayCamera", 0, 5, -20);
-		Camera trayCam = tray.AddComponent<Camera>();
-		trayCam.cullingMask = 1 << TrayLayer;
-		trayCam.depth = 1;
+		tray.AddComponent<Camera>().cullingMask = 1 << TrayLayer;
 		tray.AddComponent<TrayCamera>();
 		tray.AddComponent<CullableCamera>();
 
 		// The GUI lives apart, around (200, 0, 0), out of the main camera's view.
 		GameObject gui = Root("GuiCamera", 200, 0, -10);
-		Camera guiCam = gui.AddComponent<Camera>();
-		guiCam.cullingMask = 1 << GuiLayer;
-		guiCam.depth = 2;
+		gui.AddComponent<Camera>().cullingMask = 1 << GuiLayer;
 		gui.AddComponent<GuiCamera>();
 	}
 

@@ -39,7 +39,6 @@ public static class Script
 					touch.fingerId = int.Parse(w[1]);
 					touch.position = Point(w);
 					touch.phase = TouchPhase.Began;
-					touch.tapCount = 1;
 					fingers.Add(touch);
 					Frame();
 					break;
@@ -73,7 +72,6 @@ public static class Script
 		if (i < 0) throw new InvalidOperationException("finger " + finger + " is not down");
 		Touch touch = fingers[i];
 		if (position.HasValue) {
-			touch.deltaPosition = position.Value - touch.position;
 			touch.position = position.Value;
 		}
 		touch.phase = phase;
@@ -89,8 +87,6 @@ public static class Script
 		for (int i = 0; i < fingers.Count; i++) {
 			Touch touch = fingers[i];
 			touch.phase = TouchPhase.Stationary;
-			touch.deltaPosition = Vector2.zero;
-			touch.deltaTime = FrameTime;
 			fingers[i] = touch;
 		}
 	}

@@ -5,18 +5,14 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
 	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
 	public class AnimationClip : Object
 	{
 		public float length;
 		public WrapMode wrapMode;
-
-		public AnimationClip() { }
 
 		// For the scene built in code: a clip of that name and length.
 		public AnimationClip(string name, float length, WrapMode wrapMode = WrapMode.Default)
@@ -29,7 +25,6 @@ namespace UnityEngine
 
 	public class AnimationState
 	{
-		public string name;
 		public AnimationClip clip;
 		public float speed = 1f;
 		public float time;
@@ -41,11 +36,7 @@ namespace UnityEngine
 
 		public float length { get { return clip.length; } }
 
-		public float normalizedTime
-		{
-			get { return length > 0f ? time / length : 0f; }
-			set { time = value * length; }
-		}
+		public float normalizedTime { get { return length > 0f ? time / length : 0f; } }
 
 		internal bool looping { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong; } }
 
@@ -113,7 +104,7 @@ namespace UnityEngine
 		void MakeState(AnimationClip c, string stateName)
 		{
 			if (c == null) return;
-			m_States[stateName] = new AnimationState { name = stateName, clip = c, wrapMode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode };
+			m_States[stateName] = new AnimationState { clip = c, wrapMode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode };
 		}
 
 		public AnimationState this[string name]
@@ -144,7 +135,7 @@ namespace UnityEngine
 
 		public bool Play() { return clip != null && Play(clip.name); }
 
-		public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
+		public bool Play(string animation)
 		{
 			AnimationState s = this[animation];
 			if (s == null) return false;
@@ -153,13 +144,13 @@ namespace UnityEngine
 			return true;
 		}
 
-		public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer)
+		public void CrossFade(string animation, float fadeLength = 0.3f)
 		{
 			AnimationState s = this[animation];
 			if (s != null) StartFade(s, fadeLength);
 		}
 
-		public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
+		public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers)
 		{
 			AnimationState s = this[animation];
 			if (s == null) return null;
@@ -167,13 +158,6 @@ namespace UnityEngine
 			m_LastQueued = s;
 			RunQueue();
 			return s;
-		}
-
-		public void Stop()
-		{
-			foreach (AnimationState s in states.Values) s.Stop();
-			m_Queue.Clear();
-			m_LastQueued = null;
 		}
 
 		public void Stop(string name)
@@ -225,7 +209,7 @@ namespace UnityEngine
 				if (playAutomatically && clip != null && !isPlaying) Play();
 			}
 			float dt = Time.deltaTime;
-			foreach (AnimationState s in new List<AnimationState>(states.Values)) {
+			foreach (AnimationState s in states.Values) {
 				if (!s.enabled) continue;
 				s.time += dt * s.speed;
 				if (s.fadeOut > 0f) {

@@ -11,8 +11,6 @@ namespace UnityEngine
 		public float inTangent;
 		public float outTangent;
 
-		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-
 		public Keyframe(float time, float value, float inTangent, float outTangent)
 		{
 			this.time = time;
@@ -26,19 +24,12 @@ namespace UnityEngine
 	{
 		Keyframe[] m_Keys;
 
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-		// Kept sorted by time; read and written as copies, as in the engine.
-		public Keyframe[] keys
+		// Keeps a copy of the keys, sorted by time.
+		public AnimationCurve(params Keyframe[] keys)
 		{
-			get { return (Keyframe[])m_Keys.Clone(); }
-			set {
-				m_Keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-				Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
-			}
+			m_Keys = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
+			Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
 		}
-
-		public int length { get { return m_Keys.Length; } }
 
 		public float Evaluate(float time)
 		{

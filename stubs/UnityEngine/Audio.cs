@@ -44,9 +44,8 @@ namespace UnityEngine
 		// The clip ends once its length has passed at this pitch, unless it loops.
 		internal override void EngineUpdate()
 		{
-			float step = Time.deltaTime * Mathf.Abs(pitch);
 			if (!m_Playing || clip == null) return;
-			time += step;
+			time += Time.deltaTime * Mathf.Abs(pitch);
 			if (time < clip.length) return;
 			if (loop && clip.length > 0f) time %= clip.length;
 			else Stop();

@@ -9,15 +9,9 @@ namespace UnityEngine
 		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
 		public int cullingMask = -1;
-		public float depth;
-		float m_Aspect = -1f;
 
-		// Screen.width / Screen.height unless set.
-		public float aspect
-		{
-			get { return m_Aspect > 0f ? m_Aspect : (float)Screen.width / Screen.height; }
-			set { m_Aspect = value; }
-		}
+		// Screen.width / Screen.height.
+		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
 		// The enabled camera on "Main Camera" (or tagged MainCamera), else the first enabled one.
 		public static Camera main
@@ -57,8 +51,7 @@ namespace UnityEngine
 		public Vector3 ViewportToWorldPoint(Vector3 position)
 		{
 			float h = Mathf.Tan(fieldOfView * Mathf.Deg2Rad * 0.5f) * position.z;
-			Vector3 c = new Vector3((position.x * 2f - 1f) * h * aspect, (position.y * 2f - 1f) * h, -position.z);
-			return worldToCameraMatrix.inverse.MultiplyPoint3x4(c);
+			return transform.position + transform.rotation * new Vector3((position.x * 2f - 1f) * h * aspect, (position.y * 2f - 1f) * h, position.z);
 		}
 
 		public Vector3 ScreenToViewportPoint(Vector3 position)

@@ -1,6 +1,6 @@
 // The engine stand-in: Instantiate's copy of an object with its children and components. Engine
-// components keep all their fields; scripts keep their serialized ones (public or [SerializeField],
-// of a serializable type). References into the copied tree point into the copy.
+// components keep all their fields; scripts keep their serialized ones (public, of a serializable
+// type). References into the copied tree point into the copy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -61,7 +61,7 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 				{
 					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || f.IsDefined(typeof(CompilerGeneratedAttribute))) continue;
-					if (!engine && (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || !Serializable(f.FieldType))) continue;
+					if (!engine && (!f.IsPublic || !Serializable(f.FieldType))) continue;
 					f.SetValue(to, Copy(f.GetValue(from), map, engine));
 				}
 			}
@@ -94,8 +94,8 @@ namespace UnityEngine
 			Type type = value.GetType();
 			if (engine || type.IsValueType || type == typeof(string) || type.Assembly == typeof(Object).Assembly) return value;
 			object copy = RuntimeHelpers.GetUninitializedObject(type);
-			foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-				if (f.IsPublic || f.IsDefined(typeof(SerializeField))) f.SetValue(copy, Copy(f.GetValue(value), map, false));
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+				f.SetValue(copy, Copy(f.GetValue(value), map, false));
 			return copy;
 		}
 	}

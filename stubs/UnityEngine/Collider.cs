@@ -6,15 +6,13 @@ namespace UnityEngine
 {
 	public class Collider : Component
 	{
-		public bool enabled = true;
-
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
 		// A collider of an inactive object is out of the physics scene and is never hit.
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
 			hitInfo = new RaycastHit();
-			return enabled && gameObject.activeInHierarchy && Cast(ray, 0f, maxDistance, ref hitInfo);
+			return gameObject.activeInHierarchy && Cast(ray, 0f, maxDistance, ref hitInfo);
 		}
 
 		// A ray (radius 0) or a sphere of that radius moved along the ray; fills the hit when it meets.
@@ -26,7 +24,18 @@ namespace UnityEngine
 		public Vector3 center;
 		public Vector3 size = Vector3.one;
 
-		public override Bounds bounds { get { return Renderer.TransformBounds(transform.localToWorldMatrix, new Bounds(center, size)); } }
+		public override Bounds bounds { get { return TransformBounds(transform.localToWorldMatrix, new Bounds(center, size)); } }
+
+		// The axis-aligned box around a local box carried by the matrix.
+		static Bounds TransformBounds(Matrix4x4 m, Bounds b)
+		{
+			Vector3 e = b.extents;
+			Vector3 ext = new Vector3(
+				Mathf.Abs(m.m00) * e.x + Mathf.Abs(m.m01) * e.y + Mathf.Abs(m.m02) * e.z,
+				Mathf.Abs(m.m10) * e.x + Mathf.Abs(m.m11) * e.y + Mathf.Abs(m.m12) * e.z,
+				Mathf.Abs(m.m20) * e.x + Mathf.Abs(m.m21) * e.y + Mathf.Abs(m.m22) * e.z);
+			return new Bounds(m.MultiplyPoint3x4(b.center), ext * 2f);
+		}
 
 		// Slab test in the box's space; a sphere cast grows the box by the radius measured in that
 		// space (so a sphere becomes an ellipsoid-sized box under non-uniform scale: plain but enough
@@ -39,8 +48,6 @@ namespace UnityEngine
 			Vector3 ld = toLocal.MultiplyVector(ray.direction);
 			float[] o = { lo.x, lo.y, lo.z }, d = { ld.x, ld.y, ld.z }, sz = { size.x, size.y, size.z };
 			float tNear = float.NegativeInfinity, tFar = float.PositiveInfinity;
-			int axis = 0;
-			float sign = 1f;
 			for (int i = 0; i < 3; i++) {
 				float scale = new Vector3(toWorld[0, i], toWorld[1, i], toWorld[2, i]).magnitude;
 				float half = sz[i] * 0.5f + (radius > 0f && scale > 0f ? radius / scale : 0f);
@@ -50,9 +57,8 @@ namespace UnityEngine
 				}
 				float t1 = (-half - o[i]) / d[i];
 				float t2 = (half - o[i]) / d[i];
-				float s = -1f;
-				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; s = 1f; }
-				if (t1 > tNear) { tNear = t1; axis = i; sign = s; }
+				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+				if (t1 > tNear) tNear = t1;
 				if (t2 < tFar) tFar = t2;
 			}
 			if (tNear > tFar || tFar < 0f) return false;
@@ -62,11 +68,8 @@ namespace UnityEngine
 				tNear = 0f;
 			}
 			if (tNear > maxDistance) return false;
-			Vector3 n = new Vector3(toLocal[axis, 0], toLocal[axis, 1], toLocal[axis, 2]) * sign;
 			hit.collider = this;
 			hit.distance = tNear;
-			hit.normal = n.normalized;
-			hit.point = ray.GetPoint(tNear) - hit.normal * radius;
 			return true;
 		}
 	}

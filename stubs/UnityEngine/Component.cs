@@ -1,6 +1,4 @@
 // The engine stand-in: components, behaviours and the engine's per-frame hook for its own parts.
-using System;
-
 namespace UnityEngine
 {
 	public class Component : Object
@@ -8,23 +6,16 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
 		public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public T[] GetComponents<T>() where T : class { return gameObject.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() where T : class { return gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : class { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-
-		/// <summary>The engine's own per-frame work (animation, audio), after Update and before LateUpdate.</summary>
-		internal virtual void EngineUpdate() { }
 	}
 
 	public class Behaviour : Component
@@ -43,5 +34,7 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>The engine's own per-frame work (animation, audio), after Update and before LateUpdate.</summary>
+		internal virtual void EngineUpdate() { }
 	}
 }

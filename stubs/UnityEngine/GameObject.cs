@@ -13,8 +13,6 @@ namespace UnityEngine
 		public int layer;
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -34,8 +32,6 @@ namespace UnityEngine
 		/// <summary>In the running scene: not a prefab nor part of one, and not destroyed.</summary>
 		internal bool inScene { get { return !destroyed && !transform.root.gameObject.prefab; } }
 
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-
 		public void SetActive(bool value)
 		{
 			if (value == activeSelfValue) return;
@@ -47,12 +43,6 @@ namespace UnityEngine
 		public T GetComponent<T>() where T : class
 		{
 			foreach (Component c in components) if (c is T t && !c.destroyed) return t;
-			return null;
-		}
-
-		public Component GetComponent(Type type)
-		{
-			foreach (Component c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
 			return null;
 		}
 
@@ -93,7 +83,5 @@ namespace UnityEngine
 			if (inScene && activeInHierarchy) Host.Awaken(c);
 			return c;
 		}
-
-		public override string name { get { return base.name; } set { base.name = value; } }
 	}
 }

@@ -50,8 +50,8 @@ namespace UnityEngine
 			StartPass();
 			Send("Update");
 			RunCoroutines(Phase.Update);
-			foreach (Component c in Live<Component>())
-				if (!(c is Behaviour b) || b.enabled) c.EngineUpdate();
+			foreach (Behaviour b in Live<Behaviour>())
+				if (b.enabled) b.EngineUpdate();
 			Send("LateUpdate");
 			RunCoroutines(Phase.EndOfFrame);
 			DestroyPending();
@@ -72,13 +72,12 @@ namespace UnityEngine
 
 		internal static void Register(GameObject go) { objects.Add(go); }
 
-		/// <summary>Components (or objects) of active objects in the running scene, in creation order.</summary>
+		/// <summary>Components of active objects in the running scene, in creation order.</summary>
 		internal static IEnumerable<T> Live<T>() where T : class
 		{
 			foreach (GameObject go in objects.ToArray())
 			{
 				if (!go.inScene || !go.activeInHierarchy) continue;
-				if (go is T g) yield return g;
 				foreach (Component c in go.components.ToArray()) if (c is T t && !c.destroyed) yield return t;
 			}
 		}
@@ -142,14 +141,15 @@ namespace UnityEngine
 		static void Send(string message)
 		{
 			foreach (MonoBehaviour mb in Live<MonoBehaviour>())
-				if (mb.started && mb.enabled && !mb.destroyed) Call(mb, message);
+				if (mb.started && mb.enabled) Call(mb, message);
 		}
 
 		static void RunCoroutines(Phase phase)
 		{
 			foreach (MonoBehaviour mb in Live<MonoBehaviour>())
-				foreach (Coroutine c in mb.coroutines.ToArray())
-					if (c.Ready(phase)) c.Step();
+				if (mb.coroutines.Count > 0)
+					foreach (Coroutine c in mb.coroutines.ToArray())
+						if (c.Ready(phase)) c.Step();
 		}
 
 		internal static void ScheduleDestroy(Object obj, float t) { pendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t)); }

@@ -35,18 +35,7 @@ namespace UnityEngine
 		public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
 
 		public void SetFloat(int nameID, float value) { m_Props[nameID] = value; }
-		public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
-		public float GetFloat(int nameID) { return Get(nameID, 0f); }
-		public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
-
 		public void SetVector(int nameID, Vector4 value) { m_Props[nameID] = value; }
-		public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
-		public Vector4 GetVector(int nameID) { return Get(nameID, new Vector4()); }
-		public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
-
 		public void SetTexture(int nameID, Texture value) { m_Props[nameID] = value; }
-		public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
-		public Texture GetTexture(int nameID) { return Get<Texture>(nameID, null); }
-		public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
 	}
 }

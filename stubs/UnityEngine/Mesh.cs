@@ -1,7 +1,5 @@
 // Part of the engine stand-in (UnityEngine replacement written from the game's calls): mesh data.
 // As in the engine, the array properties hand out a fresh copy on every read and copy on write.
-using System;
-
 namespace UnityEngine
 {
 	public sealed class Mesh : Object
@@ -25,12 +23,6 @@ namespace UnityEngine
 		public Vector3[] normals { get { return Copy(m_Normals); } set { m_Normals = Copy(value); } }
 		public Color32[] colors32 { get { return Copy(m_Colors); } set { m_Colors = Copy(value); } }
 
-		public Color[] colors
-		{
-			get { return Array.ConvertAll(m_Colors, c => (Color)c); }
-			set { m_Colors = value == null ? new Color32[0] : Array.ConvertAll(value, c => (Color32)c); }
-		}
-
 		public int vertexCount { get { return m_Vertices.Length; } }
 
 		public void RecalculateBounds()
@@ -42,15 +34,5 @@ namespace UnityEngine
 		}
 
 		public void MarkDynamic() { }
-
-		public void Clear()
-		{
-			m_Vertices = new Vector3[0];
-			m_Triangles = new int[0];
-			m_Uv = new Vector2[0];
-			m_Normals = new Vector3[0];
-			m_Colors = new Color32[0];
-			bounds = new Bounds();
-		}
 	}
 }

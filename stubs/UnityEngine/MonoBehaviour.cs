@@ -35,13 +35,6 @@ namespace UnityEngine
 			foreach (Coroutine c in coroutines.ToArray()) if (c.methodName == methodName) c.Stop();
 		}
 
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in coroutines.ToArray()) if (c.routine == routine) c.Stop();
-		}
-
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-
 		public void StopAllCoroutines() { foreach (Coroutine c in coroutines.ToArray()) c.Stop(); }
 	}
 

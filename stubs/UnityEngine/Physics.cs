@@ -8,11 +8,7 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider;
-		public Vector3 point;
-		public Vector3 normal;
 		public float distance;
-
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public static class Physics
@@ -53,13 +49,13 @@ namespace UnityEngine
 			return Cast(new Ray(origin, direction), radius, maxDistance, layerMask);
 		}
 
-		// Every enabled collider on an active object of the running scene whose layer is in the
-		// mask, nearest first (ties in scene order).
+		// Every collider on an active object of the running scene whose layer is in the mask,
+		// nearest first (ties in scene order).
 		static RaycastHit[] Cast(Ray ray, float radius, float maxDistance, int layerMask)
 		{
 			List<RaycastHit> hits = new List<RaycastHit>();
 			foreach (Collider c in Object.FindObjectsOfType<Collider>()) {
-				if (!c.enabled || ((1 << c.gameObject.layer) & layerMask) == 0) continue;
+				if (((1 << c.gameObject.layer) & layerMask) == 0) continue;
 				RaycastHit hit = new RaycastHit();
 				if (c.Cast(ray, radius, maxDistance, ref hit)) hits.Add(hit);
 			}

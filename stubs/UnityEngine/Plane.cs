@@ -14,8 +14,8 @@ namespace UnityEngine {
 			m_Distance = d;
 		}
 
-		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-		public float distance { get { return m_Distance; } set { m_Distance = value; } }
+		public Vector3 normal { get { return m_Normal; } }
+		public float distance { get { return m_Distance; } }
 
 		public float GetDistanceToPoint(Vector3 p) { return Vector3.Dot(m_Normal, p) + m_Distance; }
 		public bool GetSide(Vector3 p) { return Vector3.Dot(m_Normal, p) + m_Distance > 0f; }

@@ -24,8 +24,6 @@ namespace UnityEngine
 		public static void Log(object message) { System.Console.WriteLine(message); }
 		public static void LogException(System.Exception e) { Host.Report(e); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 	}
 }

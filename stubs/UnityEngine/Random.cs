@@ -1,19 +1,10 @@
 // Part of the engine stand-in (UnityEngine replacement written from the game's calls): Random.
 namespace UnityEngine {
-	// Backed by System.Random; set seed (or InitState) to repeat a run.
+	// Backed by System.Random; InitState to repeat a run.
 	public static class Random {
-		static int s_Seed = System.Environment.TickCount;
-		static System.Random s_Rng = new System.Random(s_Seed);
+		static System.Random s_Rng = new System.Random();
 
-		public static int seed {
-			get { return s_Seed; }
-			set { InitState(value); }
-		}
-
-		public static void InitState(int seed) {
-			s_Seed = seed;
-			s_Rng = new System.Random(seed);
-		}
+		public static void InitState(int seed) { s_Rng = new System.Random(seed); }
 
 		// In [0, 1], both ends included.
 		public static float value { get { return (float)(s_Rng.Next(0x1000001) / (double)0x1000000); } }
@@ -23,6 +14,5 @@ namespace UnityEngine {
 
 		// min inclusive, max exclusive; min when the range is empty.
 		public static int Range(int min, int max) { return max > min ? s_Rng.Next(min, max) : min; }
-
 	}
 }

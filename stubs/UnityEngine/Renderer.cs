@@ -1,5 +1,5 @@
-// Part of the engine stand-in (UnityEngine replacement written from the game's calls): renderers
-// and mesh filters. Nothing is drawn; they keep the state the game reads back.
+// Part of the engine stand-in (UnityEngine replacement written from the game's calls): renderers.
+// Nothing is drawn; they keep the state the game reads back.
 using System;
 
 namespace UnityEngine
@@ -27,7 +27,6 @@ namespace UnityEngine
 				}
 				return (Material[])sharedMaterials.Clone();
 			}
-			set { sharedMaterials = (Material[])value.Clone(); m_Instanced = true; }
 		}
 
 		public Material material
@@ -36,47 +35,11 @@ namespace UnityEngine
 			set { sharedMaterial = value; m_Instanced = true; }
 		}
 
-		// The world box around the mesh's bounds (a point at the position when there is no mesh).
-		public Bounds bounds
-		{
-			get {
-				Mesh mesh = GetMesh();
-				return mesh == null ? new Bounds(transform.position, Vector3.zero) : TransformBounds(transform.localToWorldMatrix, mesh.bounds);
-			}
-		}
-
-		internal virtual Mesh GetMesh()
-		{
-			MeshFilter f = GetComponent<MeshFilter>();
-			return f != null ? f.sharedMesh : null;
-		}
-
-		// The axis-aligned box around a local box carried by the matrix.
-		internal static Bounds TransformBounds(Matrix4x4 m, Bounds b)
-		{
-			Vector3 e = b.extents;
-			Vector3 ext = new Vector3(
-				Mathf.Abs(m.m00) * e.x + Mathf.Abs(m.m01) * e.y + Mathf.Abs(m.m02) * e.z,
-				Mathf.Abs(m.m10) * e.x + Mathf.Abs(m.m11) * e.y + Mathf.Abs(m.m12) * e.z,
-				Mathf.Abs(m.m20) * e.x + Mathf.Abs(m.m21) * e.y + Mathf.Abs(m.m22) * e.z);
-			return new Bounds(m.MultiplyPoint3x4(b.center), ext * 2f);
-		}
+		// Nothing is drawn, so there is no mesh to measure: a point at the position.
+		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 
 	public class MeshRenderer : Renderer { }
 
-	public class SkinnedMeshRenderer : Renderer
-	{
-		public Mesh sharedMesh;
-
-		internal override Mesh GetMesh() { return sharedMesh; }
-	}
-
-	public class MeshFilter : Component
-	{
-		public Mesh sharedMesh;
-
-		// Nothing edits a filter's mesh in place, so the engine's per-filter copy is left out.
-		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
-	}
+	public class SkinnedMeshRenderer : Renderer { }
 }
