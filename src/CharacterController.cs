@@ -183,10 +183,10 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		state = CharacterState.IDLE;
 		
 		
-		cm = SingleBehaviour<CharacterMouth>.Instance;
-		cec = SingleBehaviour<CharacterEyesController>.Instance;
-		drinkingGlass = SingleBehaviour<DrinkingGlass>.Instance;
-		fc = SingleBehaviour<FoodController>.Instance;
+		cm = CharacterMouth.Instance;
+		cec = CharacterEyesController.Instance;
+		drinkingGlass = DrinkingGlass.Instance;
+		fc = FoodController.Instance;
 
 		trans = transform;
 		orgRotY = trans.eulerAngles.y;
@@ -213,7 +213,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 	{
 		FoodGameObject fgo = cm.GotFood();
 		bool gotDrink = drinkingGlass != null && drinkingGlass.GotDrink();  
-		bool doDrink = gotDrink && SingleBehaviour<DrinkingStraw>.Instance != null && SingleBehaviour<DrinkingStraw>.Instance.CanDrink();
+		bool doDrink = gotDrink && DrinkingStraw.Instance != null && DrinkingStraw.Instance.CanDrink();
 		
 		
 		if(state == CharacterState.IDLE)
@@ -237,11 +237,11 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				{
 					lookAtFoodRandomlyTimer = Random.Range(5f, 8f);
 					
-					FoodGameObject fgo1 = SingleBehaviour<FoodController>.Instance.GetRandomActiveFood();
+					FoodGameObject fgo1 = FoodController.Instance.GetRandomActiveFood();
 
 					// The previous idle sound is faded before a new one is started, so idle sounds
 					// never stack.
-					SingleBehaviour<SimplyAudio>.Instance.FadeOutEffectByPlayId(lastIdleSoundPlayID, 0.12f);
+					SimplyAudio.Instance.FadeOutEffectByPlayId(lastIdleSoundPlayID, 0.12f);
 					
 					if(fgo1 != null)
 					{
@@ -249,19 +249,19 @@ public class CharacterController : SingleBehaviour<CharacterController>
 						// look.
 						if(lastLookAtFood == null || lastLookAtFood != fgo1)
 						{
-							lastIdleSoundPlayID = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(IdleLookingEffect, 1, -1).PlayID;
+							lastIdleSoundPlayID = SimplyAudio.Instance.PlayEffect(IdleLookingEffect, 1, -1).PlayID;
 							cec.LookAtFood(fgo1, 4);		
 							lastLookAtFood = fgo1;
 						}
 						else
 						{
-							lastIdleSoundPlayID = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(IdleEffect, 1, -1).PlayID;
+							lastIdleSoundPlayID = SimplyAudio.Instance.PlayEffect(IdleEffect, 1, -1).PlayID;
 						}
 
 					}
 					else
 					{
-						lastIdleSoundPlayID = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(IdleEffect, 1, -1).PlayID;
+						lastIdleSoundPlayID = SimplyAudio.Instance.PlayEffect(IdleEffect, 1, -1).PlayID;
 					}
 				}
 			}
@@ -294,9 +294,9 @@ public class CharacterController : SingleBehaviour<CharacterController>
 			lookAtFoodRandomlyTimer = Random.Range(5f, 8f);
 		}
 		
-		if(SingleBehaviour<GameCamera>.Instance != null)
+		if(GameCamera.Instance != null)
 		{
-			Vector3 direction = SingleBehaviour<GameCamera>.Instance.trans.position - transform.position;
+			Vector3 direction = GameCamera.Instance.trans.position - transform.position;
 			// The angle is taken in the XY plane, offset so that a camera straight above gives 0.
 			// The eyes get 75% of it and the body turns halfway from its starting yaw toward it.
 			float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg - 90;
@@ -314,7 +314,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		
 		float delay = 0;
 
-		SingleBehaviour<SimplyAudio>.Instance.PlayEffect(GreetingEffect);
+		SimplyAudio.Instance.PlayEffect(GreetingEffect);
 			
 		anim.CrossFadeQueued(GreetingClip.name, 0.12f, QueueMode.CompleteOthers);
 		// The fade time is subtracted so that IDLE is restored right as the greeting blends out.
@@ -407,9 +407,9 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		state = CharacterState.REACTING;
 		
 		float delay = 0;
-		SingleBehaviour<SimplyAudio>.Instance.FadeOutEffectByPlayId(lastIdleSoundPlayID, 0.12f);
-		SingleBehaviour<SimplyAudio>.Instance.FadeOutEffectByPlayId(lastReactPlayId, 0.12f);
-		lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(HotFoodEffect, 1, -1).PlayID;
+		SimplyAudio.Instance.FadeOutEffectByPlayId(lastIdleSoundPlayID, 0.12f);
+		SimplyAudio.Instance.FadeOutEffectByPlayId(lastReactPlayId, 0.12f);
+		lastReactPlayId = SimplyAudio.Instance.PlayEffect(HotFoodEffect, 1, -1).PlayID;
 				
 		anim.CrossFadeQueued(HotFoodClip.name, 0.12f, QueueMode.CompleteOthers);
 		// Returns to IDLE at 80% of the clip, so food can be offered before the reaction fully
@@ -426,8 +426,8 @@ public class CharacterController : SingleBehaviour<CharacterController>
 	IEnumerator ReactCO(FoodValue value) 
 	{
 		state = CharacterState.REACTING;
-		SingleBehaviour<SimplyAudio>.Instance.FadeOutEffectByPlayId(lastIdleSoundPlayID, 0.12f);
-		SingleBehaviour<SimplyAudio>.Instance.FadeOutEffectByPlayId(lastReactPlayId, 0.12f);
+		SimplyAudio.Instance.FadeOutEffectByPlayId(lastIdleSoundPlayID, 0.12f);
+		SimplyAudio.Instance.FadeOutEffectByPlayId(lastReactPlayId, 0.12f);
 		float delay = 0;
 		
 		switch(value)
@@ -438,14 +438,14 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				
 				if(r == 0)
 				{
-					lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(HappyReactionEffect1, 1, -1).PlayID;
+					lastReactPlayId = SimplyAudio.Instance.PlayEffect(HappyReactionEffect1, 1, -1).PlayID;
 					
 					anim.CrossFadeQueued(HappyReactionClip1.name, 0.12f, QueueMode.CompleteOthers);
 					delay += (HappyReactionClip1.length - 0.12f) * 0.8f;
 				}
 				else
 				{
-					lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(HappyReactionEffect2, 1, -1).PlayID;
+					lastReactPlayId = SimplyAudio.Instance.PlayEffect(HappyReactionEffect2, 1, -1).PlayID;
 					
 					anim.CrossFadeQueued(HappyReactionClip2.name, 0.12f, QueueMode.CompleteOthers);
 					delay += (HappyReactionClip2.length - 0.12f) * 0.8f;
@@ -455,7 +455,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				
 		case FoodValue.HATE:
 		case FoodValue.IGNORE:
-			lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(DislikeReactionEffect, 1, -1).PlayID;
+			lastReactPlayId = SimplyAudio.Instance.PlayEffect(DislikeReactionEffect, 1, -1).PlayID;
 		
 			anim.CrossFadeQueued(DislikeReactionClip.name, 0.12f, QueueMode.CompleteOthers);
 			delay += (DislikeReactionClip.length - 0.12f) * 0.8f;
@@ -500,8 +500,8 @@ public class CharacterController : SingleBehaviour<CharacterController>
 	IEnumerator ReactCombineCo(FoodGameObject fgo, AnimationClip reactClip, SAEffect reactEffect)
 	{
 		state = CharacterState.REACTING; 
-		SingleBehaviour<SimplyAudio>.Instance.FadeOutEffectByPlayId(lastIdleSoundPlayID, 0.12f); 
-		SingleBehaviour<SimplyAudio>.Instance.PlayEffect(reactEffect, 1, -1); 
+		SimplyAudio.Instance.FadeOutEffectByPlayId(lastIdleSoundPlayID, 0.12f); 
+		SimplyAudio.Instance.PlayEffect(reactEffect, 1, -1); 
 		anim.CrossFadeQueued(reactClip.name, 0.12f, QueueMode.CompleteOthers); 
 		
 		// The reaction hands back to IDLE at 0.8 of the clip plus the fade time.
@@ -548,8 +548,8 @@ public class CharacterController : SingleBehaviour<CharacterController>
 	IEnumerator ReactToOverSpiceCO(SpiceTaste taste) 
 	{
 		state = CharacterState.REACTING; 
-			SingleBehaviour<SimplyAudio>.Instance.FadeOutEffectByPlayId(lastIdleSoundPlayID, 0.12f);
-			lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(ReatToOverSpiceEffect, 1, -1).PlayID;
+			SimplyAudio.Instance.FadeOutEffectByPlayId(lastIdleSoundPlayID, 0.12f);
+			lastReactPlayId = SimplyAudio.Instance.PlayEffect(ReatToOverSpiceEffect, 1, -1).PlayID;
 			anim.CrossFadeQueued(ReatToOverSpiceClip.name, 0.12f, QueueMode.CompleteOthers);
 		float delay = ReatToOverSpiceClip.length * 0.8f + 0.12f;
 
@@ -570,8 +570,8 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		
 		state = CharacterState.GAPEING;
 				
-		SingleBehaviour<SimplyAudio>.Instance.FadeOutEffectByPlayId(lastReactPlayId, 0.1f);
-		SingleBehaviour<SimplyAudio>.Instance.FadeOutEffectByPlayId(lastIdleSoundPlayID, 0.12f);
+		SimplyAudio.Instance.FadeOutEffectByPlayId(lastReactPlayId, 0.1f);
+		SimplyAudio.Instance.FadeOutEffectByPlayId(lastIdleSoundPlayID, 0.12f);
 		
 		if(willIgnore)
 		{
@@ -581,7 +581,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 			anim.CrossFadeQueued(IgnoreFoodInClip.name, 0.12f, QueueMode.CompleteOthers);
 			anim.CrossFadeQueued(IgnoreFoodIdleClip.name, 0.12f, QueueMode.PlayNow);
 			
-			lastIgnorePlayID = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(IgnoreFoodEffect, 1, -1).PlayID;
+			lastIgnorePlayID = SimplyAudio.Instance.PlayEffect(IgnoreFoodEffect, 1, -1).PlayID;
 		}
 		else if(drink)
 		{
@@ -594,9 +594,9 @@ public class CharacterController : SingleBehaviour<CharacterController>
 			// avoids stuttering when the mouth re-opens quickly.
 			if(Time.time - lastGapeing > 0.2f) 
 			{
-				SingleBehaviour<SimplyAudio>.Instance.StopEffectByPlayId(lastGapeingPlayID);
-				SingleBehaviour<SimplyAudio>.Instance.StopEffectByPlayId(lastReactPlayId);
-				lastGapeingPlayID = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(DrinkGapingEffect, 1, -1).PlayID;
+				SimplyAudio.Instance.StopEffectByPlayId(lastGapeingPlayID);
+				SimplyAudio.Instance.StopEffectByPlayId(lastReactPlayId);
+				lastGapeingPlayID = SimplyAudio.Instance.PlayEffect(DrinkGapingEffect, 1, -1).PlayID;
 			}
 		}
 		else
@@ -608,9 +608,9 @@ public class CharacterController : SingleBehaviour<CharacterController>
 			
 			if(Time.time - lastGapeing > 0.2f) 
 			{
-				SingleBehaviour<SimplyAudio>.Instance.StopEffectByPlayId(lastGapeingPlayID);
-				SingleBehaviour<SimplyAudio>.Instance.StopEffectByPlayId(lastReactPlayId);	
-				lastGapeingPlayID = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(GapingEffect, 1, -1).PlayID;
+				SimplyAudio.Instance.StopEffectByPlayId(lastGapeingPlayID);
+				SimplyAudio.Instance.StopEffectByPlayId(lastReactPlayId);	
+				lastGapeingPlayID = SimplyAudio.Instance.PlayEffect(GapingEffect, 1, -1).PlayID;
 			}
 		}
 		
@@ -654,8 +654,8 @@ public class CharacterController : SingleBehaviour<CharacterController>
 			break;
 		}
 		
-		SingleBehaviour<SimplyAudio>.Instance.FadeOutEffectByPlayId(lastIgnorePlayID, 0.2f);
-		SingleBehaviour<SimplyAudio>.Instance.FadeOutEffectByPlayId(lastGapeingPlayID, 0.3f);
+		SimplyAudio.Instance.FadeOutEffectByPlayId(lastIgnorePlayID, 0.2f);
+		SimplyAudio.Instance.FadeOutEffectByPlayId(lastGapeingPlayID, 0.3f);
 		anim.CrossFadeQueued(IdleClip.name, IdelCrossFadeTime, QueueMode.PlayNow);
 	}
 	
@@ -684,10 +684,10 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		
 		StopAllCoroutines();
 		
-		SingleBehaviour<SimplyAudio>.Instance.StopEffectByPlayId(lastDrinkingPlayID);
-		SingleBehaviour<SimplyAudio>.Instance.StopEffectByPlayId(lastGapeingPlayID);
-		SingleBehaviour<SimplyAudio>.Instance.StopEffectByPlayId(lastReactPlayId);
-		SingleBehaviour<SimplyAudio>.Instance.StopEffectByPlayId(lastIdleSoundPlayID);
+		SimplyAudio.Instance.StopEffectByPlayId(lastDrinkingPlayID);
+		SimplyAudio.Instance.StopEffectByPlayId(lastGapeingPlayID);
+		SimplyAudio.Instance.StopEffectByPlayId(lastReactPlayId);
+		SimplyAudio.Instance.StopEffectByPlayId(lastIdleSoundPlayID);
 	
 			FoodValue value = EveluateDrink();
 			
@@ -747,9 +747,9 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		state = CharacterState.EATING;
 		
 		anim.CrossFadeQueued(DrinkingClip.name, 0.12f, QueueMode.CompleteOthers);
-		SingleBehaviour<SimplyAudio>.Instance.FadeOutEffectByPlayId(lastIdleSoundPlayID, 0.12f);
-		SingleBehaviour<SimplyAudio>.Instance.StopEffectByPlayId(lastGapeingPlayID);
-		lastDrinkingPlayID = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(DrinkingEffect, 1, -1).PlayID;
+		SimplyAudio.Instance.FadeOutEffectByPlayId(lastIdleSoundPlayID, 0.12f);
+		SimplyAudio.Instance.StopEffectByPlayId(lastGapeingPlayID);
+		lastDrinkingPlayID = SimplyAudio.Instance.PlayEffect(DrinkingEffect, 1, -1).PlayID;
 		
 		FoodValue value = EveluateDrink();	
 		currentEatingColor = fc.LiquidState.colorTarget;
@@ -770,7 +770,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 			if(!WillIngoreFood(fgo))
 			{
 				StopAllCoroutines();
-				SingleBehaviour<SimplyAudio>.Instance.FadeOutEffectByPlayId(lastReactPlayId, 0.1f);
+				SimplyAudio.Instance.FadeOutEffectByPlayId(lastReactPlayId, 0.1f);
 				StartCoroutine(EatCO(fgo, p));
 			}
 		}
@@ -838,8 +838,8 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		
 		lastEatTime = Time.time;
 		
-		SingleBehaviour<SimplyAudio>.Instance.StopEffectByPlayId(lastChewingPlayId);
-		SingleBehaviour<SimplyAudio>.Instance.FadeOutEffectByPlayId(lastIdleSoundPlayID, 0.12f);
+		SimplyAudio.Instance.StopEffectByPlayId(lastChewingPlayId);
+		SimplyAudio.Instance.FadeOutEffectByPlayId(lastIdleSoundPlayID, 0.12f);
 		
 		state = CharacterState.EATING;
 		gapeingState = CharacterGapeingState.NORMAL;
@@ -895,13 +895,13 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		
 		anim.CrossFadeQueued(chewingClip.name, 0.12f, QueueMode.CompleteOthers);
 		
-		SingleBehaviour<SimplyAudio>.Instance.PlayEffect(BiteEffect);
+		SimplyAudio.Instance.PlayEffect(BiteEffect);
 
-		SingleBehaviour<SimplyAudio>.Instance.StopEffectByPlayId(lastGapeingPlayID);
+		SimplyAudio.Instance.StopEffectByPlayId(lastGapeingPlayID);
 		
 		if(chewingEffect != null)
 		{
-			lastChewingPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(chewingEffect, 1, -1).PlayID;
+			lastChewingPlayId = SimplyAudio.Instance.PlayEffect(chewingEffect, 1, -1).PlayID;
 		}
 
 		
@@ -951,7 +951,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				state = CharacterState.REACTING;
 				
 				lastEatArea = 0;
-				lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SuperLoveFoodEffect, 1, -1).PlayID;
+				lastReactPlayId = SimplyAudio.Instance.PlayEffect(SuperLoveFoodEffect, 1, -1).PlayID;
 				
 				delay = SuperLoveFoodClip.length - 0.12f;
 				break;
@@ -965,7 +965,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				state = CharacterState.REACTING;
 				
 				lastEatArea = 0;
-				lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(LoveFoodEffect, 1, -1).PlayID;
+				lastReactPlayId = SimplyAudio.Instance.PlayEffect(LoveFoodEffect, 1, -1).PlayID;
 				
 				delay = LoveFoodClip.length - 0.12f;
 				break;
@@ -978,7 +978,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				state = CharacterState.REACTING;
 
 				lastEatArea = 0;
-				lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(LikeFoodEffect, 1, -1).PlayID;
+				lastReactPlayId = SimplyAudio.Instance.PlayEffect(LikeFoodEffect, 1, -1).PlayID;
 				
 				delay = LikeFoodClip.length - 0.12f;
 				break;
@@ -991,7 +991,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				state = CharacterState.REACTING;
 				
 				lastEatArea = 0;
-				lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(NeutralFoodEffect, 1, -1).PlayID;
+				lastReactPlayId = SimplyAudio.Instance.PlayEffect(NeutralFoodEffect, 1, -1).PlayID;
 				
 				delay = NeutralFoodClip.length - 0.12f;
 				break;
@@ -1005,7 +1005,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				state = CharacterState.REACTING;
 				
 				lastEatArea = 0;
-				lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(DislikeFoodEffect, 1, -1).PlayID;
+				lastReactPlayId = SimplyAudio.Instance.PlayEffect(DislikeFoodEffect, 1, -1).PlayID;
 				delay = DislikeFoodClip.length - 0.12f;
 				break;
 
@@ -1020,7 +1020,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				state = CharacterState.REACTING;
 				
 				lastEatArea = 0;
-				lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(HateFoodEffect, 1, -1).PlayID;
+				lastReactPlayId = SimplyAudio.Instance.PlayEffect(HateFoodEffect, 1, -1).PlayID;
 				delay = HateFoodClip.length - 0.12f;
 				break;
 				
@@ -1032,7 +1032,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				state = CharacterState.REACTING;
 				
 				lastEatArea = 0;
-				lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SaltyFoodEffect, 1, -1).PlayID;
+				lastReactPlayId = SimplyAudio.Instance.PlayEffect(SaltyFoodEffect, 1, -1).PlayID;
 				delay = (SaltyFoodClip.length - 0.12f);
 				break;
 			
@@ -1048,7 +1048,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				state = CharacterState.BUSY;
 				
 				lastEatArea = 0;
-				lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(PepperyFoodEffect, 1, -1).PlayID;
+				lastReactPlayId = SimplyAudio.Instance.PlayEffect(PepperyFoodEffect, 1, -1).PlayID;
 				// When forced, the first wait was only the 0.12 fade, so 0.24 is subtracted to
 				// account for both cross-fades. For example, a 2.0 s clip waits 1.76 s when forced
 				// and 1.88 s otherwise.
@@ -1065,7 +1065,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				state = CharacterState.BUSY; 
 				 
 				lastEatArea = 0;  
-				lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(HotSauceFoodEffect, 1, -1).PlayID;
+				lastReactPlayId = SimplyAudio.Instance.PlayEffect(HotSauceFoodEffect, 1, -1).PlayID;
 				
 				yield return new WaitForSeconds(HotSauceFoodClip.length - (force ? 0.24f :0.12f));
 				
@@ -1080,7 +1080,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				state = CharacterState.REACTING; 
 				 
 				lastEatArea = 0;
-				lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SourFoodEffect, 1, -1).PlayID; 
+				lastReactPlayId = SimplyAudio.Instance.PlayEffect(SourFoodEffect, 1, -1).PlayID; 
 				delay = SourFoodClip.length - 0.12f;
 				break;  
 			case FoodValue.WARM:
@@ -1091,7 +1091,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				state = CharacterState.REACTING;
 				
 				lastEatArea = 0;
-				lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(WarmFoodEffect, 1, -1).PlayID;
+				lastReactPlayId = SimplyAudio.Instance.PlayEffect(WarmFoodEffect, 1, -1).PlayID;
 				yield return new WaitForSeconds(WarmFoodClip.length - 0.12f - 0.5f);
 				
 				
@@ -1107,7 +1107,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				state = CharacterState.BUSY;
 				
 				lastEatArea = 0;
-				lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(BurpReactionEffect, 1, -1).PlayID;
+				lastReactPlayId = SimplyAudio.Instance.PlayEffect(BurpReactionEffect, 1, -1).PlayID;
 				
 				
 				yield return new WaitForSeconds(BurpFoodClip.length - 0.12f);
@@ -1122,7 +1122,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				state = CharacterState.BUSY;
 				
 				lastEatArea = 0;
-				lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SpitOutEffect, 1, -1).PlayID;
+				lastReactPlayId = SimplyAudio.Instance.PlayEffect(SpitOutEffect, 1, -1).PlayID;
 				
 				delay = SpitOutClip.length - 0.12f;
 				break;
@@ -1138,7 +1138,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				lastEatArea = 0;
 				if(FaintEffect != null)
 				{
-					lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(FaintEffect, 1, -1).PlayID;
+					lastReactPlayId = SimplyAudio.Instance.PlayEffect(FaintEffect, 1, -1).PlayID;
 				}
 				
 				
@@ -1156,7 +1156,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				lastEatArea = 0;
 				if(ConfusedEffect != null)
 				{
-					lastReactPlayId = SingleBehaviour<SimplyAudio>.Instance.PlayEffect(ConfusedEffect, 1, -1).PlayID;
+					lastReactPlayId = SimplyAudio.Instance.PlayEffect(ConfusedEffect, 1, -1).PlayID;
 				}
 				
 				
@@ -1290,7 +1290,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 			// The average score is scaled by the share of the liquid that isn't water. For
 			// example, an average of 10 with waterPercent at 0.6 gives 4, so diluted drinks rate
 			// closer to zero.
-			v = EvaluateScore(null, (score / count) * (1-SingleBehaviour<FoodController>.Instance.LiquidState.waterPercent ));
+			v = EvaluateScore(null, (score / count) * (1-FoodController.Instance.LiquidState.waterPercent ));
 		}
 		
 		// Drinks never come out as IGNORE; anything below Hate is treated as HATE.
@@ -1309,8 +1309,8 @@ public class CharacterController : SingleBehaviour<CharacterController>
 	
 	public void Particle_CharacterSneeze()
 	{ 
-		SingleBehaviour<ParticleHub>.Instance.FireEffect(ref SingleBehaviour<ParticleHub>.Instance.CharacterSneeze, (cec.MouthCenter + new Vector3(0,0,-1)), cec.HeadBone.rotation* Quaternion.Euler(90, 0, 90), currentEatingColor);
-		SingleBehaviour<ParticleHub>.Instance.FireEffect(ref SingleBehaviour<ParticleHub>.Instance.CharacterCameraSneeze, Vector3.zero, Quaternion.identity, currentEatingColor);
+		ParticleHub.Instance.FireEffect(ref ParticleHub.Instance.CharacterSneeze, (cec.MouthCenter + new Vector3(0,0,-1)), cec.HeadBone.rotation* Quaternion.Euler(90, 0, 90), currentEatingColor);
+		ParticleHub.Instance.FireEffect(ref ParticleHub.Instance.CharacterCameraSneeze, Vector3.zero, Quaternion.identity, currentEatingColor);
 	}
 	
 	public void Particle_CharacterChew(int BurstParticleSize)  
@@ -1318,48 +1318,48 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		Quaternion eulerAngle = cec.HeadBone.rotation *Quaternion.Euler(90, 0, 90);
 		Vector3 particlePos = cec.MouthCenter + new Vector3(0, 0, -2);
 		
-		SingleBehaviour<ParticleHub>.Instance.FireEffect(ref SingleBehaviour<ParticleHub>.Instance.CharacterChew, particlePos, currentEatingColor, BurstParticleSize, eulerAngle);
-		SingleBehaviour<ParticleHub>.Instance.FireEffect(ref SingleBehaviour<ParticleHub>.Instance.CharacterChewSaliva, particlePos, currentEatingColor, BurstParticleSize, eulerAngle);
+		ParticleHub.Instance.FireEffect(ref ParticleHub.Instance.CharacterChew, particlePos, currentEatingColor, BurstParticleSize, eulerAngle);
+		ParticleHub.Instance.FireEffect(ref ParticleHub.Instance.CharacterChewSaliva, particlePos, currentEatingColor, BurstParticleSize, eulerAngle);
 	}
 	
 	public void Particle_CharacterSpit()
 	{
-		SingleBehaviour<ParticleHub>.Instance.FireEffect(ref SingleBehaviour<ParticleHub>.Instance.CharacterSpit1, cec.MouthCenter + new Vector3(0, 0, -1), cec.HeadBone.rotation*Quaternion.Euler(90, 0, 90), currentEatingColor);
+		ParticleHub.Instance.FireEffect(ref ParticleHub.Instance.CharacterSpit1, cec.MouthCenter + new Vector3(0, 0, -1), cec.HeadBone.rotation*Quaternion.Euler(90, 0, 90), currentEatingColor);
 	}
 	
 	public void Particle_CharacterSpit2()
 	{
-		SingleBehaviour<ParticleHub>.Instance.FireEffect(ref SingleBehaviour<ParticleHub>.Instance.CharacterSpit2, cec.MouthCenter + new Vector3(0, 0, -1), cec.HeadBone.rotation*Quaternion.Euler(90, 0, 90), currentEatingColor);
-		SingleBehaviour<ParticleHub>.Instance.FireEffect(ref SingleBehaviour<ParticleHub>.Instance.CharacterCameraSneeze, Vector3.zero, Quaternion.identity, currentEatingColor);
+		ParticleHub.Instance.FireEffect(ref ParticleHub.Instance.CharacterSpit2, cec.MouthCenter + new Vector3(0, 0, -1), cec.HeadBone.rotation*Quaternion.Euler(90, 0, 90), currentEatingColor);
+		ParticleHub.Instance.FireEffect(ref ParticleHub.Instance.CharacterCameraSneeze, Vector3.zero, Quaternion.identity, currentEatingColor);
 	}
 
 	public void Particle_CharacterHotFood()
 	{
-		SingleBehaviour<ParticleHub>.Instance.FireEffect(ref SingleBehaviour<ParticleHub>.Instance.CharacterHotFoodSmoke, cec.MouthCenter + new Vector3(0, 0, -1), cec.HeadBone.rotation*Quaternion.Euler(90, 0, 90), Color.white);
+		ParticleHub.Instance.FireEffect(ref ParticleHub.Instance.CharacterHotFoodSmoke, cec.MouthCenter + new Vector3(0, 0, -1), cec.HeadBone.rotation*Quaternion.Euler(90, 0, 90), Color.white);
 	}
 	
 	public void Particle_CharacterThirsty()
 	{
-		SingleBehaviour<ParticleHub>.Instance.FireEffect(ref SingleBehaviour<ParticleHub>.Instance.CharacterThirsty, cec.MouthCenter + new Vector3(0, 0, -1), cec.HeadBone.rotation*Quaternion.Euler(90, 0, 90), Color.white);
+		ParticleHub.Instance.FireEffect(ref ParticleHub.Instance.CharacterThirsty, cec.MouthCenter + new Vector3(0, 0, -1), cec.HeadBone.rotation*Quaternion.Euler(90, 0, 90), Color.white);
 	}
 	
 	public void Particle_CharacterHotSpicy()
 	{
-		SingleBehaviour<ParticleHub>.Instance.FireEffect(ref SingleBehaviour<ParticleHub>.Instance.CharacterHotSpicy, cec.MouthCenter + new Vector3(0, 0, -1), cec.HeadBone.rotation*Quaternion.Euler(90, 0, 90), Color.white);
+		ParticleHub.Instance.FireEffect(ref ParticleHub.Instance.CharacterHotSpicy, cec.MouthCenter + new Vector3(0, 0, -1), cec.HeadBone.rotation*Quaternion.Euler(90, 0, 90), Color.white);
 	}
 	
 	public void Particle_CharacterSour()
 	{
-		SingleBehaviour<ParticleHub>.Instance.FireEffect(ref SingleBehaviour<ParticleHub>.Instance.CharacterSour, cec.MouthCenter + new Vector3(0, 0, -1), cec.HeadBone.rotation*Quaternion.Euler(90, 0, 90), Color.white);
+		ParticleHub.Instance.FireEffect(ref ParticleHub.Instance.CharacterSour, cec.MouthCenter + new Vector3(0, 0, -1), cec.HeadBone.rotation*Quaternion.Euler(90, 0, 90), Color.white);
 	}
 	
 	public void Particle_CharacterSweat()
 	{
-		SingleBehaviour<ParticleHub>.Instance.FireEffect(ref SingleBehaviour<ParticleHub>.Instance.CharacterSweat, cec.MouthCenter + new Vector3(0, 0, -1), cec.HeadBone.rotation*Quaternion.Euler(90, 0, 90), Color.white);
+		ParticleHub.Instance.FireEffect(ref ParticleHub.Instance.CharacterSweat, cec.MouthCenter + new Vector3(0, 0, -1), cec.HeadBone.rotation*Quaternion.Euler(90, 0, 90), Color.white);
 	}
 	
 	public void Particle_CharacterBurp()
 	{
-		SingleBehaviour<ParticleHub>.Instance.FireEffect(ref SingleBehaviour<ParticleHub>.Instance.CharacterBurp, cec.MouthCenter + new Vector3(0, 0, -3), cec.HeadBone.rotation*Quaternion.Euler(90, 0, 90), currentEatingColor); 
+		ParticleHub.Instance.FireEffect(ref ParticleHub.Instance.CharacterBurp, cec.MouthCenter + new Vector3(0, 0, -3), cec.HeadBone.rotation*Quaternion.Euler(90, 0, 90), currentEatingColor); 
 	}                                                                                    
 }

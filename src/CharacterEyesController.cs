@@ -100,7 +100,7 @@ public class CharacterEyesController : SingleBehaviour<CharacterEyesController> 
 			target = lookAtTransform.position;
 			gotTarget = true;
 		} else if(reversed) {
-			FoodGameObject fgo = SingleBehaviour<CharacterMouth>.Instance.GotFood();
+			FoodGameObject fgo = CharacterMouth.Instance.GotFood();
 			if(fgo != null) {
 				target = fgo.GetCenterInWorld();
 				gotTarget = true;

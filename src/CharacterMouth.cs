@@ -15,7 +15,7 @@ public class CharacterMouth : SingleBehaviour<CharacterMouth> {
 		FoodGameObject got = null;
 		float best = Radius;
 		
-		foreach(FoodInstance food in SingleBehaviour<FoodController>.Instance.activeFood) {
+		foreach(FoodInstance food in FoodController.Instance.activeFood) {
 			FoodGameObject fgo = food.Object;
 			if(fgo == null || !AtMouth(fgo)) {
 				continue;

@@ -21,9 +21,9 @@ public class FoodBody : B2DBody {
 	}
 
 	public override void Start() {
-		if (SingleBehaviour<ToolRootController>.Instance.UseAirFriction) {
+		if (ToolRootController.Instance.UseAirFriction) {
 			useAirFriction = true;
-			trc = SingleBehaviour<ToolRootController>.Instance;
+			trc = ToolRootController.Instance;
 		}
 	}
 
@@ -38,7 +38,7 @@ public class FoodBody : B2DBody {
 				body = newBody;
 			} else if (body == System.IntPtr.Zero) {
 				BodyDef bodyDef = new BodyDef(type);
-				bodyDef.position = SingleBehaviour<FoodController>.Instance.SolveSpawnPoint(GetComponent<FoodGameObject>(), fromKnownPosition, true);
+				bodyDef.position = FoodController.Instance.SolveSpawnPoint(GetComponent<FoodGameObject>(), fromKnownPosition, true);
 				b2dPosition = bodyDef.position;
 				if (CopyRotation) {
 					// Unity stores the angle in degrees and Box2D wants radians; InvertRotation

@@ -105,9 +105,9 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 	void Start() 
 	{
 		// The device filter sets the limits, overriding whatever was entered in the inspector.
-		MaxTableFood = SingleBehaviour<SimplyLimiter>.Instance.CurrentDeviceLockFilter.MaxFoodAmount;
-		MaxPiecesPerCombination = SingleBehaviour<SimplyLimiter>.Instance.CurrentDeviceLockFilter.MaxCombinedFood;
-		MaxSlicesPerFood = SingleBehaviour<SimplyLimiter>.Instance.CurrentDeviceLockFilter.MaxSlices;
+		MaxTableFood = SimplyLimiter.Instance.CurrentDeviceLockFilter.MaxFoodAmount;
+		MaxPiecesPerCombination = SimplyLimiter.Instance.CurrentDeviceLockFilter.MaxCombinedFood;
+		MaxSlicesPerFood = SimplyLimiter.Instance.CurrentDeviceLockFilter.MaxSlices;
 
 		activeFood = new List<FoodInstance>();
 		tableFood = new List<FoodInstance>();
@@ -116,11 +116,11 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 		liquidFood = new List<FoodInstance>();
 		cachedFood = new List<FoodInstance>();
 
-		SingleBehaviour<ToolLoader>.Instance.OnToolDestroyed += OnToolDestroyed;
-		SingleBehaviour<ToolLoader>.Instance.OnToolWillBeDestroyed += OnToolWillBeDestroyed;
-		SingleBehaviour<ToolLoader>.Instance.OnToolLoaded += OnToolLoaded;
+		ToolLoader.Instance.OnToolDestroyed += OnToolDestroyed;
+		ToolLoader.Instance.OnToolWillBeDestroyed += OnToolWillBeDestroyed;
+		ToolLoader.Instance.OnToolLoaded += OnToolLoaded;
 
-		SingleBehaviour<SimplyTouch>.Instance.AddTouchDelegate(OnTouch, TouchPriority.FOOD);
+		SimplyTouch.Instance.AddTouchDelegate(OnTouch, TouchPriority.FOOD);
 
 		fingerSize = BaseFingerSize * (SmallScreenFilter.Passed ? 1.5f : 1f);
 		liftOffset = BaseLiftOffset * (SmallScreenFilter.Passed ? 1.5f : 1f);
@@ -148,10 +148,10 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 	/// </summary>
 	void OnTouch(List<STTouch> touches) 
 	{
-		if(activeFood.Count == 0 || !SingleBehaviour<ToolRootController>.Instance.AllowFoodDrag) return;
+		if(activeFood.Count == 0 || !ToolRootController.Instance.AllowFoodDrag) return;
 		foreach(STTouch touch in touches) {
 			if(touch.State != STTouchState.Press || touch.Used) continue;
-			RaycastHit[] hits = Physics.SphereCastAll(touch.ToRay(SingleBehaviour<GameCamera>.Instance.camera), fingerSize, 1000f, 1 << FoodLayer);
+			RaycastHit[] hits = Physics.SphereCastAll(touch.ToRay(GameCamera.Instance.camera), fingerSize, 1000f, 1 << FoodLayer);
 			int index = -1;
 			Collider col = null; 
 			FoodDrag foodDrag = null;
@@ -221,7 +221,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 	void OnToolLoaded() 
 	{
 		B2DCollisionManager.AddOnCollisionListener((long)Box2DCollisionLayers.food, this);
-		AllowInnerCollision = SingleBehaviour<ToolRootController>.Instance.AllowFoodInnerCollision;
+		AllowInnerCollision = ToolRootController.Instance.AllowFoodInnerCollision;
 	}
 
 	void Update() 
@@ -307,17 +307,17 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 					Box2DCollisionLayers thisIndexLayer = (Box2DCollisionLayers)otherIndex;
 					bool playCollisionClip = true;
 					if(thisIndexLayer == Box2DCollisionLayers.wall) {
-						SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<GameAudioHub>.Instance.FoodHitWall, magnitude);
+						SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.FoodHitWall, magnitude);
 					} else if(thisIndexLayer == Box2DCollisionLayers.food) {
-						SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<GameAudioHub>.Instance.FoodHitFood, magnitude);
+						SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.FoodHitFood, magnitude);
 					} else if(thisIndexLayer == Box2DCollisionLayers.plate) {
-						SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<GameAudioHub>.Instance.FoodHitPlate, magnitude);
+						SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.FoodHitPlate, magnitude);
 					} else if(thisIndexLayer == Box2DCollisionLayers.container) {
 						playCollisionClip = false;
 					} else if(thisIndexLayer == Box2DCollisionLayers.juicer) {
 						
 					} else if(thisIndexLayer == Box2DCollisionLayers.metal) {
-						SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<GameAudioHub>.Instance.FoodHitMetal, magnitude);
+						SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.FoodHitMetal, magnitude);
 					} else {
 						playCollisionClip = true;
 					}
@@ -327,9 +327,9 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 						// above 0 to a roughness sound with volume 0 to 0.1. Example: 0.75 gives a
 						// cut sound at 0.15.
 						if(roughness > 0.5f) {
-							SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<GameAudioHub>.Instance.FoodCut, Mathf.Lerp(0.1f, 0.2f, (roughness - 0.5f) * 2f));
+							SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.FoodCut, Mathf.Lerp(0.1f, 0.2f, (roughness - 0.5f) * 2f));
 						} else if(roughness > 0f) {
-							SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<GameAudioHub>.Instance.FoodRoughness, Mathf.Lerp(0, 0.1f, roughness * 2f));
+							SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.FoodRoughness, Mathf.Lerp(0, 0.1f, roughness * 2f));
 						}
 					}
 
@@ -352,10 +352,10 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 	void OnDestroy() {
 		B2DCollisionManager.RemoveOnCollisionListener((long)Box2DCollisionLayers.food, this);
 		NativeBox2D.B2D.OnContactFilter -= OnContactFilter;
-		if(SingleBehaviour<ToolLoader>.Instance != null) {
-			SingleBehaviour<ToolLoader>.Instance.OnToolDestroyed -= OnToolDestroyed;
-			SingleBehaviour<ToolLoader>.Instance.OnToolWillBeDestroyed -= OnToolWillBeDestroyed;
-			SingleBehaviour<ToolLoader>.Instance.OnToolLoaded -= OnToolLoaded;
+		if(ToolLoader.Instance != null) {
+			ToolLoader.Instance.OnToolDestroyed -= OnToolDestroyed;
+			ToolLoader.Instance.OnToolWillBeDestroyed -= OnToolWillBeDestroyed;
+			ToolLoader.Instance.OnToolLoaded -= OnToolLoaded;
 		}
 	}
 
@@ -363,7 +363,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 	/// Positions are saved before the tool is destroyed, and only when the character view exists.
 	/// </summary>
 	void OnToolWillBeDestroyed() {
-		if(SingleBehaviour<CharacterViewController>.Instance != null) {
+		if(CharacterViewController.Instance != null) {
 			SaveTableFood();
 		}
 	}
@@ -411,12 +411,12 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 	/// </summary>
 	void CheckMaxFood() 
 	{
-		if(SingleBehaviour<ToolRootController>.Instance.MaxFoodOriginsOnTool < MaxTableFood) 
+		if(ToolRootController.Instance.MaxFoodOriginsOnTool < MaxTableFood) 
 		{
-			int max = SingleBehaviour<ToolRootController>.Instance.MaxFoodOriginsOnTool;
+			int max = ToolRootController.Instance.MaxFoodOriginsOnTool;
 			List<FoodInstance> overloadedFood = new List<FoodInstance>();
 
-			bool removeFoodOriginsPerSeparate = SingleBehaviour<ToolRootController>.Instance.CountFoodOriginsPerSeparate;
+			bool removeFoodOriginsPerSeparate = ToolRootController.Instance.CountFoodOriginsPerSeparate;
 			if(removeFoodOriginsPerSeparate) {
 				for(int i=0; i<activeFood.Count; i++) {
 					var instance = activeFood[i];
@@ -441,7 +441,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 			foreach(var instance in overloadedFood) 
 			{
 				if(instance.Object != null) {
-					if(SingleBehaviour<ToolRootController>.Instance.AbsorbExtraFoodPieces) SingleBehaviour<TrayController>.Instance.AbsorbFood(instance.Object);
+					if(ToolRootController.Instance.AbsorbExtraFoodPieces) TrayController.Instance.AbsorbFood(instance.Object);
 					else instance.Object.FallDown();
 				}
 			}
@@ -455,7 +455,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 			var instancesToRemove = new List<FoodInstance>();
 			instancesToRemove.Add(instance);
 
-			if(!SingleBehaviour<ToolRootController>.Instance.AbsorbExtraFoodPieces)
+			if(!ToolRootController.Instance.AbsorbExtraFoodPieces)
 			{
 				foreach (var auxInstance in activeFood)
 				{
@@ -475,7 +475,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 			else
 			{
 				foreach (var removeInstance in instancesToRemove)
-					SingleBehaviour<TrayController>.Instance.AbsorbFood(removeInstance.Object);
+					TrayController.Instance.AbsorbFood(removeInstance.Object);
 			}
 		}
 	}
@@ -521,7 +521,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 
 	internal void CreateFood(FoodInstance instance, STTouch touch, Vector3 position, Quaternion quaternion, bool quickInit, bool fromKnownPosition=false, int layer=0) 
 	{
-		if(SingleBehaviour<CharacterViewController>.Instance != null) {
+		if(CharacterViewController.Instance != null) {
 			tableFood.Add(instance);
 		} else {
 			toolFood.Add(instance);
@@ -540,7 +540,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 
 	internal void CreateFoodFromBody(FoodInstance instance, Vector3 position, Quaternion quaternion, Vector3 scale, bool fromKnownPosition=false, int layer=0) 
 	{
-		if(SingleBehaviour<CharacterViewController>.Instance != null) {
+		if(CharacterViewController.Instance != null) {
 			tableFood.Add(instance);
 		} else {
 			toolFood.Add(instance);
@@ -621,8 +621,8 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 	{
 		// A group index of 0 lets food pieces collide with each other. This is used only when
 		// inner collision is on and attaching is off; otherwise -1 is used.
-		return (SingleBehaviour<ToolRootController>.Instance.AllowFoodInnerCollision && 
-				!SingleBehaviour<ToolRootController>.Instance.AttachingFoodEnabled)?0:-1;
+		return (ToolRootController.Instance.AllowFoodInnerCollision && 
+				!ToolRootController.Instance.AttachingFoodEnabled)?0:-1;
 	}
 
 	/// <summary>
@@ -734,7 +734,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 		foreach(FoodInstance instance in toolFood) 
 		{
 			SpawnFoodAtTop(instance, ref at, step);
-			SingleBehaviour<CharacterController>.Instance.ReactToSpawnFoodDelayed(instance.Object);
+			CharacterController.Instance.ReactToSpawnFoodDelayed(instance.Object);
 		}
 
 		foreach(FoodInstance instance in cachedFood) 
@@ -1135,9 +1135,9 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 		Vector2 spawnPoint = fgo.trans.position;
 		if(!fromKnownPosition) 
 		{
-			float floorY = SingleBehaviour<GroundMarker>.Instance != null ? SingleBehaviour<GroundMarker>.Instance.Y : 0f;
-			float leftX = SingleBehaviour<LeftWallMarker>.Instance != null ? SingleBehaviour<LeftWallMarker>.Instance.X : -1000f;
-			float rightX = SingleBehaviour<RightWallMarker>.Instance != null ? SingleBehaviour<RightWallMarker>.Instance.X : 1000f;
+			float floorY = GroundMarker.Instance != null ? GroundMarker.Instance.Y : 0f;
+			float leftX = LeftWallMarker.Instance != null ? LeftWallMarker.Instance.X : -1000f;
+			float rightX = RightWallMarker.Instance != null ? RightWallMarker.Instance.X : 1000f;
 			if(spawnPoint.y < floorY + fgo.TestRadius) spawnPoint.y = floorY + fgo.TestRadius;
 			if(spawnPoint.x < leftX + fgo.TestRadius) spawnPoint.x = leftX + fgo.TestRadius;
 			if(spawnPoint.x > rightX - fgo.TestRadius) spawnPoint.x = rightX - fgo.TestRadius;
@@ -1357,7 +1357,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 		for(int i=activeFood.Count-1; i>=0; i--) {
 			FoodInstance foodInstance = activeFood[i];
 			if(foodInstance != ignoreInstance && foodInstance.Object != null) {
-				SingleBehaviour<TrayController>.Instance.AbsorbFood(foodInstance.Object);
+				TrayController.Instance.AbsorbFood(foodInstance.Object);
 			}
 		}
 	}

@@ -72,7 +72,7 @@ public class FoodDrag : MonoBehaviour {
         trans = this.transform;
         col = this.collider;
         foodGo = this.GetComponent<FoodGameObject>();
-        foodController = SingleBehaviour<FoodController>.Instance;
+        foodController = FoodController.Instance;
 
         startTime = Time.time;
 
@@ -189,7 +189,7 @@ public class FoodDrag : MonoBehaviour {
                         // CheckOverLaps.
                         Vector2 midAttachPos = (Vector2)(thisAttachPos + otherAttachPos) * 0.5f;
                         foodController.AttachFoodToFood(otherAttachInstance, thisAttachInstance, midAttachPos, foodGo.body.b2dAngle);
-						SingleBehaviour<ParticleHub>.Instance.FireEffect(ref SingleBehaviour<ParticleHub>.Instance.CombineEffect, midAttachPos);
+						ParticleHub.Instance.FireEffect(ref ParticleHub.Instance.CombineEffect, midAttachPos);
                         foodGo.ConfirmAttach();
                     } else {
                         foodGo.CancelAttach();
@@ -257,7 +257,7 @@ public class FoodDrag : MonoBehaviour {
 		}
 
 
-        SingleBehaviour<FoodController>.Instance.SelectFood(this.GetComponent<FoodGameObject>().Instance);
+        FoodController.Instance.SelectFood(this.GetComponent<FoodGameObject>().Instance);
         touch.UserData = this.GetComponent<FoodGameObject>();
 
 

@@ -122,11 +122,11 @@ public class FoodGameObject : MonoBehaviour {
     drag = GetComponent<FoodDrag>();
     colBox = GetComponent<BoxCollider>();
     
-    if(SingleBehaviour<ToolRootController>.Instance.ToolAllowShadows){
+    if(ToolRootController.Instance.ToolAllowShadows){
       shadow = GetComponent<FoodShadow>();
     }
     
-    foodController = SingleBehaviour<FoodController>.Instance;
+    foodController = FoodController.Instance;
 	
     go = gameObject;
  
@@ -161,10 +161,10 @@ public class FoodGameObject : MonoBehaviour {
 		// used.
 		if(falling || floating){
       int initRender = FoodController.MaxRenderQueue;
-      Instance.RootRender(ref trash, go.layer, ref SingleBehaviour<FoodController>.Instance.TopRenderQueue, true);
+      Instance.RootRender(ref trash, go.layer, ref FoodController.Instance.TopRenderQueue, true);
       LastRenderQueue = initRender;
 		} else {
-			Instance.RootRender (ref trash, go.layer, ref renderQueue, SingleBehaviour<ToolRootController>.Instance.RenderFoodBacks);
+			Instance.RootRender (ref trash, go.layer, ref renderQueue, ToolRootController.Instance.RenderFoodBacks);
       LastRenderQueue = renderQueue;
     }
 
@@ -229,15 +229,15 @@ public class FoodGameObject : MonoBehaviour {
 	}
 
 	void Update() {
-		if(SingleBehaviour<ToolRootController>.Instance.AllowFoodSmoke && Instance.Heat > 0){
+		if(ToolRootController.Instance.AllowFoodSmoke && Instance.Heat > 0){
 			// Smoke is emitted every 10th frame rather than every frame.
 			if(Time.frameCount % 10 == 0){
 				Vector3 pos = GetCenterInWorld ();
 				pos.z -= Instance.rootAABBSize.z * .5f;
 				
 				
-				SingleBehaviour<ParticleHub>.Instance.FireEffect (
-					ref SingleBehaviour<ParticleHub>.Instance.FoodSmoke,
+				ParticleHub.Instance.FireEffect (
+					ref ParticleHub.Instance.FoodSmoke,
 					pos,
 					1
 				);
@@ -253,8 +253,8 @@ public class FoodGameObject : MonoBehaviour {
 		}
 
 		if(falling){
-      if(go.layer != SingleBehaviour<TrayController>.Instance.TrayLayer){
-        go.layer = SingleBehaviour<TrayController>.Instance.TrayLayer;
+      if(go.layer != TrayController.Instance.TrayLayer){
+        go.layer = TrayController.Instance.TrayLayer;
       }
       int trash = 0;
       Render(ref trash);
@@ -283,7 +283,7 @@ public class FoodGameObject : MonoBehaviour {
       Vector3 p = trans.position;
       // A missing GroundMarker also counts as fallen out, so falling pieces are always removed
       // eventually.
-      if(SingleBehaviour<GroundMarker>.Instance == null || p.y < SingleBehaviour<GroundMarker>.Instance.Y - 10){
+      if(GroundMarker.Instance == null || p.y < GroundMarker.Instance.Y - 10){
         foodController.DestroyFoodGameObject(this);
       }
     } else if(eating){
@@ -387,7 +387,7 @@ public class FoodGameObject : MonoBehaviour {
     shapeDef.catogoryBits = (int) fs.catogoryBits;
     shapeDef.density = fs.density;
     // Friction is scaled by the tool-wide multiplier on top of the shape's own value.
-    shapeDef.friction = fs.friction * SingleBehaviour<ToolRootController>.Instance.FrictionMultiplier;
+    shapeDef.friction = fs.friction * ToolRootController.Instance.FrictionMultiplier;
     shapeDef.groupIndex = fs.groupIndex;
     shapeDef.maskBits =  (int) fs.maskBits;
     shapeDef.restitution = fs.restitution;
@@ -484,7 +484,7 @@ public class FoodGameObject : MonoBehaviour {
   /// is then flung left and upward with a mass-scaled force and heavier gravity.
   /// </summary>
   public void FallDown () {
-    go.layer = SingleBehaviour<TrayController>.Instance.TrayLayer;
+    go.layer = TrayController.Instance.TrayLayer;
     destroying = true;
     falling = true;
     
@@ -649,7 +649,7 @@ public class FoodGameObject : MonoBehaviour {
 
   public void SelectPop () {
     foodController.MoveToFront (this);
-    SingleBehaviour<SimplyAudio>.Instance.PlayEffect (SingleBehaviour<GameAudioHub>.Instance.FoodSelectPop);
+    SimplyAudio.Instance.PlayEffect (GameAudioHub.Instance.FoodSelectPop);
     
     // Stopping all coroutines also cancels a pending FallDownCO if it is still running.
     StopAllCoroutines ();
@@ -678,19 +678,19 @@ public class FoodGameObject : MonoBehaviour {
   }
 
   internal void StartAttach () {
-    SingleBehaviour<SimplyAudio>.Instance.PlayEffect (SingleBehaviour<GameAudioHub>.Instance.FoodStartScaleAttachment);
+    SimplyAudio.Instance.PlayEffect (GameAudioHub.Instance.FoodStartScaleAttachment);
     attaching = true;
   }
 
   internal void CancelAttach (bool withSoundFx = true) {
     if (withSoundFx) {
-      SingleBehaviour<SimplyAudio>.Instance.PlayEffect (SingleBehaviour<GameAudioHub>.Instance.FoodCancelScaleAttachment);
+      SimplyAudio.Instance.PlayEffect (GameAudioHub.Instance.FoodCancelScaleAttachment);
     }
     attaching = false;
   }
 
   internal void ConfirmAttach () {
-    SingleBehaviour<SimplyAudio>.Instance.PlayEffect (SingleBehaviour<GameAudioHub>.Instance.FoodAttached);
+    SimplyAudio.Instance.PlayEffect (GameAudioHub.Instance.FoodAttached);
     attaching = false;
   }
 

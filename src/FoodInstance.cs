@@ -114,7 +114,7 @@ public class FoodInstance {
 
 	public void RenderBack(ref Matrix4x4 parentTransform, int layer, int setRenderQueue, FoodAttachmentPoint from) {
 		if (backMaterial == null) {
-			backMaterial = new Material(SingleBehaviour<FoodController>.Instance.FoodBackMaterial);
+			backMaterial = new Material(FoodController.Instance.FoodBackMaterial);
 		}
 		backMaterial.renderQueue = setRenderQueue;
 		Graphics.DrawMesh(DisplayMesh, parentTransform * objectTransform, backMaterial, layer);
@@ -130,7 +130,7 @@ public class FoodInstance {
 	/// piece most (fully at FoodController's threshold) and tints it by boiling.
 	/// </summary>
 	public void RenderFront(ref Matrix4x4 parentTransform, int layer, int setRenderQueue, ref int renderQueue, FoodAttachmentPoint from) {
-		FoodController fc = SingleBehaviour<FoodController>.Instance;
+		FoodController fc = FoodController.Instance;
 		FoodBlueprint bp = OriginBlueprint;
 		ToolEffect look = MostCooked(false);
 		float blend = Mathf.Clamp01(Cooked(look));
@@ -434,7 +434,7 @@ public class FoodInstance {
 		Matrix4x4 attachedToWorld = attachedRoot.Object.trans.localToWorldMatrix;
 		Matrix4x4 worldToRoot = root.Object.trans.worldToLocalMatrix;
 
-		SingleBehaviour<FoodController>.Instance.DestroyFoodGameObject(attachedRoot.Object);
+		FoodController.Instance.DestroyFoodGameObject(attachedRoot.Object);
 		attachedRoot.SwitchLocalTransform(attachedToWorld, worldToRoot, null);
 
 		Vector3 at = worldToRoot.MultiplyPoint(new Vector3(position.x, position.y, root.Object.trans.position.z));
@@ -467,7 +467,7 @@ public class FoodInstance {
 	/// pinchTouch. Returns the new root, which is this piece when this side was split off.
 	/// </summary>
 	public FoodInstance DettachAttachment(FoodAttachmentPoint point, STTouch touch, STTouch pinchTouch) {
-		FoodController fc = SingleBehaviour<FoodController>.Instance;
+		FoodController fc = FoodController.Instance;
 		FoodInstance root = rootFoodInstance;
 		FoodAttachmentPoint otherPoint = point.connectedPoint;
 		bool keepThis = CanReachFoodInstance(root, point);
@@ -503,7 +503,7 @@ public class FoodInstance {
 	public FoodSlicerOutput Cut(Vector2 start, Vector2 end, FoodAttachmentPoint from) {
 		FoodGameObject obj = rootFoodInstance.Object;
 		Matrix4x4 toWorldBefore = obj.trans.localToWorldMatrix * objectTransform;
-		FoodSlicerOutput output = SingleBehaviour<FoodController>.Instance.SliceFood(this, start, end);
+		FoodSlicerOutput output = FoodController.Instance.SliceFood(this, start, end);
 		if (output.CutCount == 2) {
 			// The plane is in this piece's space as it was; the cut recentred the piece, and FoodDrag
 			// reads the plane in the piece's space as it is now.
@@ -567,7 +567,7 @@ public class FoodInstance {
 	// How far an effect has cooked the piece: its state over FoodController's threshold for it,
 	// 1 and more meaning cooked that way.
 	float Cooked(ToolEffect effect) {
-		FoodController fc = SingleBehaviour<FoodController>.Instance;
+		FoodController fc = FoodController.Instance;
 		float[] thresholds = { fc.FryedThreshold, fc.BoiledThreshold, fc.BakedThreshold, fc.DeepFrydedThreshold };
 		return cooking[(int)effect] / thresholds[(int)effect];
 	}

@@ -9,7 +9,7 @@ public class FoodShadow : MonoBehaviour {
 	private Color orgColor;
 
 	public void Render(ref Bounds AABB) {
-		FoodController fc = SingleBehaviour<FoodController>.Instance;
+		FoodController fc = FoodController.Instance;
 		if (mat == null) {
 			mat = new Material(fc.ShadowMaterial);
 			orgColor = mat.color;
@@ -22,7 +22,7 @@ public class FoodShadow : MonoBehaviour {
 			return;
 		}
 		Color color = orgColor;
-		color.a = orgColor.a * Mathf.Clamp01(1f - ((hit.distance + 4f) / SingleBehaviour<ToolRootController>.Instance.ShadowDistance));
+		color.a = orgColor.a * Mathf.Clamp01(1f - ((hit.distance + 4f) / ToolRootController.Instance.ShadowDistance));
 		if (color.a == 0f) {
 			return;
 		}

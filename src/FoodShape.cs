@@ -24,7 +24,7 @@ public class FoodShape : B2DShape {
 		}
 		ShapeDef def = MakeShapeDef();
 		// The same tool-wide friction as the joined pieces get in FoodGameObject.InitAttachments.
-		def.friction *= SingleBehaviour<ToolRootController>.Instance.FrictionMultiplier;
+		def.friction *= ToolRootController.Instance.FrictionMultiplier;
 		FixtureCount = B2D.AddTriangleFixtures(GetComponent<B2DBody>().body, def, ref triangles[0], triangles.Length);
 	}
 

@@ -11,7 +11,7 @@ public class GUIController : SingleBehaviour<GUIController>
 	public GUIButton trayButton;
 
 	void Start() {
-		SingleBehaviour<SimplyTouch>.Instance.AddTouchDelegate(OnTouch, TouchPriority.GUI);
+		SimplyTouch.Instance.AddTouchDelegate(OnTouch, TouchPriority.GUI);
 	}
 
 	public bool IsFadeing() {
@@ -24,13 +24,13 @@ public class GUIController : SingleBehaviour<GUIController>
 		STTouch touch = SimplyTouch.FilterTouch(touches, STTouchState.Press, TrayButtonFilter);
 		if(touch != null) {
 			touch.Used = true;
-			SingleBehaviour<TrayController>.Instance.Open();
+			TrayController.Instance.Open();
 		}
 	}
 
 	bool TrayButtonFilter(STTouch touch) {
 		RaycastHit hit;
 		// The button is drawn by the GUI camera, so its ray is the one that finds it.
-		return trayButton.collider.Raycast(touch.ToRay(SingleBehaviour<GuiCamera>.Instance.Cam), out hit, 1000f);
+		return trayButton.collider.Raycast(touch.ToRay(GuiCamera.Instance.Cam), out hit, 1000f);
 	}
 }

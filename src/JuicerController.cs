@@ -99,10 +99,10 @@ public class JuicerController : SingleBehaviour<JuicerController>
         buttonTargetZ = BUTTON_START_Z;
 
         //REGISTER TOUCH DELEGATE
-        SingleBehaviour<SimplyTouch>.Instance.AddTouchDelegate(OnTouch, TouchPriority.TOOL);
+        SimplyTouch.Instance.AddTouchDelegate(OnTouch, TouchPriority.TOOL);
 
         //GET A REFERENCE TO THE FOOD CONTROLLER
-        var foodController = SingleBehaviour<FoodController>.Instance;
+        var foodController = FoodController.Instance;
 
         //REGISTER DELEGATES
         foodController.OnComputeFoodSpawnScale += ComputeFoodSpawnScale;
@@ -145,13 +145,13 @@ public class JuicerController : SingleBehaviour<JuicerController>
 
     private void OnDestroy()
     {
-        if (SingleBehaviour<SimplyTouch>.Instance != null)
+        if (SimplyTouch.Instance != null)
         {
-            SingleBehaviour<SimplyTouch>.Instance.RemoveTouchDelegate(OnTouch);
+            SimplyTouch.Instance.RemoveTouchDelegate(OnTouch);
         }
 
         //GET A REFERENCE TO THE FOOD CONTROLLER
-        var foodController = SingleBehaviour<FoodController>.Instance;
+        var foodController = FoodController.Instance;
 
         if (foodController != null)
         {
@@ -174,10 +174,10 @@ public class JuicerController : SingleBehaviour<JuicerController>
                 touch.Used = true;
 
                 //IF THERE'S SOMETHING IN THE JUICER SO WHE HAVE TO WAIT UNTIL IT MIXES
-                if (SingleBehaviour<FoodController>.Instance.GetActiveFood().Count > 0)
+                if (FoodController.Instance.GetActiveFood().Count > 0)
                 {
                     //PLAY START MIX JUICE SOUND EFECT
-                    SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<GameAudioHub>.Instance.JuicerButton);
+                    SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.JuicerButton);
 
                     //JUST PRESSED THE BUTTON ON ROOT SO WE NEED TO LOCK
                     //INTERECTIONS UNTIL THE JUICE IS MIXED AND SERVED
@@ -190,9 +190,9 @@ public class JuicerController : SingleBehaviour<JuicerController>
                     //BECAUSE WHEN THE LID CLOSES
                     //THEY COULD BE COLLIDING 
                     //WITH THE JUICE MACHINE
-                    SingleBehaviour<FoodController>.Instance.ReleaseAllActiveFood();
+                    FoodController.Instance.ReleaseAllActiveFood();
 
-                    SingleBehaviour<ToolRootController>.Instance.AllowFoodDrag = false;
+                    ToolRootController.Instance.AllowFoodDrag = false;
 
                     //MOVE THE BUTTON TO THE PUSHED POSITION
                     buttonTargetZ = BUTTON_PUSHED_Z;
@@ -212,7 +212,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
                 else
                 {
                     //PLAY EMPTY BUTTON PRESS SOUND
-                    SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<GameAudioHub>.Instance.JuicerButton);
+                    SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.JuicerButton);
 
                     //SIMULATE EMPTY MIXING FOR
                     //JUST THE TIME OF THE ANIMATIONS
@@ -230,7 +230,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
                         PuffPS.Play();
 
                         //PLAY PUFF SOUND SFX
-                        SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<GameAudioHub>.Instance.PuffEffect);
+                        SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.PuffEffect);
                     }));
 
                     //MOVE THE BUTTON TO THE PUSHED POSITION
@@ -258,7 +258,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
 
     private bool BlockerTouchFilter(STTouch stTouch)
     {
-        if (SingleBehaviour<TrayController>.Instance.IsClosed)
+        if (TrayController.Instance.IsClosed)
             return false;
 
         RaycastHit hit;
@@ -279,7 +279,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
         var closeState = LidAnimator[LID_CLOSE_ANIMATION];
 
         //PLAY CLOSE JUICE LID SOUND EFECT
-        SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<GameAudioHub>.Instance.JuicerCloseLid);
+        SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.JuicerCloseLid);
 
         LidAnimator.CrossFade(LID_CLOSE_ANIMATION);
         // The wait uses the clip length at normal speed; if the clip's speed has been changed, the
@@ -314,7 +314,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
 
         state = State.PreMixing;
 
-        foreach (var foodInstance in SingleBehaviour<FoodController>.Instance.GetActiveFood())
+        foreach (var foodInstance in FoodController.Instance.GetActiveFood())
         {
             foodInstance.Object.drag.ReleaseTouch();
         }
@@ -390,7 +390,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
                 //FORCE EXIT
                 for (int i = toolFood.Count - 1; i >= 0; i--)
                 {
-                    SingleBehaviour<TrayController>.Instance.AbsorbFood(toolFood[i].Object);
+                    TrayController.Instance.AbsorbFood(toolFood[i].Object);
                 }
                 break;
             }
@@ -419,7 +419,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
 
     private bool ButtonTouchFilter(STTouch stTouch)
     {
-        if (!SingleBehaviour<TrayController>.Instance.IsClosed)
+        if (!TrayController.Instance.IsClosed)
             return false;
 
         RaycastHit hit;
@@ -445,7 +445,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
             }
         }
 
-        SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<GameAudioHub>.Instance.FoodInJuicer);
+        SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.FoodInJuicer);
 
         // New food during any non-default state cancels the running mix and reopens the lid fast,
         // keeping the new piece.
@@ -465,7 +465,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
         {
             List<FoodGameObject> foodToRemove = new List<FoodGameObject>();
 
-            FoodController foodController = SingleBehaviour<FoodController>.Instance;
+            FoodController foodController = FoodController.Instance;
             for (int i = foodController.activeFood.Count - 1; i >= 0; i--)
             {
                 FoodInstance fi = foodController.activeFood[i];
@@ -486,7 +486,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
 
             foreach (FoodGameObject fgoToKeep in foodToRemove)
             {
-                SingleBehaviour<TrayController>.Instance.AbsorbFood(fgoToKeep);
+                TrayController.Instance.AbsorbFood(fgoToKeep);
             }
         }
         //CHECK IF FOOD PIECE INSIDE OF JUICER BEFORE FULL BEFORE ITS ADDED
@@ -496,7 +496,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
             // for the new one.
             List<FoodGameObject> foodToRemove = new List<FoodGameObject>();
 
-            FoodController foodController = SingleBehaviour<FoodController>.Instance;
+            FoodController foodController = FoodController.Instance;
             for (int i = foodController.activeFood.Count - 1; i >= 0; i--)
             {
                 FoodInstance fi = foodController.activeFood[i];
@@ -512,7 +512,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
                 if (foodController.CheckFoodOverlap(fi.Object, fgo))
                 {
                     //REMOVE THE FOOD INSIDE THE JUICER
-                    SingleBehaviour<TrayController>.Instance.AbsorbFood(fi.Object);
+                    TrayController.Instance.AbsorbFood(fi.Object);
 
                     absorbed = true;
 
@@ -545,14 +545,14 @@ public class JuicerController : SingleBehaviour<JuicerController>
         //JUICED THE CARROT
         if (highestFoodInstance.Object == null)
         {
-            SingleBehaviour<TrayController>.Instance.AbsorbFood(fgo);
+            TrayController.Instance.AbsorbFood(fgo);
             yield break;
         }
 
         Vector3 highestPoint = GetHighestPoint(highestFoodInstance);
         if (FullLimit.position.y < highestPoint.y)
         {
-            SingleBehaviour<TrayController>.Instance.AbsorbFood(highestFoodInstance.Object);
+            TrayController.Instance.AbsorbFood(highestFoodInstance.Object);
         }
     }
 
@@ -566,7 +566,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
     private IEnumerator AbsorbFoodDelayed(FoodGameObject fgo)
     {
         yield return new WaitForEndOfFrame();
-        SingleBehaviour<TrayController>.Instance.AbsorbFood(fgo);
+        TrayController.Instance.AbsorbFood(fgo);
     }
 
     private float ComputeFoodSpawnScale(FoodInstance foodInstance)
@@ -641,7 +641,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
         //CHECK IF STUFF IS DROPPING
         highestY = float.MinValue;
         highestFoodInstance = null;
-        toolFood = SingleBehaviour<FoodController>.Instance.GetActiveFood();
+        toolFood = FoodController.Instance.GetActiveFood();
 
         foreach (var foodInstance in toolFood)
         {
@@ -677,10 +677,10 @@ public class JuicerController : SingleBehaviour<JuicerController>
                 {
                     foodInstance.GetLiquidColor(ref juiceColor, ref juicePieces, null);
                     juiceArea += foodInstance.HullArea;
-                    SingleBehaviour<FoodController>.Instance.MoveToLiquidFood(foodInstance);
+                    FoodController.Instance.MoveToLiquidFood(foodInstance);
                 }
                 if (juicePieces > 0)
-                    SingleBehaviour<LiquidStream>.Instance.StreamFood(juiceColor / juicePieces, juiceArea);
+                    LiquidStream.Instance.StreamFood(juiceColor / juicePieces, juiceArea);
 
                 // About 30 % of frames the floor sinks slowly at 0.1 to 0.5, otherwise fast at 1
                 // to 3, so the level falls unevenly while mixing.
@@ -703,7 +703,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
                     else if (Mathf.Abs(foodInstanceY - MixLimit.position.y) < 1)
                     {
                         // Within 1 unit of the limit the liquid stream starts to slow down.
-                        SingleBehaviour<LiquidStream>.Instance.StopRotation();
+                        LiquidStream.Instance.StopRotation();
                     }
 
                     //BREAK INFINTE LOOPING BUGS
@@ -715,7 +715,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
                         //FORCE EXIT
                         for (int i = toolFood.Count - 1; i >= 0; i--)
                         {
-                            SingleBehaviour<TrayController>.Instance.AbsorbFood(toolFood[i].Object);
+                            TrayController.Instance.AbsorbFood(toolFood[i].Object);
                         }
 
                         OnMixFinished();
@@ -760,7 +760,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
         //PLAY START MIX JUICE SOUND EFECT
         if (playBlendFoodLoop)
         {
-            blendFoodSource = SingleBehaviour<SimplyAudio>.Instance.PlayLoop(state == State.EmptyMixing ? SingleBehaviour<GameAudioHub>.Instance.BlendingEmptyLoop : SingleBehaviour<GameAudioHub>.Instance.BlendingFoodLoop, blendFoodSource);
+            blendFoodSource = SimplyAudio.Instance.PlayLoop(state == State.EmptyMixing ? GameAudioHub.Instance.BlendingEmptyLoop : GameAudioHub.Instance.BlendingFoodLoop, blendFoodSource);
         }
 
         //HIGHEST Y UPDATE
@@ -790,7 +790,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
         touchLocked = false;
         playBlendFoodLoop = false;
 
-        SingleBehaviour<ToolRootController>.Instance.AllowFoodDrag = true;
+        ToolRootController.Instance.AllowFoodDrag = true;
 
         MixLimit.position = originalMixLimitPosition;
 
@@ -801,7 +801,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
             // the last Update.
             if (toolFood[i].Object != fgo)
             {
-                SingleBehaviour<FoodController>.Instance.DestroyFoodGameObject(toolFood[i].Object);
+                FoodController.Instance.DestroyFoodGameObject(toolFood[i].Object);
             }
         }
 
@@ -816,7 +816,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
         fallSpeed = Vector2.zero;
 
         //STOP LIQ ROTATION ANIMATION
-        SingleBehaviour<LiquidStream>.Instance.StopRotation();
+        LiquidStream.Instance.StopRotation();
 
         //MOVE THE BUTTON BACK TO THE START POSITION
         buttonTargetZ = BUTTON_START_Z;

@@ -27,13 +27,13 @@ public class OvenController : SingleBehaviour<OvenController> {
 		doorState.time = doorState.length;
 		DoorAnimator.Play(DOOR_OPEN_ANIMATION);
 
-		SingleBehaviour<SimplyTouch>.Instance.AddTouchDelegate(OnTouch, TouchPriority.TOOL);
+		SimplyTouch.Instance.AddTouchDelegate(OnTouch, TouchPriority.TOOL);
 	}
 
 	protected override void OnDestroy() {
 		base.OnDestroy();
-		if(SingleBehaviour<SimplyTouch>.Instance != null) {
-			SingleBehaviour<SimplyTouch>.Instance.RemoveTouchDelegate(OnTouch);
+		if(SimplyTouch.Instance != null) {
+			SimplyTouch.Instance.RemoveTouchDelegate(OnTouch);
 		}
 	}
 
@@ -54,7 +54,7 @@ public class OvenController : SingleBehaviour<OvenController> {
 
 	bool DoorTouchFilter(STTouch touch) {
 		// As for the juicer's button: the open tray lies over the tool.
-		if(!SingleBehaviour<TrayController>.Instance.IsClosed) return false;
+		if(!TrayController.Instance.IsClosed) return false;
 
 		RaycastHit hit;
 		return DoorCollider.Raycast(touch.ToRay(), out hit, 1000f);

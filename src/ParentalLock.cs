@@ -26,7 +26,7 @@ public class ParentalLock {
 		fingers.Clear();
 		visible = true;
 		Debug.Log("for parents: hold two fingers on the screen for three seconds");
-		SingleBehaviour<SimplyTouch>.Instance.AddTouchDelegate(OnTouch, TouchPriority.GUI);
+		SimplyTouch.Instance.AddTouchDelegate(OnTouch, TouchPriority.GUI);
 	}
 
 	static void OnTouch(List<STTouch> touches) {
@@ -50,7 +50,7 @@ public class ParentalLock {
 
 	static void Close(bool success) {
 		visible = false;
-		SingleBehaviour<SimplyTouch>.Instance.RemoveTouchDelegate(OnTouch);
+		SimplyTouch.Instance.RemoveTouchDelegate(OnTouch);
 		ParentalLockDelegate done = callback;
 		callback = null;
 		done(success);

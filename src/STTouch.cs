@@ -18,7 +18,7 @@ public class STTouch
 	public object UserData;
 
 	public Ray ToRay() {
-		return ToRay(SingleBehaviour<SimplyTouch>.Instance.MainCamera);
+		return ToRay(SimplyTouch.Instance.MainCamera);
 	}
 
 	public Ray ToRay(Camera cam) {
@@ -29,7 +29,7 @@ public class STTouch
 	/// The world point where the touch's ray crosses the plane at the given z.
 	/// </summary>
 	public Vector3 ScreenPositionAtDepthOnPlane(float z) {
-		return ScreenPositionAtDepthOnPlane(z, SingleBehaviour<SimplyTouch>.Instance.MainCamera);
+		return ScreenPositionAtDepthOnPlane(z, SimplyTouch.Instance.MainCamera);
 	}
 
 	public Vector3 ScreenPositionAtDepthOnPlane(float z, Camera cam) {
@@ -41,13 +41,13 @@ public class STTouch
 	/// The world point under the touch at the given distance in front of the main camera.
 	/// </summary>
 	public Vector3 ScreenPositionAtDepthOnCameraPlane(float depth) {
-		return SingleBehaviour<SimplyTouch>.Instance.MainCamera.ScreenToWorldPoint(new Vector3(position.x, position.y, depth));
+		return SimplyTouch.Instance.MainCamera.ScreenToWorldPoint(new Vector3(position.x, position.y, depth));
 	}
 
 	/// <summary>
 	/// The touch in the main camera's viewport: 0 to 1 across and up the screen.
 	/// </summary>
 	public Vector3 ViewPortPosition() {
-		return SingleBehaviour<SimplyTouch>.Instance.MainCamera.ScreenToViewportPoint(position);
+		return SimplyTouch.Instance.MainCamera.ScreenToViewportPoint(position);
 	}
 }

@@ -64,29 +64,29 @@ public class ShelfController : SingleBehaviour<ShelfController>
         // MaxDist -18, minX is -14.
         minX = closedX + MaxDist;
 
-        SingleBehaviour<SimplyTouch>.Instance.AddTouchDelegate(OnTouch, TouchPriority.SHELVES);
-        SingleBehaviour<TrayController>.Instance.OnTrayOpen += OnTrayOpen;
-        SingleBehaviour<FridgeController>.Instance.OnFrigdeOpen += OnFrigdeOpen;
+        SimplyTouch.Instance.AddTouchDelegate(OnTouch, TouchPriority.SHELVES);
+        TrayController.Instance.OnTrayOpen += OnTrayOpen;
+        FridgeController.Instance.OnFrigdeOpen += OnFrigdeOpen;
 
         // Distance from shelf to camera, captured once; touches are projected at this depth so
         // drag deltas map to world units at the shelf.
-        DepthToCamera = (trans.position - SingleBehaviour<GameCamera>.Instance.transform.position).magnitude;
+        DepthToCamera = (trans.position - GameCamera.Instance.transform.position).magnitude;
     }
 
     void OnDestroy()
     {
-        if (SingleBehaviour<SimplyTouch>.Instance != null)
+        if (SimplyTouch.Instance != null)
         {
-            SingleBehaviour<SimplyTouch>.Instance.RemoveTouchDelegate(OnTouch);
+            SimplyTouch.Instance.RemoveTouchDelegate(OnTouch);
         }
 
-        if (SingleBehaviour<TrayController>.Instance != null)
+        if (TrayController.Instance != null)
         {
-            SingleBehaviour<TrayController>.Instance.OnTrayOpen -= OnTrayOpen;
+            TrayController.Instance.OnTrayOpen -= OnTrayOpen;
         }
-        if (SingleBehaviour<FridgeController>.Instance != null)
+        if (FridgeController.Instance != null)
         {
-            SingleBehaviour<FridgeController>.Instance.OnFrigdeOpen -= OnFrigdeOpen;
+            FridgeController.Instance.OnFrigdeOpen -= OnFrigdeOpen;
         }
     }
 
@@ -122,7 +122,7 @@ public class ShelfController : SingleBehaviour<ShelfController>
     {
         if (IsClosed)
         {
-            SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<GameAudioHub>.Instance.ShelfOpen);
+            SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.ShelfOpen);
             if (OnShelfOpen != null)
             {
                 OnShelfOpen();
@@ -197,7 +197,7 @@ public class ShelfController : SingleBehaviour<ShelfController>
                     IsClosed = !IsClosed;
                     if (!IsClosed)
                     {
-                        SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<GameAudioHub>.Instance.ShelfOpen);
+                        SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.ShelfOpen);
                     }
                     if (!IsClosed)
                     {
@@ -349,12 +349,12 @@ public class ShelfController : SingleBehaviour<ShelfController>
         {
             // Auto-open counts only while food is active and the shelf has never been opened;
             // after 5 s it opens if the tray is shut.
-            if (!HasBeenOpened && SingleBehaviour<FoodController>.Instance.activeFood.Count > 0)
+            if (!HasBeenOpened && FoodController.Instance.activeFood.Count > 0)
             {
                 autoOpenTimer += Time.deltaTime;
             }
 
-            if (autoOpenTimer >= 5f && SingleBehaviour<TrayController>.Instance.IsClosed)
+            if (autoOpenTimer >= 5f && TrayController.Instance.IsClosed)
             {
                 IsClosed = false;
                 HasBeenOpened = true;
@@ -423,19 +423,19 @@ public class ShelfController : SingleBehaviour<ShelfController>
 
         // camera seness
         progress = (trans.position.x - closedX) / MaxDist;
-        if (SingleBehaviour<FridgeController>.Instance.IsClosed && progress > 0.01f && SingleBehaviour<GameCamera>.Instance != null)
+        if (FridgeController.Instance.IsClosed && progress > 0.01f && GameCamera.Instance != null)
         {
-            SingleBehaviour<GameCamera>.Instance.MoveX(progress * CameraScroll);
+            GameCamera.Instance.MoveX(progress * CameraScroll);
         }
 
         // Sounds trigger on crossing the 10% mark in either direction, so each pass plays once.
         if (lastProg <= 0.1f && progress > 0.1f)
         {
-            SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<GameAudioHub>.Instance.ShelfOpen);
+            SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.ShelfOpen);
         }
         else if (lastProg > 0.1f && progress <= 0.1f)
         {
-            SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<GameAudioHub>.Instance.ShelfClose);
+            SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.ShelfClose);
         }
 
         lastProg = progress;

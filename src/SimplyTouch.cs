@@ -120,7 +120,7 @@ public class SimplyTouch : SingleBehaviour<SimplyTouch>
 	/// unless includeUsed is false.
 	/// </summary>
 	public static STTouch FilterTouch(STTouchState state, TouchCondition condition, bool includeUsed = true) {
-		foreach(STTouch touch in SingleBehaviour<SimplyTouch>.Instance.touches) {
+		foreach(STTouch touch in SimplyTouch.Instance.touches) {
 			if(touch.State == state && (includeUsed || !touch.Used) && condition(touch)) return touch;
 		}
 		return null;

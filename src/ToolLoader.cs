@@ -43,8 +43,8 @@ public class ToolLoader : SingleBehaviour<ToolLoader>
 	/// </summary>
 	IEnumerator LoadToolRoutine(GameObject prefab) {
 		bool switching = CurrentTool != null;
-		bool fromCharacterView = SingleBehaviour<CharacterViewController>.Instance != null;
-		FoodController foodController = SingleBehaviour<FoodController>.Instance;
+		bool fromCharacterView = CharacterViewController.Instance != null;
+		FoodController foodController = FoodController.Instance;
 
 		if(switching) {
 			if(fromCharacterView) {
@@ -60,8 +60,8 @@ public class ToolLoader : SingleBehaviour<ToolLoader>
 		yield return null;
 
 		if(switching) {
-			ToolRootController root = SingleBehaviour<ToolRootController>.Instance;
-			if(SingleBehaviour<CharacterViewController>.Instance != null) {
+			ToolRootController root = ToolRootController.Instance;
+			if(CharacterViewController.Instance != null) {
 				foodController.RestoreToolFoodToTable(root.FoodSpawnPosition, root.FoodSpawnLine);
 			} else if(fromCharacterView) {
 				foodController.RestoreSelectedFoodToToolLinear(root.FoodSpawnPosition, root.FoodSpawnLine);

@@ -110,11 +110,11 @@ public class TrayController : SingleBehaviour<TrayController> {
 
 		// These subscriptions are never removed in the code shown, so this controller has to
 		// outlive the ToolLoader events.
-		SingleBehaviour<ToolLoader>.Instance.OnToolWillBeDestroyed += OnToolWillBeDestroyed;
-		SingleBehaviour<ToolLoader>.Instance.OnToolLoaded += OnToolLoaded;
+		ToolLoader.Instance.OnToolWillBeDestroyed += OnToolWillBeDestroyed;
+		ToolLoader.Instance.OnToolLoaded += OnToolLoaded;
 
 		//we add this to operate foods inside tray, as foods are layered ontop of tray stuff in scene, thus we check tray first and clear touch.
-		SingleBehaviour<SimplyTouch>.Instance.AddTouchDelegate(OnTouch, TouchPriority.TRAY);
+		SimplyTouch.Instance.AddTouchDelegate(OnTouch, TouchPriority.TRAY);
 		
 		plates = new List<TrayPlate>();
 		tempSpots = new List<TrayTemporarySpot>();
@@ -162,7 +162,7 @@ public class TrayController : SingleBehaviour<TrayController> {
 
 	//adds spots with already grabbed tray foods
 	internal void AddTempTraySpotsWithTableFood () {
-		foreach (FoodInstance item in SingleBehaviour<FoodController>.Instance.GetTableFood()) {
+		foreach (FoodInstance item in FoodController.Instance.GetTableFood()) {
 			TrayTemporarySpot spot = FindSpotWithFoodID(item);
 			if(spot == null){
 				//make new spot
@@ -197,8 +197,8 @@ public class TrayController : SingleBehaviour<TrayController> {
 
 		// The fridge object is destroyed, but its FoodInstance is still cached and used below, so
 		// it stays reachable.
-		SingleBehaviour<FoodController>.Instance.DestroyFoodGameObject(fgo);
-		SingleBehaviour<FoodController>.Instance.AddCachedFoodInstance(fgo.Instance);
+		FoodController.Instance.DestroyFoodGameObject(fgo);
+		FoodController.Instance.AddCachedFoodInstance(fgo.Instance);
 	}
 
 	//add a new tray temporary spot with a food
@@ -278,14 +278,14 @@ public class TrayController : SingleBehaviour<TrayController> {
 
 	void OnToolLoaded(){
 		//we need shelfs and fridge for tray, make sure
-		if(SingleBehaviour<FridgeController>.Instance != null) {
-			SingleBehaviour<FridgeController>.Instance.OnFrigdeOpen+=OnFrigdeOpen;
+		if(FridgeController.Instance != null) {
+			FridgeController.Instance.OnFrigdeOpen+=OnFrigdeOpen;
 		}
-		if(SingleBehaviour<ShelfController>.Instance != null) {
-			SingleBehaviour<ShelfController>.Instance.OnShelfOpen+=OnShelfOpen;
+		if(ShelfController.Instance != null) {
+			ShelfController.Instance.OnShelfOpen+=OnShelfOpen;
 		}
 
-		if(SingleBehaviour<CharacterViewController>.Instance == null) {
+		if(CharacterViewController.Instance == null) {
 			AddTempTraySpotsWithTableFood();
 		}else{
 			// When a CharacterViewController is present, temp spots are dropped instead of rebuilt
@@ -300,11 +300,11 @@ public class TrayController : SingleBehaviour<TrayController> {
 
 	void OnToolWillBeDestroyed(){
 		//we need shelfs and fridge for tray, make sure
-		if(SingleBehaviour<FridgeController>.Instance != null) {
-			SingleBehaviour<FridgeController>.Instance.OnFrigdeOpen-=OnFrigdeOpen;
+		if(FridgeController.Instance != null) {
+			FridgeController.Instance.OnFrigdeOpen-=OnFrigdeOpen;
 		}
-		if(SingleBehaviour<ShelfController>.Instance != null) {
-			SingleBehaviour<ShelfController>.Instance.OnShelfOpen-=OnShelfOpen;
+		if(ShelfController.Instance != null) {
+			ShelfController.Instance.OnShelfOpen-=OnShelfOpen;
 		}
 	}
 
@@ -323,10 +323,10 @@ public class TrayController : SingleBehaviour<TrayController> {
 		// The sound plays only on a real change of state, but the rest runs on every call, so
 		// Close is safe to repeat.
 		if(!IsClosed){
-			SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<GameAudioHub>.Instance.TrayClose);
+			SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.TrayClose);
 		}
 		IsClosed = true;
-		SingleBehaviour<GUIController>.Instance.trayButton.Show();
+		GUIController.Instance.trayButton.Show();
 		if(scrollTouch != null) {
 			scrollTouch.Used = false;
 			scrollTouch = null;
@@ -344,10 +344,10 @@ public class TrayController : SingleBehaviour<TrayController> {
 	/// </summary>
 	public void Open () {
 		if(IsClosed){
-			SingleBehaviour<SimplyAudio>.Instance.PlayEffect(SingleBehaviour<GameAudioHub>.Instance.TrayOpen);
+			SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.TrayOpen);
 		}
 		IsClosed = false;
-		SingleBehaviour<GUIController>.Instance.trayButton.Hide();
+		GUIController.Instance.trayButton.Hide();
 		//and call delegate
 		if(OnTrayOpen != null){
 			OnTrayOpen();
@@ -372,8 +372,8 @@ public class TrayController : SingleBehaviour<TrayController> {
 	// Update is called once per frame
 	void Update () {
 		bool shelfClosed = false;
-		if(SingleBehaviour<ShelfController>.Instance){
-			shelfClosed = SingleBehaviour<ShelfController>.Instance.IsClosed;
+		if(ShelfController.Instance){
+			shelfClosed = ShelfController.Instance.IsClosed;
 		}
 		//dragin a food and we wait to open
 		if(IsClosed && openTouch != null && shelfClosed) {
@@ -395,7 +395,7 @@ public class TrayController : SingleBehaviour<TrayController> {
 
 		//if open we move camera down so we can view everything, moving all tools and stuff, which is causing then also move down and tray be way above of us
 		if(!IsClosed) {
-			SingleBehaviour<GameCamera>.Instance.MoveY(SingleBehaviour<ToolRootController>.Instance.TrayCameraOffset);
+			GameCamera.Instance.MoveY(ToolRootController.Instance.TrayCameraOffset);
 		} 
 
 		//we are dragging a trayfood from tray
@@ -423,14 +423,14 @@ public class TrayController : SingleBehaviour<TrayController> {
 		float curMinX = screenLeftSideX + holderOrgX - trayLength;
 
 		if(scrollTouch != null) {
-			Vector3 po = scrollTouch.ScreenPositionAtDepthOnPlane(p.z, SingleBehaviour<TrayCamera>.Instance.Cam);
+			Vector3 po = scrollTouch.ScreenPositionAtDepthOnPlane(p.z, TrayCamera.Instance.Cam);
 			// scrollLastPos is reset to zero when a drag is taken, so the first frame of a drag
 			// only records the position and does not move the holder.
 			if(scrollLastPos != Vector3.zero) {
 				// The offset is measured from where the drag started, not from the last frame, so
 				// the holder follows the finger exactly. The frying pan tool scrolls 1.5 times
 				// faster.
-				str = (po.x - orgScrollPos.x) * (SingleBehaviour<ToolRootController>.Instance.ToolType == ToolType.FryingPan ? 1.5f : 1f);
+				str = (po.x - orgScrollPos.x) * (ToolRootController.Instance.ToolType == ToolType.FryingPan ? 1.5f : 1f);
 				holderTargetX = orgHolderX - str;
 				//rubber strech
 				if(holderTargetX > curMaxX) {
@@ -493,7 +493,7 @@ public class TrayController : SingleBehaviour<TrayController> {
 		//inti the drag scroll values
 		if(scrollTouch != null) {
 			scrollTouch.Used = true;
-			orgScrollPos = scrollTouch.ScreenPositionAtDepthOnPlane(TrayStuffHolder.localPosition.z, SingleBehaviour<TrayCamera>.Instance.Cam);
+			orgScrollPos = scrollTouch.ScreenPositionAtDepthOnPlane(TrayStuffHolder.localPosition.z, TrayCamera.Instance.Cam);
 			orgHolderX = TrayStuffHolder.localPosition.x;
 			scrollLastPos = Vector3.zero;
 		}
@@ -582,7 +582,7 @@ public class TrayController : SingleBehaviour<TrayController> {
 			scrollTouch = SimplyTouch.FilterTouch(STTouchState.Press, TouchFilter, false);
 			if(scrollTouch != null) {
 				scrollTouch.Used = true;
-				orgScrollPos = scrollTouch.ScreenPositionAtDepthOnPlane(TrayStuffHolder.localPosition.z, SingleBehaviour<TrayCamera>.Instance.Cam);
+				orgScrollPos = scrollTouch.ScreenPositionAtDepthOnPlane(TrayStuffHolder.localPosition.z, TrayCamera.Instance.Cam);
 				orgHolderX = TrayStuffHolder.localPosition.x;
 				scrollLastPos = Vector3.zero;
 			}
@@ -737,8 +737,8 @@ public class TrayController : SingleBehaviour<TrayController> {
 		if(currentFoodGameObject != null) {
 			// While the shelf is open and still moving this same food, the float is left running
 			// and only the references are cleared.
-			if(SingleBehaviour<ShelfController>.Instance != null && !SingleBehaviour<ShelfController>.Instance.IsClosed) {
-				FoodGameObject f = SingleBehaviour<ShelfController>.Instance.GetFoodTouchFood();
+			if(ShelfController.Instance != null && !ShelfController.Instance.IsClosed) {
+				FoodGameObject f = ShelfController.Instance.GetFoodTouchFood();
 				if(f != null && f == currentFoodGameObject) {
 					//we are still moving shelf content! dont release floatings!
 				} else {

@@ -38,12 +38,12 @@ public class TrayFood : TrayItem {
 
 	// Before the tray's own handler, so that a press on a food is not taken for a scroll.
 	void Start () {
-		SingleBehaviour<SimplyTouch>.Instance.AddTouchDelegate(OnTouch, TouchPriority.GUI);
+		SimplyTouch.Instance.AddTouchDelegate(OnTouch, TouchPriority.GUI);
 	}
 
 	void OnDestroy () {
-		if(SingleBehaviour<SimplyTouch>.Instance != null) {
-			SingleBehaviour<SimplyTouch>.Instance.RemoveTouchDelegate(OnTouch);
+		if(SimplyTouch.Instance != null) {
+			SimplyTouch.Instance.RemoveTouchDelegate(OnTouch);
 		}
 	}
 
@@ -57,7 +57,7 @@ public class TrayFood : TrayItem {
 	}
 
 	void OnTouch (List<STTouch> touches) {
-		TrayController tray = SingleBehaviour<TrayController>.Instance;
+		TrayController tray = TrayController.Instance;
 		if(touch == null) {
 			touch = SimplyTouch.FilterTouch(touches, STTouchState.Press, TouchFilter);
 			if(touch != null) {
@@ -95,7 +95,7 @@ public class TrayFood : TrayItem {
 	}
 
 	void Update () {
-		TrayController tray = SingleBehaviour<TrayController>.Instance;
+		TrayController tray = TrayController.Instance;
 		if(dragState == DraggedStates.Dragged) {
 			// Released where no spot took it: back to its spot.
 			if(touch == null) {
@@ -121,7 +121,7 @@ public class TrayFood : TrayItem {
 	// A lifted food is no longer drawn by its spot.
 	void LateUpdate () {
 		if(dragState == DraggedStates.Dragged) {
-			Render(ref SingleBehaviour<FoodController>.Instance.TopRenderQueue);
+			Render(ref FoodController.Instance.TopRenderQueue);
 		}
 	}
 
@@ -129,18 +129,18 @@ public class TrayFood : TrayItem {
 	/// Leaves the tray: the food comes back under the finger, which keeps dragging it.
 	/// </summary>
 	void MakeFood () {
-		FoodController fc = SingleBehaviour<FoodController>.Instance;
-		Vector3 p = touch.ScreenPositionAtDepthOnPlane(SingleBehaviour<ToolRootController>.Instance.GroundDepth);
+		FoodController fc = FoodController.Instance;
+		Vector3 p = touch.ScreenPositionAtDepthOnPlane(ToolRootController.Instance.GroundDepth);
 		Spot.RemoveFood(this);
 		fc.UnCacheFoodInstance(Instance);
-		if(SingleBehaviour<CharacterViewController>.Instance != null) {
+		if(CharacterViewController.Instance != null) {
 			fc.CreateTableFood(Instance, touch, p, trans.eulerAngles.z, fc.FoodLayer);
 		} else {
 			// A table food shown in a tool now belongs to the tool.
 			fc.RemoveFromTableFood(Instance);
 			fc.CreateFood(Instance, touch, p, trans.rotation, false, false, fc.FoodLayer);
 		}
-		SingleBehaviour<TrayController>.Instance.OnTrayItemMoved(this);
+		TrayController.Instance.OnTrayItemMoved(this);
 		touch = null;
 		Destroy(gameObject);
 	}
@@ -150,6 +150,6 @@ public class TrayFood : TrayItem {
 		float width = Instance.rootAABBSize.x;
 		float scale = Instance.ScaleFoodForSquareArea(ref height, ref width, FoodSize, FoodSize, 0f);
 		Matrix4x4 m = Matrix4x4.TRS(trans.position - trans.rotation * (Instance.rootAABBCenter * scale), trans.rotation, Vector3.one * scale);
-		Instance.RootRender(ref m, SingleBehaviour<TrayController>.Instance.TrayLayer, ref renderQueue, true);
+		Instance.RootRender(ref m, TrayController.Instance.TrayLayer, ref renderQueue, true);
 	}
 }

@@ -12,7 +12,7 @@ public class TrayPlate : TraySpot {
 
 	public override void AddFood (TrayFood food) {
 		base.AddFood(food);
-		SingleBehaviour<FoodController>.Instance.UnCacheFoodInstance(food.Instance);
-		SingleBehaviour<FoodController>.Instance.RemoveFromTableFood(food.Instance);
+		FoodController.Instance.UnCacheFoodInstance(food.Instance);
+		FoodController.Instance.RemoveFromTableFood(food.Instance);
 	}
 }

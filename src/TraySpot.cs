@@ -18,7 +18,7 @@ public class TraySpot : MonoBehaviour {
 	public TrayFood AddFood (FoodGameObject fgo, float rot) {
 		TrayFood food = AddFood(fgo.Instance, rot);
 		food.transform.position = fgo.trans.position;
-		SingleBehaviour<FoodController>.Instance.DestroyFoodGameObject(fgo);
+		FoodController.Instance.DestroyFoodGameObject(fgo);
 		return food;
 	}
 
@@ -26,7 +26,7 @@ public class TraySpot : MonoBehaviour {
 	/// Shows a food that has no object here as a new tray food.
 	/// </summary>
 	public TrayFood AddFood (FoodInstance instance, float rot = 0f) {
-		GameObject g = Instantiate(SingleBehaviour<TrayController>.Instance.TrayFoodPrefab) as GameObject;
+		GameObject g = Instantiate(TrayController.Instance.TrayFoodPrefab) as GameObject;
 		TrayFood food = g.GetComponent<TrayFood>();
 		food.Instance = instance;
 		g.transform.parent = transform;

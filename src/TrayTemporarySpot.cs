@@ -8,12 +8,12 @@ public class TrayTemporarySpot : TraySpot {
 	public override void RemoveFood (TrayFood food) {
 		base.RemoveFood(food);
 		if(GetTrayFoods().Count == 0) {
-			SingleBehaviour<TrayController>.Instance.RemoveTempTraySpot(this);
+			TrayController.Instance.RemoveTempTraySpot(this);
 		}
 	}
 
 	public void Kill () {
-		SingleBehaviour<TrayController>.Instance.RemoveTempSpot(this);
+		TrayController.Instance.RemoveTempSpot(this);
 		Destroy(gameObject);
 	}
 }
