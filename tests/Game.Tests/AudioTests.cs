@@ -1,4 +1,4 @@
-// Issue 5: the sounds the controllers play through SimplyAudio: heard once, loops kept alive by
+// The sounds the controllers play through SimplyAudio: heard once, loops kept alive by
 // their callers, stops and fades by play id.
 using System.Text.RegularExpressions;
 using UnityEngine;

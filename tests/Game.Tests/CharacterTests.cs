@@ -1,4 +1,4 @@
-// Issue 11: the character eats and reacts (CharacterController with its mouth, eyes and taste).
+// The character eats and reacts (CharacterController with its mouth, eyes and taste).
 // The character loves tomato (0), hates carrot (1) too much to take it, finds bread (2) so-so.
 using System.Reflection;
 using UnityEngine;

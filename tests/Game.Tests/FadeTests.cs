@@ -1,4 +1,4 @@
-// Issue 13: the GUI's fade.
+// The GUI's fade.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Issue 7, the food model, and issue 6's jobs through FoodController and FoodDrag: food taken out
+// The food model and its physics, through FoodController and FoodDrag: food taken out
 // of the fridge, dragged, combined, pinched apart, heated, limited and called on by tools.
 using System.Globalization;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// Issue 9: the fridge, the food in it (FridgeFoodSpawner) and the shelf.
+// The fridge, the food in it (FridgeFoodSpawner) and the shelf.
 using System.Reflection;
 using UnityEngine;
 using Xunit;

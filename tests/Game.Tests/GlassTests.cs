@@ -1,4 +1,4 @@
-// Issue 12, the glass, the hose and the drink (the juicer: JuicerTests).
+// The glass, the hose and the drink (the juicer: JuicerTests).
 using System;
 using System.Globalization;
 using System.IO;

@@ -1,4 +1,4 @@
-// Issue 12, the juicer: food in, the mix, the juice into the glass.
+// The juicer: food in, the mix, the juice into the glass.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Issue 13: the oven's door and its egg clock.
+// The oven's door and its egg clock.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;

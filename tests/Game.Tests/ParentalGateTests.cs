@@ -1,4 +1,4 @@
-// Issue 13: the parents' links behind the parental gate. The gate asks to hold two fingers on the
+// The parents' links behind the parental gate. The gate asks to hold two fingers on the
 // screen for three seconds; a test passes it only that way.
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Issue 8, slicing: the knife's part (a tool not in this code) is done by calling
+// Slicing: the knife's part (a tool not in this code) is done by calling
 // FoodController.SliceFood, or FoodInstance.Cut, which walks the joined pieces and tells FoodDrag.
 using NativeBox2D;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Issue 4, the start: the scene, the script and the services that every job goes through.
+// The start: the scene, the script and the services that every job goes through.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Issue 13: switching tools as a player meets it; the tool loader moves the food.
+// Switching tools as a player meets it; the tool loader moves the food.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;

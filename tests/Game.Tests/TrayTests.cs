@@ -1,4 +1,4 @@
-// Issue 10, the tray: its plates, temp spots and tray foods.
+// The tray: its plates, temp spots and tray foods.
 using System;
 using System.Linq;
 using UnityEngine;
