@@ -53,7 +53,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 
 	public int TopRenderQueue;
 
-	public delegate UnityEngine.Vector3 ComputeFoodPositionHandler(FoodGameObject fgo);
+	public delegate Vector3 ComputeFoodPositionHandler(FoodGameObject fgo);
 	public event ComputeFoodPositionHandler OnComputeFoodSpawnPosition;
 
 	public delegate void OnFoodGameObjectSpawnedHandler(FoodGameObject fGo);
@@ -138,7 +138,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 
 		// One slot per layer name plus one, indexed by the other body's layer.
 		int size=System.Enum.GetNames(typeof(Box2DCollisionLayers)).Length+1;
-		indexSoundTypes=new int[size];
+		soundsPerLayer=new int[size];
 	}
 
 	/// <summary>
@@ -152,20 +152,20 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 		foreach(STTouch touch in touches) {
 			if(touch.State != STTouchState.Press || touch.Used) continue;
 			RaycastHit[] hits = Physics.SphereCastAll(touch.ToRay(GameCamera.Instance.camera), fingerSize, 1000f, 1 << FoodLayer);
-			int index = -1;
+			int topQueue = -1;
 			Collider col = null; 
 			FoodDrag foodDrag = null;
 			foreach(RaycastHit hit in hits) {
 				FoodGameObject objInteracted = hit.collider.GetComponent<FoodGameObject>();
 				if(objInteracted == null) continue;
 				FoodDrag foodDragInteracted = objInteracted.GetComponent<FoodDrag>();
-				if(objInteracted == null || foodDragInteracted == null) continue;
+				if(foodDragInteracted == null) continue;
 				if(foodDragInteracted.HasAllTouches() && objInteracted.floating) continue;
 				if(objInteracted.eating) continue;
-				if(objInteracted.LastRenderQueue >= index) {
+				if(objInteracted.LastRenderQueue >= topQueue) {
 					col = hit.collider;
 					foodDrag = foodDragInteracted;
-					index = objInteracted.LastRenderQueue;
+					topQueue = objInteracted.LastRenderQueue;
 					LastInteractedFoodInstance = objInteracted.Instance;
 				}
 			}
@@ -176,7 +176,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 	}
 
 	/// <summary>
-	/// Box2D contact filter. User data 1 marks food bodies. Two bodies with the same user data
+	/// Box2D contact filter. A body's user data is its layer. Two bodies with the same user data
 	/// never collide, but two food bodies that touch may still start an attach, as long as the
 	/// joined piece count stays within MaxPiecesPerCombination. Floating food is skipped.
 	/// </summary>
@@ -184,10 +184,10 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 	{
 		System.IntPtr body_a = NativeBox2D.B2D.GetBody(fixtureA);
 		System.IntPtr body_b = NativeBox2D.B2D.GetBody(fixtureB);
-		int laA = NativeBox2D.B2D.GetUserData(body_a);
-		int laB = NativeBox2D.B2D.GetUserData(body_b);
+		int layerA = NativeBox2D.B2D.GetUserData(body_a);
+		int layerB = NativeBox2D.B2D.GetUserData(body_b);
 
-		if (laA == 1 && laB == 1) {
+		if (layerA == (int)Box2DCollisionLayers.food && layerB == (int)Box2DCollisionLayers.food) {
 			FoodGameObject a = null;
 			FoodGameObject b = null;
 			foreach (FoodInstance instance in activeFood) {
@@ -215,7 +215,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 			}
 		}
 		// Only bodies with different user data produce a contact.
-		return (laA != laB);
+		return (layerA != layerB);
 	}
 
 	void OnToolLoaded() 
@@ -246,15 +246,15 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 	    {
 	        playSoundsTime=Time.time;
 	        playedSounds.Clear();
-	        for (int i = 0; i < indexSoundTypes.Length; i++)
+	        for (int i = 0; i < soundsPerLayer.Length; i++)
 	        {
-	            indexSoundTypes[i]=0;
+	            soundsPerLayer[i]=0;
 	        }
 	    }
 
 	}
 
-	int[] indexSoundTypes;
+	int[] soundsPerLayer;
 	float playSoundsTime;
 	public bool CheckFoodOverlap(FoodGameObject fgoA, FoodGameObject fgoB)
 	{
@@ -270,31 +270,31 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 	/// </summary>
 	public void OnCollisionBegin(int thisIndex, int otherIndex, System.IntPtr thisBody, System.IntPtr otherBody)
 	{
-	    List<int> byt;
-	    if (!playedSounds.TryGetValue(thisBody,out byt))
+	    List<int> soundedLayers;
+	    if (!playedSounds.TryGetValue(thisBody,out soundedLayers))
 	    {
-	        byt=new List<int>();
-	        byt.Add(otherIndex);
-	        playedSounds.Add(thisBody,byt);
+	        soundedLayers=new List<int>();
+	        soundedLayers.Add(otherIndex);
+	        playedSounds.Add(thisBody,soundedLayers);
 	    }
 	    else
 	    {
-	        if(byt.Contains(otherIndex))
+	        if(soundedLayers.Contains(otherIndex))
 	            return;
 	        else
 	        {
-	            byt.Add(otherIndex);
+	            soundedLayers.Add(otherIndex);
 	        }
 	    }
 
 
 
-        // indexSoundTypes has one slot per layer name plus one. Larger layer indices are ignored
+        // soundsPerLayer has one slot per layer name plus one. Larger layer indices are ignored
         // so they cannot run past the array.
-        if(otherIndex>=indexSoundTypes.Length||indexSoundTypes[otherIndex]>=maxTypeSounds)
+        if(otherIndex>=soundsPerLayer.Length||soundsPerLayer[otherIndex]>=maxTypeSounds)
             return;
 
-        indexSoundTypes[otherIndex]++;
+        soundsPerLayer[otherIndex]++;
 
 		foreach(FoodInstance instance in activeFood) {
 			if(instance.Object != null && instance.Object.body != null && instance.Object.body.body == thisBody) {
@@ -304,36 +304,36 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 				float magnitude = velocity.magnitude;
 				if(magnitude > 5) {
 					magnitude = Mathf.Clamp01(((magnitude - 5) / 20f));
-					Box2DCollisionLayers thisIndexLayer = (Box2DCollisionLayers)otherIndex;
+					Box2DCollisionLayers otherLayer = (Box2DCollisionLayers)otherIndex;
 					bool playCollisionClip = true;
-					if(thisIndexLayer == Box2DCollisionLayers.wall) {
+					if(otherLayer == Box2DCollisionLayers.wall) {
 						SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.FoodHitWall, magnitude);
-					} else if(thisIndexLayer == Box2DCollisionLayers.food) {
+					} else if(otherLayer == Box2DCollisionLayers.food) {
 						SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.FoodHitFood, magnitude);
-					} else if(thisIndexLayer == Box2DCollisionLayers.plate) {
+					} else if(otherLayer == Box2DCollisionLayers.plate) {
 						SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.FoodHitPlate, magnitude);
-					} else if(thisIndexLayer == Box2DCollisionLayers.container) {
+					} else if(otherLayer == Box2DCollisionLayers.container) {
 						playCollisionClip = false;
-					} else if(thisIndexLayer == Box2DCollisionLayers.juicer) {
+					} else if(otherLayer == Box2DCollisionLayers.juicer) {
 						
-					} else if(thisIndexLayer == Box2DCollisionLayers.metal) {
+					} else if(otherLayer == Box2DCollisionLayers.metal) {
 						SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.FoodHitMetal, magnitude);
 					} else {
 						playCollisionClip = true;
 					}
 					if(playCollisionClip) {
-						float roughness = instance.OriginBlueprint.Squishiness;
+						float squishiness = instance.OriginBlueprint.Squishiness;
 						// Squishiness above 0.5 maps to a cut sound with volume 0.1 to 0.2, and
 						// above 0 to a roughness sound with volume 0 to 0.1. Example: 0.75 gives a
 						// cut sound at 0.15.
-						if(roughness > 0.5f) {
-							SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.FoodCut, Mathf.Lerp(0.1f, 0.2f, (roughness - 0.5f) * 2f));
-						} else if(roughness > 0f) {
-							SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.FoodRoughness, Mathf.Lerp(0, 0.1f, roughness * 2f));
+						if(squishiness > 0.5f) {
+							SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.FoodCut, Mathf.Lerp(0.1f, 0.2f, (squishiness - 0.5f) * 2f));
+						} else if(squishiness > 0f) {
+							SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.FoodRoughness, Mathf.Lerp(0, 0.1f, squishiness * 2f));
 						}
 					}
 
-					if(OnFoodCollision != null) OnFoodCollision(instance.Object, (Box2DCollisionLayers)otherIndex);
+					if(OnFoodCollision != null) OnFoodCollision(instance.Object, otherLayer);
 					lastSound = Time.time;
 				}
 				break;
@@ -384,8 +384,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 
 	internal FoodInstance CreateFoodInstance(FoodBlueprint blueprint) 
 	{
-		FoodInstance foodInstance = new FoodInstance(blueprint, ++nextInstanceID, true);
-		return foodInstance;
+		return new FoodInstance(blueprint, ++nextInstanceID, true);
 	}
 
 	public FoodGameObject CreateTableFood(FoodInstance instance, STTouch touch, Vector3 position, float rot, int layer=0) 
@@ -416,8 +415,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 			int max = ToolRootController.Instance.MaxFoodOriginsOnTool;
 			List<FoodInstance> overloadedFood = new List<FoodInstance>();
 
-			bool removeFoodOriginsPerSeparate = ToolRootController.Instance.CountFoodOriginsPerSeparate;
-			if(removeFoodOriginsPerSeparate) {
+			if(ToolRootController.Instance.CountFoodOriginsPerSeparate) {
 				for(int i=0; i<activeFood.Count; i++) {
 					var instance = activeFood[i];
 					if(i < activeFood.Count - max) {
@@ -489,7 +487,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 		int total = 0;
 		foreach(FoodInstance instance in activeFood) {
 			if(instance.Object != null) {
-				total += Mathf.CeilToInt((float)instance.RootCountInstances() * 0.5f);
+				total += Mathf.CeilToInt(instance.RootCountInstances() * 0.5f);
 			}
 		}
 		return total;
@@ -589,7 +587,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 	public void RestoreSelectedFoodToToolLinear(Vector3 position, Vector3 line, bool RandomPush=false) {
 		if(selectedFood == null || selectedFood.Count == 0) return;
 
-		line *= Mathf.Clamp01((float)selectedFood.Count / 10f);
+		line *= Mathf.Clamp01(selectedFood.Count / 10f);
 		Vector3 step = line / selectedFood.Count;
 
 		Vector3 at = position - line * 0.5f;
@@ -726,7 +724,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 			activeFood.Add(instance);
 		}
 
-		line *= Mathf.Clamp01((float)(toolFood.Count + cachedFood.Count) / 10f);
+		line *= Mathf.Clamp01((toolFood.Count + cachedFood.Count) / 10f);
 		Vector3 step = line / (toolFood.Count + cachedFood.Count);
 
 		Vector3 at = position - line * 0.5f;
@@ -763,14 +761,13 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 	public NativeBox2D.FoodSlicerOutput SliceFood(FoodInstance foodInstance, Vector2 start, Vector2 end, float offset = 0f) {		
 		// Stretches the cut segment a hundred times from its start so the slice crosses the whole
 		// piece, even from a short swipe.
-		Vector2 aux = (end - start) * 100;
-		end = start + aux;
+		end = start + (end - start) * 100;
 		
 		// Moves the world-space cut into this piece's mesh space: first through the root's inverse
 		// world transform, then through the inverse of the piece's offset inside its root.
-		Matrix4x4 localToLocalMatrix = foodInstance.objectTransform.inverse * foodInstance.rootFoodInstance.Object.trans.worldToLocalMatrix;
-		Vector3 localStart = localToLocalMatrix.MultiplyPoint(start);
-		Vector3 localEnd = localToLocalMatrix.MultiplyPoint(end);		
+		Matrix4x4 worldToPieceMatrix = foodInstance.objectTransform.inverse * foodInstance.rootFoodInstance.Object.trans.worldToLocalMatrix;
+		Vector3 localStart = worldToPieceMatrix.MultiplyPoint(start);
+		Vector3 localEnd = worldToPieceMatrix.MultiplyPoint(end);		
 		
 		return SliceAndCreateFgo(foodInstance, localStart, localEnd);
 	}
@@ -1165,17 +1162,17 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 		if(magnitude == 0) return null;
 		Ray lineRay = new Ray(lastTouchP, diff);
 		RaycastHit[] results = Physics.RaycastAll(lineRay, magnitude, 1 << FoodLayer);
-		int index = -1;
+		int topQueue = -1;
 		
 		FoodGameObject foodReceiver = null;
 		foreach(RaycastHit result in results) {
 			FoodGameObject fGo = result.collider.GetComponent<FoodGameObject>();
 			if(fGo == null) continue;
 
-			if(fGo != null && !fGo.floating) 
-				if(fGo.LastRenderQueue >= index) {
+			if(!fGo.floating) 
+				if(fGo.LastRenderQueue >= topQueue) {
 					foodReceiver = fGo;
-					index = fGo.LastRenderQueue;
+					topQueue = fGo.LastRenderQueue;
 				}
 		}
 
@@ -1211,16 +1208,16 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 		if(activeFood.Count == 0) return null;
 
 		RaycastHit[] results = Physics.RaycastAll(ray, 1000, 1 << FoodLayer);
-		int index = -1;
+		int topQueue = -1;
 		
 		FoodGameObject foodReceiver = null;
 		foreach(RaycastHit result in results) {
 			FoodGameObject fGo = result.collider.GetComponent<FoodGameObject>();
 			if(fGo == null || fGo == ignoreFgo) continue;
-			if(fGo != null && !fGo.floating) 
-				if(fGo.LastRenderQueue >= index) {
+			if(!fGo.floating) 
+				if(fGo.LastRenderQueue >= topQueue) {
 					foodReceiver = fGo;
-					index = fGo.LastRenderQueue;
+					topQueue = fGo.LastRenderQueue;
 				}
 		}
 
@@ -1268,13 +1265,13 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 		return null;
 	}
 
-	internal FoodInstance HitTestPointInstanceIgnore(Vector3 pos, FoodGameObject ingoreObject) 
+	internal FoodInstance HitTestPointInstanceIgnore(Vector3 pos, FoodGameObject ignoreObject) 
 	{
 		RaycastHit[] results = Physics.SphereCastAll(pos - Vector3.forward * 500f,0.05f, Vector3.forward, 1000, 1 << FoodLayer);
 		foreach(RaycastHit result in results) 
 		{
 			FoodGameObject fGo = result.collider.GetComponent<FoodGameObject>();
-			if(fGo != null && fGo != ingoreObject) 
+			if(fGo != null && fGo != ignoreObject) 
 			{
 				return fGo.FindFoodInstanceForCollider(result.collider);
 			}
