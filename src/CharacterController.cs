@@ -107,11 +107,11 @@ public class CharacterController : SingleBehaviour<CharacterController>
 	public int ReactToCombineCountLimit = 5;
 	public int ReactToVeryCombineCountLimit = 8;
 	
-	private float lastGapeing = 0;
+	private float lastGapeTime = 0;
 	
 	private FoodGameObject lastCombineReactObject;
 	private FoodGameObject lastVeryCombineReactObject;
-	private FoodInstance lastCombineOverSpiceObject;
+	private FoodInstance lastOverSpiceInstance;
 	private FoodGameObject gapeFgo;
 	private float lastEatArea = 0;
 	
@@ -222,12 +222,12 @@ public class CharacterController : SingleBehaviour<CharacterController>
 			{
 				gapeFgo = fgo;
 
-				OpenMouth(WillIngoreFood(fgo), false);
+				OpenMouth(WillIgnoreFood(fgo), false);
 				
 			}
 			else if(doDrink)
 			{
-				OpenMouth(WillIngoreLiquid(), true);
+				OpenMouth(WillIgnoreLiquid(), true);
 			}
 			else
 			{
@@ -237,21 +237,21 @@ public class CharacterController : SingleBehaviour<CharacterController>
 				{
 					lookAtFoodRandomlyTimer = Random.Range(5f, 8f);
 					
-					FoodGameObject fgo1 = FoodController.Instance.GetRandomActiveFood();
+					FoodGameObject randomFood = FoodController.Instance.GetRandomActiveFood();
 
 					// The previous idle sound is faded before a new one is started, so idle sounds
 					// never stack.
 					SimplyAudio.Instance.FadeOutEffectByPlayId(lastIdleSoundPlayID, 0.12f);
 					
-					if(fgo1 != null)
+					if(randomFood != null)
 					{
 						// A glance at the same food as last time plays the plain idle sound and no
 						// look.
-						if(lastLookAtFood == null || lastLookAtFood != fgo1)
+						if(lastLookAtFood == null || lastLookAtFood != randomFood)
 						{
 							lastIdleSoundPlayID = SimplyAudio.Instance.PlayEffect(IdleLookingEffect, 1, -1).PlayID;
-							cec.LookAtFood(fgo1, 4);		
-							lastLookAtFood = fgo1;
+							cec.LookAtFood(randomFood, 4);		
+							lastLookAtFood = randomFood;
 						}
 						else
 						{
@@ -334,8 +334,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 	
 	IEnumerator ReactToSpawnLiquidCO(Transform liquidTransform)
 	{
-		// Waits two frames, presumably so that the spawned liquid is set up before it is looked at
-		// and rated.
+		// Waits three frames so that the spawned liquid is set up before it is looked at and rated.
 		yield return null;
 		yield return null;
 		
@@ -344,7 +343,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		
 		
 		
-		FoodValue value = EveluateDrink();
+		FoodValue value = EvaluateDrink();
 		
 		// The character may have started eating or reacting during the delay; only an idle
 		// character takes this reaction, and doing so cancels its other coroutines.
@@ -367,7 +366,8 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		cec.LookAtFood(fgo, 2);
 		yield return new WaitForSeconds(SpawnFoodReactionDelay);
 		
-		// The reaction is skipped if cec is still looking at something after the delay.
+		// The reaction is skipped if the eyes still follow a transform (LookAtTransform) after the
+		// delay.
 		if(!cec.GotLookAtTransform())
 		{
 			ReactToSpawnFood(fgo);
@@ -380,7 +380,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 			return;
 		}
 		
-		FoodValue value = EveluateFood(fgo.Instance, false);
+		FoodValue value = EvaluateFood(fgo.Instance, false);
 		
 		// Neutral or warm food gets a heat reaction only if Heat is above 0.1; otherwise there is
 		// no reaction at all.
@@ -434,9 +434,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		{
 		case FoodValue.LOVE:
 		case FoodValue.LIKE:
-			int r = Random.Range(0, 2);
-				
-				if(r == 0)
+				if(Random.Range(0, 2) == 0)
 				{
 					lastReactPlayId = SimplyAudio.Instance.PlayEffect(HappyReactionEffect1, 1, -1).PlayID;
 					
@@ -518,7 +516,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 	{
 		// Each food instance triggers at most one over-spice reaction in a row, and drinks at most
 		// once until a non-drink one occurs.
-		if(state != CharacterState.IDLE || (!isDrink && instance == lastCombineOverSpiceObject && lastCombineOverSpiceObject != null)) {
+		if(state != CharacterState.IDLE || (!isDrink && instance == lastOverSpiceInstance && lastOverSpiceInstance != null)) {
 			return;
 		}
 		
@@ -533,7 +531,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 			lastWasDrink = false;
 		}
 		
-		lastCombineOverSpiceObject = instance;
+		lastOverSpiceInstance = instance;
 		
 		StartCoroutine(ReactToOverSpiceCO(taste));
 		
@@ -592,7 +590,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 			
 			// The gape sound is restarted only if the last gape was more than 0.2 s ago, which
 			// avoids stuttering when the mouth re-opens quickly.
-			if(Time.time - lastGapeing > 0.2f) 
+			if(Time.time - lastGapeTime > 0.2f) 
 			{
 				SimplyAudio.Instance.StopEffectByPlayId(lastGapeingPlayID);
 				SimplyAudio.Instance.StopEffectByPlayId(lastReactPlayId);
@@ -606,7 +604,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 			anim.CrossFadeQueued(OpenMouthClip.name, 0.12f, QueueMode.CompleteOthers);
 			anim.CrossFadeQueued(MouthOpenIdelClip.name, 0.12f, QueueMode.PlayNow);
 			
-			if(Time.time - lastGapeing > 0.2f) 
+			if(Time.time - lastGapeTime > 0.2f) 
 			{
 				SimplyAudio.Instance.StopEffectByPlayId(lastGapeingPlayID);
 				SimplyAudio.Instance.StopEffectByPlayId(lastReactPlayId);	
@@ -614,19 +612,19 @@ public class CharacterController : SingleBehaviour<CharacterController>
 			}
 		}
 		
-		lastGapeing = Time.time;
+		lastGapeTime = Time.time;
 	}
 	
 	
 	/// <summary>
 	/// Food scored below the Hate threshold is ignored: the character turns away instead of gaping.
 	/// </summary>
-	private bool WillIngoreFood(FoodGameObject fgo)
+	private bool WillIgnoreFood(FoodGameObject fgo)
 	{
 		return fgo.Instance.RootEvaluateFood(FoodEvaluation, true) < FoodEvaluation.Hate;
 	}
 	
-	private bool WillIngoreLiquid()
+	private bool WillIgnoreLiquid()
 	{
 		return false;
 	}
@@ -664,10 +662,8 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		return state == CharacterState.EATING && gapeingState == CharacterGapeingState.DRINK;	
 	}
 	
-	internal float TimeLeftOfDrinking()
+	internal float DrinkingNormalizedTime()
 	{
-		// This is the normalized time of the drinking clip, so it grows toward 1 as drinking
-		// proceeds and is not a remaining time.
 		return anim[DrinkingClip.name].normalizedTime;
 	}
 	
@@ -689,12 +685,12 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		SimplyAudio.Instance.StopEffectByPlayId(lastReactPlayId);
 		SimplyAudio.Instance.StopEffectByPlayId(lastIdleSoundPlayID);
 	
-			FoodValue value = EveluateDrink();
+			FoodValue value = EvaluateDrink();
 			
 			currentEatingColor = fc.LiquidState.colorTarget;
 			
 			state = CharacterState.BUSY;
-			StartCoroutine(ReactRoFoodCO(value, 0.12f, true));
+			StartCoroutine(ReactToFoodCO(value, 0.12f, true));
 	}
 	
 	public bool CanDrink()
@@ -751,9 +747,9 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		SimplyAudio.Instance.StopEffectByPlayId(lastGapeingPlayID);
 		lastDrinkingPlayID = SimplyAudio.Instance.PlayEffect(DrinkingEffect, 1, -1).PlayID;
 		
-		FoodValue value = EveluateDrink();	
+		FoodValue value = EvaluateDrink();	
 		currentEatingColor = fc.LiquidState.colorTarget;
-		StartCoroutine(ReactRoFoodCO(value, DrinkingClip.length - 0.12f, false));
+		StartCoroutine(ReactToFoodCO(value, DrinkingClip.length - 0.12f, false));
 		
 		yield return null;
 	}
@@ -767,7 +763,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 	{
 		if(state == CharacterState.REACTING || state == CharacterState.EATING)
 		{
-			if(!WillIngoreFood(fgo))
+			if(!WillIgnoreFood(fgo))
 			{
 				StopAllCoroutines();
 				SimplyAudio.Instance.FadeOutEffectByPlayId(lastReactPlayId, 0.1f);
@@ -776,7 +772,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		}
 		else if(state == CharacterState.GAPEING)
 		{
-			if(!WillIngoreFood(fgo))
+			if(!WillIgnoreFood(fgo))
 			{
 				if(fgo == gapeFgo && gapeingState == CharacterGapeingState.NORMAL) // if he's opened his mouth for this food
 				{
@@ -797,13 +793,13 @@ public class CharacterController : SingleBehaviour<CharacterController>
 	{
 		if(state == CharacterState.GAPEING && gapeingState == CharacterGapeingState.NORMAL) // if he's opened his mouth for this food
 		{
-			if(!WillIngoreFood(fgo))
+			if(!WillIgnoreFood(fgo))
 			{
 				return true;
 			}
 		}
 		// While he chews or reacts, food held at the mouth is taken too: Eat lets it interrupt.
-		else if((state == CharacterState.EATING || state == CharacterState.REACTING) && cm.AtMouth(fgo) && !WillIngoreFood(fgo))
+		else if((state == CharacterState.EATING || state == CharacterState.REACTING) && cm.AtMouth(fgo) && !WillIgnoreFood(fgo))
 		{
 			return true;
 		}
@@ -905,7 +901,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		}
 
 		
-		FoodValue value = EveluateFood(fgo.Instance, true);
+		FoodValue value = EvaluateFood(fgo.Instance, true);
 		
 		if(eatInRow >= BurpCount)
 		{
@@ -915,7 +911,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		
 		currentEatingColor = fgo.Instance.GetSliceColor();
 
-		StartCoroutine(ReactRoFoodCO(value, chewingClip.length - 0.12f, false));
+		StartCoroutine(ReactToFoodCO(value, chewingClip.length - 0.12f, false));
 	}
 	
 	private int BurpCount = 2;
@@ -938,7 +934,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 	/// reaction waits for the current clip to finish; otherwise it cuts in right away. This always
 	/// ends in IDLE with cec enabled and lastEatArea reset, unless StopAllCoroutines interrupts it.
 	/// </summary>
-	IEnumerator ReactRoFoodCO(FoodValue value, float delay, bool force = false)
+	IEnumerator ReactToFoodCO(FoodValue value, float delay, bool force = false)
 	{	
 		switch(value)
 		{
@@ -1183,7 +1179,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		lastEatArea = 0;
 	}
 	
-	FoodValue EveluateFood(FoodInstance instance, bool useRawValues)
+	FoodValue EvaluateFood(FoodInstance instance, bool useRawValues)
 	{	
 		// Over-spice results take precedence; IGNORE here means there is no over-spice.
 		FoodValue value = instance.RootEvaluateOverSpice();
@@ -1209,11 +1205,11 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		{
 			if(food == null)
 			{
-				int allOrNothingSpices = fc.LiquidState.GetSpicesPassedCount(FoodEvaluation);
+				int spicesPassed = fc.LiquidState.GetSpicesPassedCount(FoodEvaluation);
 				
-				if(allOrNothingSpices != 0)
+				if(spicesPassed != 0)
 				{
-					if(allOrNothingSpices <= 3)
+					if(spicesPassed <= 3)
 					{
 						return FoodValue.SUPER_LOVE;	
 					}
@@ -1223,11 +1219,11 @@ public class CharacterController : SingleBehaviour<CharacterController>
 			}
 			else
 			{
-				int allOrNothingSpices = food.GetSpicesPassedCount(FoodEvaluation);
+				int spicesPassed = food.GetSpicesPassedCount(FoodEvaluation);
 				
-				if(allOrNothingSpices != 0)
+				if(spicesPassed != 0)
 				{
-					if(allOrNothingSpices <= 3)
+					if(spicesPassed <= 3)
 					{
 						return FoodValue.SUPER_LOVE;
 					}
@@ -1256,7 +1252,7 @@ public class CharacterController : SingleBehaviour<CharacterController>
 		return FoodValue.IGNORE;
 	}
 	
-	FoodValue EveluateDrink()
+	FoodValue EvaluateDrink()
 	{	
 		float score = 0;
 		int count = 0;
@@ -1315,11 +1311,11 @@ public class CharacterController : SingleBehaviour<CharacterController>
 	
 	public void Particle_CharacterChew(int BurstParticleSize)  
 	{
-		Quaternion eulerAngle = cec.HeadBone.rotation *Quaternion.Euler(90, 0, 90);
+		Quaternion rotation = cec.HeadBone.rotation *Quaternion.Euler(90, 0, 90);
 		Vector3 particlePos = cec.MouthCenter + new Vector3(0, 0, -2);
 		
-		ParticleHub.Instance.FireEffect(ref ParticleHub.Instance.CharacterChew, particlePos, currentEatingColor, BurstParticleSize, eulerAngle);
-		ParticleHub.Instance.FireEffect(ref ParticleHub.Instance.CharacterChewSaliva, particlePos, currentEatingColor, BurstParticleSize, eulerAngle);
+		ParticleHub.Instance.FireEffect(ref ParticleHub.Instance.CharacterChew, particlePos, currentEatingColor, BurstParticleSize, rotation);
+		ParticleHub.Instance.FireEffect(ref ParticleHub.Instance.CharacterChewSaliva, particlePos, currentEatingColor, BurstParticleSize, rotation);
 	}
 	
 	public void Particle_CharacterSpit()

@@ -221,8 +221,8 @@ public class CharacterTests
 	{
 		Play.Run("wait 0.5");
 		FoodController.Instance.liquidFood.Add(Table.Whole(0));
-		Assert.Equal(FoodValue.LOVE, Call("EveluateDrink"));
+		Assert.Equal(FoodValue.LOVE, Call("EvaluateDrink"));
 		FoodController.Instance.LiquidState.waterPercent = 0.6f;
-		Assert.Equal(FoodValue.NEUTRAL, Call("EveluateDrink"));
+		Assert.Equal(FoodValue.NEUTRAL, Call("EvaluateDrink"));
 	}
 }
