@@ -40,7 +40,7 @@ public class B2DShape : MonoBehaviour {
 
 	public ShapeDef MakeShapeDef() {
 		ShapeDef def = new ShapeDef();
-		def.catogoryBits = catogoryBits;
+		def.categoryBits = catogoryBits;
 		def.maskBits = maskBits;
 		def.groupIndex = groupIndex;
 		def.density = density;

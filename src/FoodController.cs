@@ -720,7 +720,7 @@ public class FoodController : SingleBehaviour<FoodController>, B2DCollisionListe
 	public void RestoreToolFoodToTable(Vector3 position, Vector3 line) 
 	{
 		foreach(FoodInstance instance in tableFood) {
-			InstanceFoodObject(instance, instance.ObjectPositions, instance.ObjectRotation, true, false, FoodLayer);
+			InstanceFoodObject(instance, instance.ObjectPosition, instance.ObjectRotation, true, false, FoodLayer);
 			activeFood.Add(instance);
 		}
 

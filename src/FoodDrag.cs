@@ -37,11 +37,11 @@ public class FoodDrag : MonoBehaviour {
     // Attaching Food
     private int attachFrames;
     private float timeSinceTouch;
-    private IntPtr thisAttachingFixure = IntPtr.Zero;
-    private IntPtr otherAttachingFixure = IntPtr.Zero;
-    private int attachingFixuresCount = 0;
-    private IntPtr[] thisAttachingFixures;
-    private IntPtr[] otherAttachingFixures;
+    private IntPtr thisAttachingFixture = IntPtr.Zero;
+    private IntPtr otherAttachingFixture = IntPtr.Zero;
+    private int attachingFixturesCount = 0;
+    private IntPtr[] thisAttachingFixtures;
+    private IntPtr[] otherAttachingFixtures;
     private float lastAttachTime;
     private int lastAttachingFrameCount;
     private Vector2 otherAttachPoint;
@@ -76,8 +76,8 @@ public class FoodDrag : MonoBehaviour {
 
         startTime = Time.time;
 
-        this.thisAttachingFixures = new IntPtr[MAX_FIXTURE_COUNT];
-        this.otherAttachingFixures = new IntPtr[MAX_FIXTURE_COUNT];
+        this.thisAttachingFixtures = new IntPtr[MAX_FIXTURE_COUNT];
+        this.otherAttachingFixtures = new IntPtr[MAX_FIXTURE_COUNT];
 
 
 		mouseBody = B2DWorld.Instance.MouseBody();
@@ -149,8 +149,6 @@ public class FoodDrag : MonoBehaviour {
             Vector3 colliderPoint = foodInstance.GetColliderPos();
             Vector3 firstTouchPos3 = Vec3.New(firstTouchPos, colliderPoint.z);
           
-            FoodInstance touchedInstance = foodGo.FindFoodInstanceForCollider(collider);
-
             Vector2 raycastPosition = Vector2.one;
             // When the ray misses every fixture, the offset collapses to zero and the piece is
             // held right at the finger.
@@ -174,13 +172,13 @@ public class FoodDrag : MonoBehaviour {
 	public void OnTouch (List<STTouch> touches) {
 	    if (this.touch != null && this.touch.State == STTouchState.Release) {
            
-            if(thisAttachingFixure != IntPtr.Zero && otherAttachingFixure != IntPtr.Zero 
+            if(thisAttachingFixture != IntPtr.Zero && otherAttachingFixture != IntPtr.Zero 
             && foodGo.attaching && !ignoreAttaching && prevMouseMovement < 1) {
                 Vector3 thisAttachPos = thisAttachPoint;
                 FoodInstance thisAttachInstance = foodController.HitTestPointInstance(thisAttachPos, foodGo);
                 
                 Vector3 otherAttachPos = otherAttachPoint;
-                FoodGameObject overlappedFoodGO = foodController.GetFoodGoByFixture(otherAttachingFixure);
+                FoodGameObject overlappedFoodGO = foodController.GetFoodGoByFixture(otherAttachingFixture);
                 FoodInstance otherAttachInstance = foodController.HitTestPointInstance(otherAttachPos,overlappedFoodGO);
 
                 if (otherAttachInstance != null && thisAttachInstance != null && !otherAttachInstance.rootFoodInstance.Object.floating && !foodGo.floating) {
@@ -287,7 +285,6 @@ public class FoodDrag : MonoBehaviour {
                 if (foodGo.IsInteractable) {
                     if (pinchTouch != null) {
                         Vector2 currentPinchTouchPos = (Vector2)pinchTouch.ScreenPositionAtDepthOnPlane(ToolRootController.Instance.GroundDepth);
-                        FoodInstance overlapedPinchFood = foodGo.GetFoodInstanceByPosition(currentPinchTouchPos);
 
                         float currentPinchDistance = Vector2.Distance(currentPinchTouchPos, (Vector2)touchWorldPos);
                         // A split needs the two fingers to have moved apart or together by more
@@ -295,15 +292,13 @@ public class FoodDrag : MonoBehaviour {
                         // first-touched piece must have attachment points.
                         if (Mathf.Abs(currentPinchDistance - touchToPinchBaseDistance) > foodController.MinDistanceToSeparate && firstTouchFoodInstance.AttachmentPoints.Count > 0) {
 
-                            FoodAttachmentPoint closesAttachPoint = null;
-                            float closesAttachDistance = Mathf.Infinity;
+                            FoodAttachmentPoint closestAttachPoint = null;
+                            float closestAttachDistance = Mathf.Infinity;
                             Vector2 colliderCenter = (Vector2)(firstTouchFoodInstance.Object != null ?
                                 firstTouchFoodInstance.Object.colBox : firstTouchFoodInstance.attachmentCollider).bounds.center;
 
-                            Vector2 firstTouchPoint = colliderCenter;
-
-                            Vector2 touchPinchDir = currentPinchTouchPos - firstTouchPoint;
-                            Ray localHitRay = new Ray((Vector3)firstTouchPoint, (Vector3)touchPinchDir);
+                            Vector2 touchPinchDir = currentPinchTouchPos - colliderCenter;
+                            Ray pinchRay = new Ray((Vector3)colliderCenter, (Vector3)touchPinchDir);
 
                             foreach (FoodAttachmentPoint attachPoint in firstTouchFoodInstance.AttachmentPoints) {
                                 if(attachPoint.connectedPoint != null) {
@@ -313,20 +308,19 @@ public class FoodDrag : MonoBehaviour {
                                     // gives the perpendicular distance of the point from the ray,
                                     // so the chosen joint is the one nearest the line toward the
                                     // second finger.
-                                    float distanceToPoint = Vector3.Cross(localHitRay.direction, pointA - localHitRay.origin).magnitude;
-                                    if(distanceToPoint < closesAttachDistance) {
-                                        closesAttachPoint = attachPoint;
-                                        closesAttachDistance = distanceToPoint;
+                                    float distanceToPoint = Vector3.Cross(pinchRay.direction, pointA - pinchRay.origin).magnitude;
+                                    if(distanceToPoint < closestAttachDistance) {
+                                        closestAttachPoint = attachPoint;
+                                        closestAttachDistance = distanceToPoint;
                                     }
                                 }
                             }
                             
-                            if (closesAttachPoint != null) {
-                                Vector3 attachPosition = closesAttachPoint.position;
-                                FoodInstance connectedInstance = closesAttachPoint.connectedPoint.ownerInstance;
-                                FoodInstance firstTouchInstance = closesAttachPoint.ownerInstance;
+                            if (closestAttachPoint != null) {
+                                FoodInstance connectedInstance = closestAttachPoint.connectedPoint.ownerInstance;
+                                FoodInstance firstTouchInstance = closestAttachPoint.ownerInstance;
 
-                                FoodInstance resultingInstance = firstTouchFoodInstance.DettachAttachment(closesAttachPoint, this.touch, pinchTouch);
+                                FoodInstance resultingInstance = firstTouchFoodInstance.DettachAttachment(closestAttachPoint, this.touch, pinchTouch);
 
                                 // When the touched piece keeps its identity after detaching, the
                                 // second finger takes over the split-off piece's drag.
@@ -348,7 +342,7 @@ public class FoodDrag : MonoBehaviour {
                         }
                         previousPinchTouchPos = currentPinchTouchPos;
                     }
-                    if (attachingFixuresCount > 0 && !ignoreAttaching && !foodGo.floating) {
+                    if (attachingFixturesCount > 0 && !ignoreAttaching && !foodGo.floating) {
                         if (foodGo.attaching) {
                             if(!CheckOverLaps()) {
                                 foodGo.CancelAttach(true);
@@ -382,9 +376,9 @@ public class FoodDrag : MonoBehaviour {
                 // DeltaAngle wraps the spin into -180..180 degrees and returns its negation, so
                 // the lerp pushes angular velocity toward the opposite sign and damps rotation
                 // while held.
-                float target_angle = Mathf.DeltaAngle(angularVelocity * Mathf.Rad2Deg, 0) * Mathf.Deg2Rad;
+                float targetAngularVelocity = Mathf.DeltaAngle(angularVelocity * Mathf.Rad2Deg, 0) * Mathf.Deg2Rad;
 
-                angularVelocity = Mathf.Lerp(angularVelocity, target_angle, Time.fixedDeltaTime * 10.0f);
+                angularVelocity = Mathf.Lerp(angularVelocity, targetAngularVelocity, Time.fixedDeltaTime * 10.0f);
 
                 B2D.SetAngularVelocity(body.body, angularVelocity);
 
@@ -399,8 +393,6 @@ public class FoodDrag : MonoBehaviour {
 
 					} 
                 if (foodGo.physicsFactor < 0.95f && Time.time - startTime > 1.0f && ToolRootController.Instance == null) {
-                    Vector2 origPos;
-                    B2D.GetPosition(foodGo.body.body, out origPos);
                     B2D.SetTransform(foodGo.body.body, (Vector2)trans.position, trans.eulerAngles.z * Mathf.Deg2Rad);
                 }
 
@@ -432,12 +424,12 @@ public class FoodDrag : MonoBehaviour {
     }
 	
 	private bool CheckOverLaps() {
-        for (int i = 0; i < attachingFixuresCount; i++) {
+        for (int i = 0; i < attachingFixturesCount; i++) {
             // Stops at the first pair that still overlaps and records its fixtures and contact
             // points; OnTouch later attaches at exactly these stored points.
-            if (B2D.TestOverLapFixtures(thisAttachingFixures[i], otherAttachingFixures[i], out thisAttachPoint, out otherAttachPoint)) {
-                thisAttachingFixure = thisAttachingFixures[i];
-                otherAttachingFixure = otherAttachingFixures[i];
+            if (B2D.TestOverLapFixtures(thisAttachingFixtures[i], otherAttachingFixtures[i], out thisAttachPoint, out otherAttachPoint)) {
+                thisAttachingFixture = thisAttachingFixtures[i];
+                otherAttachingFixture = otherAttachingFixtures[i];
                 return true;
             }
         }
@@ -534,28 +526,28 @@ public class FoodDrag : MonoBehaviour {
 
     private void StopAttaching() {
         attachFrames = 0;
-        thisAttachingFixure = IntPtr.Zero;
-        otherAttachingFixure = IntPtr.Zero;
+        thisAttachingFixture = IntPtr.Zero;
+        otherAttachingFixture = IntPtr.Zero;
     }
 
-    public void OnCollidingWithFood(IntPtr thisAttachingFixure, IntPtr otherAttachingFixure) {
+    public void OnCollidingWithFood(IntPtr thisAttachingFixture, IntPtr otherAttachingFixture) {
         if (!ToolRootController.Instance.AttachingFoodEnabled) {
             return;
         }
         //Last time attachFixtures was override
-        if (attachingFixuresCount >= MAX_FIXTURE_COUNT || Time.frameCount >= (lastAttachingFrameCount + 5/*criptic magic number*/)) { 
-            attachingFixuresCount = 0;
+        if (attachingFixturesCount >= MAX_FIXTURE_COUNT || Time.frameCount >= (lastAttachingFrameCount + 5/*criptic magic number*/)) { 
+            attachingFixturesCount = 0;
             lastAttachingFrameCount = Time.frameCount;
         }
         // The two arrays are filled in lockstep, so index i in each always names the two fixtures
         // of one reported contact pair.
-        thisAttachingFixures[attachingFixuresCount] = thisAttachingFixure;
-        otherAttachingFixures[attachingFixuresCount] = otherAttachingFixure;
-        attachingFixuresCount++;
+        thisAttachingFixtures[attachingFixturesCount] = thisAttachingFixture;
+        otherAttachingFixtures[attachingFixturesCount] = otherAttachingFixture;
+        attachingFixturesCount++;
         lastAttachTime = Time.time;
     }
 
-    public Vector2 GetLineraVelocity() {
+    public Vector2 GetLinearVelocity() {
         if (body == null) {
             // Returns Vector2.one, not zero, before Start has cached the body.
             return Vector2.one;

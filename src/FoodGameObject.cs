@@ -154,17 +154,16 @@ public class FoodGameObject : MonoBehaviour {
     if(shrinking){
       aabbCenter = Vector3.zero;
     }
-    Matrix4x4 trash = Matrix4x4.TRS(trans.position + trans.TransformDirection(aabbCenter), trans.rotation, scale);
+    Matrix4x4 renderMatrix = Matrix4x4.TRS(trans.position + trans.TransformDirection(aabbCenter), trans.rotation, scale);
 
 		// Falling or floating pieces draw through the controller's top render queue so they appear
 		// above resting food. LastRenderQueue records MaxRenderQueue, not the queue they actually
 		// used.
 		if(falling || floating){
-      int initRender = FoodController.MaxRenderQueue;
-      Instance.RootRender(ref trash, go.layer, ref FoodController.Instance.TopRenderQueue, true);
-      LastRenderQueue = initRender;
+      Instance.RootRender(ref renderMatrix, go.layer, ref FoodController.Instance.TopRenderQueue, true);
+      LastRenderQueue = FoodController.MaxRenderQueue;
 		} else {
-			Instance.RootRender (ref trash, go.layer, ref renderQueue, ToolRootController.Instance.RenderFoodBacks);
+			Instance.RootRender (ref renderMatrix, go.layer, ref renderQueue, ToolRootController.Instance.RenderFoodBacks);
       LastRenderQueue = renderQueue;
     }
 
@@ -242,7 +241,7 @@ public class FoodGameObject : MonoBehaviour {
 					1
 				);
 			}
-			Vector2 vel = drag.GetLineraVelocity ();
+			Vector2 vel = drag.GetLinearVelocity ();
 
 			// Moving fast in any direction cools at the fast rate.
 			if(Mathf.Abs(vel.x) > CoolDownVelocity || Mathf.Abs(vel.y) > CoolDownVelocity){
@@ -384,12 +383,12 @@ public class FoodGameObject : MonoBehaviour {
     
     // body
     ShapeDef shapeDef = new ShapeDef ();
-    shapeDef.catogoryBits = (int) fs.catogoryBits;
+    shapeDef.categoryBits = fs.catogoryBits;
     shapeDef.density = fs.density;
     // Friction is scaled by the tool-wide multiplier on top of the shape's own value.
     shapeDef.friction = fs.friction * ToolRootController.Instance.FrictionMultiplier;
     shapeDef.groupIndex = fs.groupIndex;
-    shapeDef.maskBits =  (int) fs.maskBits;
+    shapeDef.maskBits = fs.maskBits;
     shapeDef.restitution = fs.restitution;
     shapeDef.sensor = fs.sensor;
     
@@ -462,7 +461,7 @@ public class FoodGameObject : MonoBehaviour {
   }
 
   /// <summary>
-  /// A frozen piece stays floating. Only Freeze sets frozen, and nothing shown clears it.
+  /// A frozen piece stays floating. Only Freeze sets frozen, and nothing clears it.
   /// </summary>
   public void StopFloat () {
     if (frozen) {
@@ -604,16 +603,16 @@ public class FoodGameObject : MonoBehaviour {
   private Vector3 toolPosition;
 
   public BoxCollider AddBoxCollider (FoodInstance foodInstance) {
-    BoxCollider colBox = go.AddComponent<BoxCollider> ();
+    BoxCollider box = go.AddComponent<BoxCollider> ();
     Bounds b = foodInstance.GetBounds ();
 
-    colBox.size = b.size;
-    colBox.center = b.center;
+    box.size = b.size;
+    box.center = b.center;
 
     // Add throws if the same collider id is registered twice.
-    colliderToFoodInstance.Add (colBox.GetInstanceID (), foodInstance);
+    colliderToFoodInstance.Add (box.GetInstanceID (), foodInstance);
 
-    return colBox;
+    return box;
   }
 
   internal void RemoveBoxCollider (FoodInstance foodInstance) {

@@ -49,7 +49,7 @@ public class FoodInstance {
 	/// <summary>
 	/// Where the object stood when the tool went away, for RestoreToolFoodToTable.
 	/// </summary>
-	public Vector3 ObjectPositions;
+	public Vector3 ObjectPosition;
 	public Quaternion ObjectRotation;
 
 	public bool IsLiquid;
@@ -736,7 +736,7 @@ public class FoodInstance {
 	// Tools
 
 	public void SaveObjectData() {
-		ObjectPositions = Object.trans.position;
+		ObjectPosition = Object.trans.position;
 		ObjectRotation = Object.trans.rotation;
 	}
 

@@ -6,7 +6,7 @@ namespace NativeBox2D {
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
 	public struct ShapeDef {
-		public int catogoryBits;
+		public int categoryBits;
 		public int maskBits;
 		public int groupIndex;
 		public float density;

@@ -233,7 +233,7 @@ public class FoodTests
 		for (int i = 0; i < 30; i++) {
 			float heat = carrot.Instance.Heat;
 			Play.More("wait 0.016");
-			Vector2 v = carrot.drag.GetLineraVelocity();
+			Vector2 v = carrot.drag.GetLinearVelocity();
 			float rate = (heat - carrot.Instance.Heat) / Time.deltaTime;
 			if (v.x < -6f && v.y < 5f) {
 				fast++;
@@ -320,7 +320,7 @@ public class FoodTests
 		FoodGameObject carrot = Table.Take("Carrot", -12);
 		Table.Call(carrot, "PushBody", new Vector2(0, 300));
 		Play.More("wait 0.1");
-		Assert.True(carrot.drag.GetLineraVelocity().y > 3f);
+		Assert.True(carrot.drag.GetLinearVelocity().y > 3f);
 		Play.More("wait 2");
 		carrot.FallDown();
 		Assert.True(carrot.falling);
