@@ -65,9 +65,9 @@ public class FridgeController : SingleBehaviour<FridgeController>
 
     public float StartYOffset = 0.0f;
 
-    public delegate void FrigdeDelegate();
-    public event FrigdeDelegate OnFrigdeOpen;
-    public event FrigdeDelegate OnFrigdeClosed;
+    public delegate void FridgeDelegate();
+    public event FridgeDelegate OnFridgeOpen;
+    public event FridgeDelegate OnFridgeClosed;
 
     void Awake()
     {
@@ -210,9 +210,9 @@ public class FridgeController : SingleBehaviour<FridgeController>
 
                 scrollLastPos = Vector3.zero;
 
-                if (OnFrigdeOpen != null)
+                if (OnFridgeOpen != null)
                 {
-                    OnFrigdeOpen();
+                    OnFridgeOpen();
                 }
             }
         }
@@ -247,9 +247,9 @@ public class FridgeController : SingleBehaviour<FridgeController>
                     }
                 }
 
-                if (IsClosed == false && OnFrigdeOpen != null)
+                if (IsClosed == false && OnFridgeOpen != null)
                 {
-                    OnFrigdeOpen();
+                    OnFridgeOpen();
                 }
             }
         }
@@ -348,9 +348,9 @@ public class FridgeController : SingleBehaviour<FridgeController>
                 IsClosed = false;
                 GameController.Instance.FridgeHasAutoOpen = true;
 
-                if (OnFrigdeOpen != null)
+                if (OnFridgeOpen != null)
                 {
-                    OnFrigdeOpen();
+                    OnFridgeOpen();
                 }
             }
         }
@@ -458,9 +458,9 @@ public class FridgeController : SingleBehaviour<FridgeController>
         if (p < 0.1f && wasOpen)
         {
             wasOpen = false;
-            if (OnFrigdeClosed != null)
+            if (OnFridgeClosed != null)
             {
-                OnFrigdeClosed();
+                OnFridgeClosed();
             }
         }
         else if (p >= 0.1f)

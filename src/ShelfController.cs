@@ -66,7 +66,7 @@ public class ShelfController : SingleBehaviour<ShelfController>
 
         SimplyTouch.Instance.AddTouchDelegate(OnTouch, TouchPriority.SHELVES);
         TrayController.Instance.OnTrayOpen += OnTrayOpen;
-        FridgeController.Instance.OnFrigdeOpen += OnFrigdeOpen;
+        FridgeController.Instance.OnFridgeOpen += OnFridgeOpen;
 
         // Distance from shelf to camera, captured once; touches are projected at this depth so
         // drag deltas map to world units at the shelf.
@@ -86,7 +86,7 @@ public class ShelfController : SingleBehaviour<ShelfController>
         }
         if (FridgeController.Instance != null)
         {
-            FridgeController.Instance.OnFrigdeOpen -= OnFrigdeOpen;
+            FridgeController.Instance.OnFridgeOpen -= OnFridgeOpen;
         }
     }
 
@@ -96,7 +96,7 @@ public class ShelfController : SingleBehaviour<ShelfController>
         return progress < 0.95f;
     }
 
-    void OnFrigdeOpen()
+    void OnFridgeOpen()
     {
         QuickClose();
     }
@@ -183,7 +183,7 @@ public class ShelfController : SingleBehaviour<ShelfController>
             if (foodTouch == null)
             {
 
-                STTouch ftouch = FindTouch(touches, FoodTouchFilter);
+                FindTouch(touches, FoodTouchFilter);
             }
 
             // release
@@ -338,9 +338,7 @@ public class ShelfController : SingleBehaviour<ShelfController>
             return null;
         }
 
-        FoodGameObject f = foodTouch.UserData as FoodGameObject;
-
-        return f;
+        return foodTouch.UserData as FoodGameObject;
     }
 
     void Update()
@@ -380,24 +378,24 @@ public class ShelfController : SingleBehaviour<ShelfController>
             {
                 tapTimer += Time.deltaTime;
 
-                Vector3 diff = touch.ScreenPositionAtDepthOnCameraPlane(DepthToCamera);
+                Vector3 touchPos = touch.ScreenPositionAtDepthOnCameraPlane(DepthToCamera);
 
                 // Shelf follows the finger's x offset from where the touch started, clamped
                 // between fully open (minX) and closed (closedX).
-                currentPos.x = Mathf.Clamp((orgX + (diff.x - touchOrgPos.x)), minX, closedX);
-                Vector3 div = diff - prevPos;
+                currentPos.x = Mathf.Clamp((orgX + (touchPos.x - touchOrgPos.x)), minX, closedX);
+                Vector3 delta = touchPos - prevPos;
                 // Movement under 0.1 units keeps the previous direction so jitter does not flip
                 // it.
-                if (div.magnitude > 0.1f)
+                if (delta.magnitude > 0.1f)
                 {
-                    dragDir = div.x > 0 ? 1 : -1;
+                    dragDir = delta.x > 0 ? 1 : -1;
                 }
 
                 // Lerp factor 20 * deltaTime smooths following; released snapping uses the slower
                 // factor 10.
                 trans.position = Vector3.Lerp(trans.position, currentPos, Time.deltaTime * 20f);
 
-                prevPos = diff;
+                prevPos = touchPos;
             }
             else
             {

@@ -52,7 +52,7 @@ public class TrayController : SingleBehaviour<TrayController> {
 	private float trayLength;
 	private float screenLeftSideX;
 	private float plateHolderOrgX;
-	private float str;
+	private float scrollOffset;
 	public AnimationCurve RubberCurve;
 	private Vector3 orgScrollPos;
 	private float orgHolderX;
@@ -108,8 +108,8 @@ public class TrayController : SingleBehaviour<TrayController> {
 		holderTargetX = holderOrgX + CondimentWidth;
 		screenLeftSideX = ScreenLeftSide.localPosition.x;
 
-		// These subscriptions are never removed in the code shown, so this controller has to
-		// outlive the ToolLoader events.
+		// These subscriptions are never removed, so this controller has to outlive the ToolLoader
+		// events.
 		ToolLoader.Instance.OnToolWillBeDestroyed += OnToolWillBeDestroyed;
 		ToolLoader.Instance.OnToolLoaded += OnToolLoaded;
 
@@ -193,7 +193,7 @@ public class TrayController : SingleBehaviour<TrayController> {
 		RecomputeTrayLength();
 		// The new food is told to absorb only after the spot is placed and the length is
 		// recomputed.
-		food.SetArbsorbing();
+		food.SetAbsorbing();
 
 		// The fridge object is destroyed, but its FoodInstance is still cached and used below, so
 		// it stays reachable.
@@ -279,7 +279,7 @@ public class TrayController : SingleBehaviour<TrayController> {
 	void OnToolLoaded(){
 		//we need shelfs and fridge for tray, make sure
 		if(FridgeController.Instance != null) {
-			FridgeController.Instance.OnFrigdeOpen+=OnFrigdeOpen;
+			FridgeController.Instance.OnFridgeOpen+=OnFridgeOpen;
 		}
 		if(ShelfController.Instance != null) {
 			ShelfController.Instance.OnShelfOpen+=OnShelfOpen;
@@ -301,7 +301,7 @@ public class TrayController : SingleBehaviour<TrayController> {
 	void OnToolWillBeDestroyed(){
 		//we need shelfs and fridge for tray, make sure
 		if(FridgeController.Instance != null) {
-			FridgeController.Instance.OnFrigdeOpen-=OnFrigdeOpen;
+			FridgeController.Instance.OnFridgeOpen-=OnFridgeOpen;
 		}
 		if(ShelfController.Instance != null) {
 			ShelfController.Instance.OnShelfOpen-=OnShelfOpen;
@@ -312,7 +312,7 @@ public class TrayController : SingleBehaviour<TrayController> {
 	void OnShelfOpen () {
 		Close();
 	}
-	void OnFrigdeOpen () {
+	void OnFridgeOpen () {
 		Close();
 	}
 
@@ -430,8 +430,8 @@ public class TrayController : SingleBehaviour<TrayController> {
 				// The offset is measured from where the drag started, not from the last frame, so
 				// the holder follows the finger exactly. The frying pan tool scrolls 1.5 times
 				// faster.
-				str = (po.x - orgScrollPos.x) * (ToolRootController.Instance.ToolType == ToolType.FryingPan ? 1.5f : 1f);
-				holderTargetX = orgHolderX - str;
+				scrollOffset = (po.x - orgScrollPos.x) * (ToolRootController.Instance.ToolType == ToolType.FryingPan ? 1.5f : 1f);
+				holderTargetX = orgHolderX - scrollOffset;
 				//rubber strech
 				if(holderTargetX > curMaxX) {
 					float distance = holderTargetX - curMaxX;
@@ -593,10 +593,10 @@ public class TrayController : SingleBehaviour<TrayController> {
 		foreach (STTouch item in touches) {
 			//release
 			if(item.State == STTouchState.Release && TouchFilter(item) && item.UserData is TrayFood) {
-				TrayFood fgo = item.UserData as TrayFood;
+				TrayFood trayFood = item.UserData as TrayFood;
 				// A TrayFood that was never dragged out of the Static state makes the whole
 				// handler return, so the rest of the touches are skipped this frame.
-				if(fgo == null || fgo.dragState == TrayFood.DraggedStates.Static) {
+				if(trayFood == null || trayFood.dragState == TrayFood.DraggedStates.Static) {
 					return;
 				}
 				
@@ -616,17 +616,17 @@ public class TrayController : SingleBehaviour<TrayController> {
 				// A release that misses every plate collider sends the food back to the spot it
 				// came from.
 				if(!hitPlate) {
-					fgo.Spot.AddFood(fgo);
+					trayFood.Spot.AddFood(trayFood);
 					return;
 				}
 				
 				//pick right plate
-				TraySpot plate = FindClosestAvailablePlateForFood(fgo.Instance,pivot);
+				TraySpot plate = FindClosestAvailablePlateForFood(trayFood.Instance,pivot);
 				if(plate == null) {
 					ReleaseFoodTouch();
 					continue;
 				}
-				plate.AddFood(fgo);
+				plate.AddFood(trayFood);
 			}
 		}
 	}
@@ -649,21 +649,21 @@ public class TrayController : SingleBehaviour<TrayController> {
 	/// <returns>The closest plate.</returns>
 	/// <param name="p">tray space position</param>
 	TraySpot FindClosestPlate (Vector3 p, List<TraySpot> ignores = null) {
-		TraySpot p2 = null;
-		float d = float.MaxValue;
+		TraySpot closest = null;
+		float closestDistance = float.MaxValue;
 		foreach (TrayPlate item in plates) {
-			float a = (p-item.transform.position).magnitude;
-			if(a < d){
+			float distance = (p-item.transform.position).magnitude;
+			if(distance < closestDistance){
 				// The ignore check runs only after the distance test, so an ignored plate that is
-				// closer than the best so far is skipped without changing d.
+				// closer than the best so far is skipped without changing closestDistance.
 				if(ignores != null && ignores.Contains(item)){
 					continue;
 				}
-				p2 = item;
-				d = a;
+				closest = item;
+				closestDistance = distance;
 			}
 		}
-		return p2;
+		return closest;
 	}
 	
 	/// <summary>
@@ -686,7 +686,7 @@ public class TrayController : SingleBehaviour<TrayController> {
 				break;
 			}
 			//omg no more available plates
-			bool couldfit = false;
+			bool rejected = false;
 			// A non-empty plate only takes the food if every food on it has the same blueprint
 			// type and both are sliced; one mismatch marks the plate as tried.
 			foreach (TrayFood item in plate.GetTrayFoods()) {
@@ -695,12 +695,12 @@ public class TrayController : SingleBehaviour<TrayController> {
 				   || !food.Sliced || !item.Instance.Sliced
 				   || plate.GetTrayFoods().Count >= 15){
 					alreadyTried.Add(plate);
-					couldfit = true;
+					rejected = true;
 					plate = null;
 					break;
 				}
 			}
-			if(!couldfit) {
+			if(!rejected) {
 				break;
 			}
 		}

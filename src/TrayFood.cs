@@ -50,7 +50,7 @@ public class TrayFood : TrayItem {
 	/// <summary>
 	/// Flies from where it is now (where the food was) into its spot along the tray's FoodAbsorbCurve.
 	/// </summary>
-	public void SetArbsorbing () {
+	public void SetAbsorbing () {
 		absorbing = true;
 		absorbTime = 0f;
 		absorbFrom = trans.position;

@@ -45,7 +45,7 @@ public class FridgeTests
 		Assert.Equal(-3f, GameCamera.Instance.transform.position.x, 1);
 
 		int closedEvents = 0;
-		Fridge.OnFrigdeClosed += () => closedEvents++;
+		Fridge.OnFridgeClosed += () => closedEvents++;
 		string closing = Play.More("press 1 @FridgeArea", "release 1", "wait 0.8");
 		Assert.True(Fridge.IsClosed);
 		Assert.Contains("sound FridgeClose", closing);
