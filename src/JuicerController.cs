@@ -32,8 +32,8 @@ public class JuicerController : SingleBehaviour<JuicerController>
     private const float BUTTON_START_Z = 0f;
     private const float BUTTON_PUSHED_Z = -0.9f;
 
-    private UnityEngine.Quaternion tragetShakeRotation = UnityEngine.Quaternion.identity;
-    private Quaternion targetTopShakeRotation = UnityEngine.Quaternion.identity;
+    private Quaternion targetShakeRotation = Quaternion.identity;
+    private Quaternion targetTopShakeRotation = Quaternion.identity;
     private Quaternion originalTopRotation;
     private float startTime;
     private float scale;
@@ -68,7 +68,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
     public float ShakeFrequency = 0.02f;
     public float ShakeRotationAmount = 1.5f;
 
-    private float buttonTargetZ = 0f;
+    private float buttonTargetZ = BUTTON_START_Z;
 
     private FoodInstance highestFoodInstance = null;
     public float StartMixingDelay = 0f;
@@ -276,7 +276,6 @@ public class JuicerController : SingleBehaviour<JuicerController>
     {
         state = State.ClosingLid;
 
-        var closeState = LidAnimator[LID_CLOSE_ANIMATION];
 
         //PLAY CLOSE JUICE LID SOUND EFECT
         SimplyAudio.Instance.PlayEffect(GameAudioHub.Instance.JuicerCloseLid);
@@ -484,9 +483,9 @@ public class JuicerController : SingleBehaviour<JuicerController>
                 }
             }
 
-            foreach (FoodGameObject fgoToKeep in foodToRemove)
+            foreach (FoodGameObject fgoToRemove in foodToRemove)
             {
-                TrayController.Instance.AbsorbFood(fgoToKeep);
+                TrayController.Instance.AbsorbFood(fgoToRemove);
             }
         }
         //CHECK IF FOOD PIECE INSIDE OF JUICER BEFORE FULL BEFORE ITS ADDED
@@ -494,8 +493,6 @@ public class JuicerController : SingleBehaviour<JuicerController>
         {
             // Otherwise only the first overlapping piece already inside is absorbed, making room
             // for the new one.
-            List<FoodGameObject> foodToRemove = new List<FoodGameObject>();
-
             FoodController foodController = FoodController.Instance;
             for (int i = foodController.activeFood.Count - 1; i >= 0; i--)
             {
@@ -618,7 +615,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
         if (Time.time - startTime < 0.5f && foodPieceIndex < 8)
         {
             foodPieceIndex++;
-            spawnPos.y += foodPieceIndex * 1f;
+            spawnPos.y += foodPieceIndex;
         }
 
         return spawnPos;
@@ -685,7 +682,7 @@ public class JuicerController : SingleBehaviour<JuicerController>
                 // About 30 % of frames the floor sinks slowly at 0.1 to 0.5, otherwise fast at 1
                 // to 3, so the level falls unevenly while mixing.
                 fallSpeed = (UnityEngine.Random.Range(0f, 10f) < 3) ? new Vector2(0, -UnityEngine.Random.Range(0.1f, 0.5f)) : new Vector2(0, -UnityEngine.Random.Range(1f, 3f));
-                ShakeTransform(originalJuiceMachineRotation, ref tragetShakeRotation);
+                ShakeTransform(originalJuiceMachineRotation, ref targetShakeRotation);
                 // Only the top part's shake resets the shared timer, so the body's target is also
                 // only redrawn each ShakeFrequency.
                 ShakeTransform(originalTopRotation, ref targetTopShakeRotation, true);
@@ -733,19 +730,19 @@ public class JuicerController : SingleBehaviour<JuicerController>
 
                 playBlendFoodLoop = true;
 
-                ShakeTransform(originalJuiceMachineRotation, ref tragetShakeRotation);
+                ShakeTransform(originalJuiceMachineRotation, ref targetShakeRotation);
                 ShakeTransform(originalTopRotation, ref targetTopShakeRotation, true);
                 break;
 
             case State.Default:
                 playBlendFoodLoop = false;
-                tragetShakeRotation = originalJuiceMachineRotation;
+                targetShakeRotation = originalJuiceMachineRotation;
                 targetTopShakeRotation = originalTopRotation;
                 break;
         }
 
         //INTERPOLATE BETWEEN POSITIONS
-        JuiceMachineShakePart.transform.localRotation = Quaternion.Lerp(JuiceMachineShakePart.transform.localRotation, tragetShakeRotation, Time.deltaTime * 15);
+        JuiceMachineShakePart.transform.localRotation = Quaternion.Lerp(JuiceMachineShakePart.transform.localRotation, targetShakeRotation, Time.deltaTime * 15);
         JuiceMachineTopShakePart.transform.localRotation = Quaternion.Lerp(JuiceMachineTopShakePart.transform.localRotation, targetTopShakeRotation, Time.deltaTime * 15);
 
         //UPDATE PUSHING LOGIC FOR THE BUTTON
@@ -764,9 +761,9 @@ public class JuicerController : SingleBehaviour<JuicerController>
         }
 
         //HIGHEST Y UPDATE
-        Vector3 hignestYNewPos = HighestY.transform.position;
-        hignestYNewPos.y = highestY;
-        HighestY.transform.position = hignestYNewPos;
+        Vector3 highestYPos = HighestY.transform.position;
+        highestYPos.y = highestY;
+        HighestY.transform.position = highestYPos;
     }
 
     private float GetShakeRange()
@@ -851,14 +848,13 @@ public class JuicerController : SingleBehaviour<JuicerController>
         bottomL = ConvertToWorldSpace(foodInstance, bottomL);
         bottomR = ConvertToWorldSpace(foodInstance, bottomR);
 
-        // The name says min, but this is the largest of the four corner heights, the top of the
-        // rotated box.
-        float minY = Mathf.Max(topL.y, topR.y, bottomL.y, bottomR.y);
+        // The largest of the four corner heights is the top of the rotated box.
+        float maxY = Mathf.Max(topL.y, topR.y, bottomL.y, bottomR.y);
 
         Vector3 center = foodInstance.Object.GetCenter();
         center = ConvertToWorldSpace(foodInstance, center);
         // The result keeps the center's x and z with the box's top y.
-        center.y = minY;
+        center.y = maxY;
 
         return center;
     }

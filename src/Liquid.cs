@@ -81,9 +81,9 @@ public class Liquid : MonoBehaviour
         currentColor = state.colorTarget;
 
         Vector3 p = trans.localPosition;
-        // filledPercent 0 puts the surface at orgPos.y - 0.48 and 1 puts it 8.104663 higher; for
+        // filledPercent 0 puts the surface at orgPos.y - padding and 1 at orgPos.y + MaxY; for
         // example, 0.5 gives orgPos.y + 3.572.
-        p.y = orgPos.y - padding + state.filledPercent * 8.104663f;
+        p.y = orgPos.y - padding + state.filledPercent * (MaxY + padding);
         trans.localPosition = p;
 
         // A fill time far in the past keeps tn at 0, so the glass starts calm.
@@ -112,7 +112,7 @@ public class Liquid : MonoBehaviour
         Vector3 pos = trans.localPosition;
         // Draining eases toward the target eight times faster than filling (40 versus 5 per
         // second), so emptying looks like pouring out rather than settling.
-        pos.y = Mathf.Lerp(pos.y, orgPos.y - padding + (state.filledPercent * 8.104663f), emptyingFlag ? (40f * Time.deltaTime) : (5f * Time.deltaTime));
+        pos.y = Mathf.Lerp(pos.y, orgPos.y - padding + (state.filledPercent * (MaxY + padding)), emptyingFlag ? (40f * Time.deltaTime) : (5f * Time.deltaTime));
 
         trans.localPosition = pos;
 
