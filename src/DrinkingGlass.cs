@@ -204,9 +204,9 @@ public class DrinkingGlass : SingleBehaviour<DrinkingGlass>
 
             // Sideways speed decays by 1 per second toward zero and is zeroed rather than allowed
             // to change sign.
-            var lastl = velocity.x < 0f;
-            velocity.x -= 1f * Time.deltaTime * (lastl ? -1f : 1f);
-            if (lastl ? velocity.x > 0f : velocity.x < 0f)
+            var movingLeft = velocity.x < 0f;
+            velocity.x -= 1f * Time.deltaTime * (movingLeft ? -1f : 1f);
+            if (movingLeft ? velocity.x > 0f : velocity.x < 0f)
             {
                 velocity.x = 0f;
             }

@@ -69,19 +69,19 @@ public class DrinkingShadow : MonoBehaviour
         var min = AABB.min;
         var max = AABB.max;
 
-        var queue = new Vector3(min.x, max.y);
-        var rqueue = new Vector3(max.x, max.y);
+        var topLeft = new Vector3(min.x, max.y);
+        var topRight = new Vector3(max.x, max.y);
 
-        var org = new Vector3(min.x, min.y);
-        var rorg = new Vector3(max.x, min.y);
+        var bottomLeft = new Vector3(min.x, min.y);
+        var bottomRight = new Vector3(max.x, min.y);
 
-        queue = Root.TransformPoint(queue);
-        rqueue = Root.TransformPoint(rqueue);
-        org = Root.TransformPoint(org);
-        rorg = Root.TransformPoint(rorg);
+        topLeft = Root.TransformPoint(topLeft);
+        topRight = Root.TransformPoint(topRight);
+        bottomLeft = Root.TransformPoint(bottomLeft);
+        bottomRight = Root.TransformPoint(bottomRight);
 
-        var left = Mathf.Min(queue.x, rqueue.x, org.x, rorg.x);
-        var right = Mathf.Max(queue.x, rqueue.x, org.x, rorg.x);
+        var left = Mathf.Min(topLeft.x, topRight.x, bottomLeft.x, bottomRight.x);
+        var right = Mathf.Max(topLeft.x, topRight.x, bottomLeft.x, bottomRight.x);
 
         return right - left;
     }

@@ -12,7 +12,7 @@ public class DrinkingStraw : SingleBehaviour<DrinkingStraw>
     private CharacterController cc;
     private DrinkingGlass dg;
     private float drinkTime;
-    private float drinkTime2;
+    private float sipTime;
 
     public float DrinkDelay = 0.25f;
     public float DrinkForRealDelay = 0.25f;
@@ -98,12 +98,12 @@ public class DrinkingStraw : SingleBehaviour<DrinkingStraw>
 
                     isDrinkingForReal = true;
 
-                    drinkTime2 += Time.deltaTime;
-                    if (drinkTime2 > DrinkForRealDelay)
+                    sipTime += Time.deltaTime;
+                    if (sipTime > DrinkForRealDelay)
                     {
                         // The glass is emptied each frame from DrinkForRealDelay until 1.2 s;
                         // after that the sip ends.
-                        if (drinkTime2 < 1.2f)
+                        if (sipTime < 1.2f)
                         {
                             dg.EmptyLiquid();
                         }
@@ -114,14 +114,14 @@ public class DrinkingStraw : SingleBehaviour<DrinkingStraw>
                             getOutTimer = 0f;
 
                             drinkTime = 0f;
-                            drinkTime2 = 0f;
+                            sipTime = 0f;
                             isDrinkingForReal = false;
                         }
                     }
                 }
                 else
                 {
-                    drinkTime2 = 0f;
+                    sipTime = 0f;
                     isDrinkingForReal = false;
                 }
             }
@@ -134,7 +134,7 @@ public class DrinkingStraw : SingleBehaviour<DrinkingStraw>
                         cc.QuitDrinking();
                     }
                     // Pulling away mid-sip still forces the straw to come out of the mouth.
-                    if (drinkTime2 > 0f)
+                    if (sipTime > 0f)
                     {
                         needsToGetOut = true;
                         getOutTimer = 0f;
@@ -142,14 +142,13 @@ public class DrinkingStraw : SingleBehaviour<DrinkingStraw>
                 }
 
                 drinkTime = 0f;
-                drinkTime2 = 0f;
+                sipTime = 0f;
                 isDrinkingForReal = false;
             }
         }
-        // True when the glass is empty, despite the name.
-        var hasFood = dg.liquid.state.filledPercent == 0f;
+        var glassEmpty = dg.liquid.state.filledPercent == 0f;
 
-        if (dg.GotTouch() && isDrinkingForReal && hasFood == false)
+        if (dg.GotTouch() && isDrinkingForReal && glassEmpty == false)
         {
             targetPosTarget = cec.MouthCenter;
         }
@@ -176,7 +175,7 @@ public class DrinkingStraw : SingleBehaviour<DrinkingStraw>
 
         // The straw stretches to the mouth only during an active sip with liquid left, otherwise
         // it eases back to length 2.
-        StrawLength = Mathf.Lerp(StrawLength, (dg.GotTouch() && isDrinkingForReal && needsToGetOut == false && hasFood == false) ? StrawLengthTarget : 2f, 20f * Time.deltaTime);
+        StrawLength = Mathf.Lerp(StrawLength, (dg.GotTouch() && isDrinkingForReal && needsToGetOut == false && glassEmpty == false) ? StrawLengthTarget : 2f, 20f * Time.deltaTime);
 
         sp = midJoint.position;
         trans.position = sp + diff.normalized * StrawLength;

@@ -332,12 +332,10 @@ public class FridgeController : SingleBehaviour<FridgeController>
             isFading = GUIController.Instance.IsFadeing();
         }
 
-        var objectOnTray = false;
-
         if (IsClosed && ShelfController.Instance.IsClosed && isFading == false && anyShelfOpen == false && anyTrayOpen == false && anyGlassDrinking == false && isIdle)
         {
             // The timer only runs while nothing is active and the tray holds no food.
-            if (FoodController.Instance.activeFood.Count == 0 && TrayController.Instance.GotFood() == objectOnTray)
+            if (FoodController.Instance.activeFood.Count == 0 && TrayController.Instance.GotFood() == false)
             {
                 autoOpenTimer += Time.deltaTime;
             }
