@@ -73,13 +73,13 @@ public class CullableCamera : MonoBehaviour {
         return true;        
     }
 
-    public bool CullCircle(Vector2 Position, float Radius)
+    public bool CullCircle(Vector2 center, float radius)
     {
         // The circle lies on a ground plane: its x maps to world x, its y to world z, at the
         // camera's height.
-        Vector3 pos = new Vector3(Position.x, trans.position.y, Position.y);
+        Vector3 pos = new Vector3(center.x, trans.position.y, center.y);
         foreach (Plane p in frustumPlanes) {
-            if (p.GetDistanceToPoint(pos) < -Radius && !p.GetSide(pos)) {
+            if (p.GetDistanceToPoint(pos) < -radius && !p.GetSide(pos)) {
                 return false;
             }
         }

@@ -11,7 +11,7 @@ public class Hose : MonoBehaviour {
 	public delegate void HoseDelegate();
 
 	public event HoseDelegate OnHoseTouched;
-	public event HoseDelegate OnHoseReleaseed;
+	public event HoseDelegate OnHoseReleased;
 
 	private STTouch touch;
 
@@ -35,7 +35,7 @@ public class Hose : MonoBehaviour {
 			}
 		} else if (touch.State == STTouchState.Release) {
 			touch = null;
-			if (OnHoseReleaseed != null) OnHoseReleaseed();
+			if (OnHoseReleased != null) OnHoseReleased();
 		}
 	}
 

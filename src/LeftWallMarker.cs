@@ -4,7 +4,6 @@ public class LeftWallMarker : SingleBehaviour<LeftWallMarker>
 {
     public float offset;
 
-    [HideInInspector]
     public float X { get { return transform.position.x + offset; } }
 
 	// Use this for initialization

@@ -12,7 +12,7 @@ public class SimplyAudio : SingleBehaviour<SimplyAudio>
 	private int lastPlayID;
 
 	/// <summary>
-	/// Starts one of the effect's clips. A pitch of -1 takes the effect's own.
+	/// Starts one of the effect's clips. A pitch of -1 plays at the normal pitch.
 	/// </summary>
 	public SASource PlayEffect(SAEffect effect, float volume = 1f, float pitch = -1f)
 	{

@@ -11,7 +11,7 @@ public class TBNativeBinding {
 	}
 	
 	/// <summary>
-	/// The remaining members have empty bodies and only keep the call sites compiling.
+	/// The remaining members have empty bodies.
 	/// </summary>
 	public static void PlayIntroMovie(string filename) {
 	}

@@ -37,14 +37,14 @@ public class WaterEndPoint : MonoBehaviour
 		this._TilingAndOffset = Shader.PropertyToID("_TilingAndOffset");
 
 		Hose hose = Nozzle.GetComponent<Hose>();
-		hose.OnHoseReleaseed += OnHoseReleased;
+		hose.OnHoseReleased += OnHoseReleased;
 		hose.OnHoseTouched += OnHoseTouched;
 	}
 
     void OnDestroy()
     {
         Hose hose = Nozzle.GetComponent<Hose>();
-        hose.OnHoseReleaseed -= OnHoseReleased;
+        hose.OnHoseReleased -= OnHoseReleased;
         hose.OnHoseTouched -= OnHoseTouched;
         Destroy(WaterMaterial);
     }

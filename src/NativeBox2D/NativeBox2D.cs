@@ -74,9 +74,9 @@ namespace NativeBox2D {
 		particleGroupWillBeDestroyed   = 8, // Will be destroyed on next simulation step
 		particleGroupNeedsUpdateDepth  = 16, // Updates depth data on next simulation step
 		/// <summary>
-		/// Equals 8 | 16, the two flags the engine sets on a group itself.
+		/// The two flags the engine sets on a group itself.
 		/// </summary>
-		particleGroupInternalMask	  = 24,
+		particleGroupInternalMask	  = particleGroupWillBeDestroyed | particleGroupNeedsUpdateDepth,
 	}
 	
 	/// <summary>
