@@ -32,7 +32,7 @@ public static partial class Scene
 	static void Character(GameObject tool)
 	{
 		GameObject character = Child(tool, "Character", 0, 4, 8);
-		Animation animation = character.AddComponent<Animation>();
+		character.AddComponent<Animation>();
 		CharacterController controller = character.AddComponent<CharacterController>();
 		foreach (FieldInfo f in typeof(CharacterController).GetFields()) {
 			if (f.FieldType != typeof(AnimationClip)) continue;

@@ -89,13 +89,13 @@ namespace UnityEngine
 			Console.Error.WriteLine(e);
 		}
 
-		internal static MethodInfo Find(Type type, string name, int parameters)
+		internal static MethodInfo Find(Type type, string name, int parameterCount)
 		{
-			string key = type.FullName + "." + name + "/" + parameters;
+			string key = type.FullName + "." + name + "/" + parameterCount;
 			if (methods.TryGetValue(key, out MethodInfo found)) return found;
 			for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-					if (m.Name == name && m.GetParameters().Length == parameters) { found = m; break; }
+					if (m.Name == name && m.GetParameters().Length == parameterCount) { found = m; break; }
 			methods[key] = found;
 			return found;
 		}

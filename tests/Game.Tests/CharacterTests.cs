@@ -1,6 +1,5 @@
 // The character eats and reacts (CharacterController with its mouth, eyes and taste).
 // The character loves tomato (0), hates carrot (1) too much to take it, finds bread (2) so-so.
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -192,11 +191,6 @@ public class CharacterTests
 		}
 	}
 
-	static FoodValue Call(string method, params object[] args)
-	{
-		return (FoodValue)typeof(CharacterController).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Character, args);
-	}
-
 	[Fact]
 	public void EvaluateScoreGoesDownTheThresholds()
 	{
@@ -206,13 +200,13 @@ public class CharacterTests
 		FoodValue[] values = { FoodValue.LOVE, FoodValue.LIKE, FoodValue.LIKE, FoodValue.NEUTRAL, FoodValue.NEUTRAL,
 			FoodValue.DISLIKE, FoodValue.DISLIKE, FoodValue.HATE, FoodValue.HATE, FoodValue.IGNORE };
 		for (int i = 0; i < scores.Length; i++) {
-			Assert.Equal(values[i], Call("EvaluateScore", tomato, scores[i]));
+			Assert.Equal(values[i], (FoodValue)Table.Call(Character, "EvaluateScore", tomato, scores[i]));
 		}
 		// Loved with one to three spices at their thresholds: super loved; with four, loved.
 		SpiceTaste[] spices = { SpiceTaste.SALT, SpiceTaste.PEPPER, SpiceTaste.HOT_SAUCE, SpiceTaste.LEMON };
 		for (int i = 0; i < spices.Length; i++) {
 			tomato.AddSpiceTaste(spices[i], spices[i] == SpiceTaste.SALT ? 50 : 10, null);
-			Assert.Equal(i < 3 ? FoodValue.SUPER_LOVE : FoodValue.LOVE, Call("EvaluateScore", tomato, 1f));
+			Assert.Equal(i < 3 ? FoodValue.SUPER_LOVE : FoodValue.LOVE, (FoodValue)Table.Call(Character, "EvaluateScore", tomato, 1f));
 		}
 	}
 
@@ -221,8 +215,8 @@ public class CharacterTests
 	{
 		Play.Run("wait 0.5");
 		FoodController.Instance.liquidFood.Add(Table.Whole(0));
-		Assert.Equal(FoodValue.LOVE, Call("EvaluateDrink"));
+		Assert.Equal(FoodValue.LOVE, (FoodValue)Table.Call(Character, "EvaluateDrink"));
 		FoodController.Instance.LiquidState.waterPercent = 0.6f;
-		Assert.Equal(FoodValue.NEUTRAL, Call("EvaluateDrink"));
+		Assert.Equal(FoodValue.NEUTRAL, (FoodValue)Table.Call(Character, "EvaluateDrink"));
 	}
 }

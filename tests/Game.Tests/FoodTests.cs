@@ -133,7 +133,7 @@ public class FoodTests
 		FoodGameObject bread = Table.Take("Bread", tomato.trans.position.x);
 		Assert.InRange(bread.trans.position.y, 0.9f, 1.2f);
 		Assert.InRange(bread.trans.position.x - tomato.trans.position.x, -1.5f, 1.5f);
-		System.IntPtr table = B2D.GetFixtureList(Play.Find("Table").GetComponent<B2DBody>().body);
+		System.IntPtr table = B2D.GetFixtureList(Script.Find("Table").GetComponent<B2DBody>().body);
 		Assert.False(Table.Food.OnContactFilter(tomato.Instance.FixtureList, bread.Instance.FixtureList));
 		Assert.True(Table.Food.OnContactFilter(tomato.Instance.FixtureList, table));
 	}
@@ -154,8 +154,7 @@ public class FoodTests
 	[Fact]
 	public void JoiningMovesThePieceOntoTheRootsObjectAndBody()
 	{
-		string output;
-		FoodInstance tomato = Table.Combine(out output).Instance;
+		FoodInstance tomato = Table.Combine(out _).Instance;
 		FoodInstance carrot = Table.Joined(tomato);
 		Assert.Null(carrot.Object);
 		Assert.Same(tomato, carrot.rootFoodInstance);
@@ -175,8 +174,7 @@ public class FoodTests
 	[Fact]
 	public void ASecondFingerPinchesACombinedPieceApart()
 	{
-		string output;
-		FoodGameObject tomato = Table.Combine(out output);
+		FoodGameObject tomato = Table.Combine(out _);
 		Vector3 carrot = Table.Joined(tomato.Instance).GetColliderPos();
 		Play.More("press 1 " + Table.At(tomato.colBox.bounds.center), "wait 0.1", "press 2 " + Table.At(carrot), "wait 0.1");
 		Assert.True(tomato.drag.HasAllTouches());
@@ -195,8 +193,7 @@ public class FoodTests
 	[Fact]
 	public void ASecondFingerPullsOffTheNeighbourItHolds()
 	{
-		string output;
-		FoodGameObject tomato = Table.Combine(out output);
+		FoodGameObject tomato = Table.Combine(out _);
 		FoodGameObject bread = Table.Take("Bread", -2);
 		Play.More("press 1 " + Table.At(bread.colBox.bounds.center), "wait 0.1", "move 1 " + Table.At(tomato.trans.position + new Vector3(-1, 1, 0)), "wait 2");
 		Assert.True(bread.attaching);

@@ -205,13 +205,13 @@ public class FridgeTests
 	public void TheVegetarianModeFillsTheFridgeWithTheOtherFoods()
 	{
 		Play.Run("wait 0.1");
-		Assert.NotNull(Play.Find("FridgeSausage"));
-		Assert.Throws<System.ArgumentException>(() => Play.Find("FridgeMushroom"));
+		Assert.NotNull(Script.Find("FridgeSausage"));
+		Assert.Throws<System.ArgumentException>(() => Script.Find("FridgeMushroom"));
 
 		Play.Start(() => PlayerPrefs.SetInt("vegetarian_mode", 1));
 		Play.More("wait 0.1");
-		Assert.NotNull(Play.Find("FridgeMushroom"));
-		Assert.Throws<System.ArgumentException>(() => Play.Find("FridgeSausage"));
+		Assert.NotNull(Script.Find("FridgeMushroom"));
+		Assert.Throws<System.ArgumentException>(() => Script.Find("FridgeSausage"));
 	}
 
 	[Fact]

@@ -61,7 +61,7 @@ public class GlassTests
 	{
 		Play.Run("wait 0.5");
 		// The tip 2 in front of the jet's plane, as an inspector value would set it.
-		Play.Find("WaterTip").transform.localPosition = new Vector3(0, -8, 2);
+		Script.Find("WaterTip").transform.localPosition = new Vector3(0, -8, 2);
 		Transform end = UnityEngine.Object.FindObjectOfType<WaterEndPoint>().transform;
 		Play.More("press 1 @Nozzle", "wait 1");
 		Assert.Equal(0f, end.localPosition.z, 2);

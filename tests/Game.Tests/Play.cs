@@ -64,10 +64,4 @@ public static class Play
 		Start();
 		return More(lines);
 	}
-
-	/// <summary>The active scene object of that name.</summary>
-	public static GameObject Find(string name)
-	{
-		return Script.Find(name);
-	}
 }

@@ -66,8 +66,7 @@ public class SliceTests
 	[Fact]
 	public void ACutAcrossACombinedPieceCutsThePieceItCrosses()
 	{
-		string output;
-		FoodInstance tomato = Table.Combine(out output).Instance, carrot = Table.Joined(tomato);
+		FoodInstance tomato = Table.Combine(out _).Instance, carrot = Table.Joined(tomato);
 		Vector2 before = Span(tomato);
 		float area = carrot.HullArea, x = (before.y + Span(carrot).y) / 2;
 		FoodSlicerOutput cut = tomato.Cut(new Vector2(x, -3), new Vector2(x, 8), null);

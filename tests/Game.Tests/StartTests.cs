@@ -1,4 +1,4 @@
-// The start: the scene, the script and the services that every job goes through.
+// The start: the scene, the script and the services that everything goes through.
 using System;
 using System.Collections.Generic;
 using System.IO;
