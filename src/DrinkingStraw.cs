@@ -163,9 +163,9 @@ public class DrinkingStraw : SingleBehaviour<DrinkingStraw>
 
         // The mid joint shifts sideways opposite the target's x offset, 0.2 units per unit; e.g. 5
         // to the right moves it 1 left.
-        var ang = diff.x / 10f;
+        var sideShift = diff.x / 10f;
 
-        lp.x += ang * -2f;
+        lp.x += sideShift * -2f;
 
         midJoint.localPosition = lp;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Assets.Scripts.PMode {
 	/// <summary>
-	/// A blueprint's reference to one of its textures (blank placeholder art here).
+	/// A blueprint's reference to one of its textures.
 	/// </summary>
 	[System.Serializable]
 	public class ProxyTexture {
